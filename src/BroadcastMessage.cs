@@ -1,0 +1,4 @@
+/// <summary>
+/// A parameterless callback signature.
+/// </summary>
+public delegate void BroadcastMessage();

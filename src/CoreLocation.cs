@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This has no behaviour and serves only as a component marker.
+/// </summary>
+public class CoreLocation : MonoBehaviour
+{
+}

@@ -1,0 +1,656 @@
+using System;
+using System.IO;
+using System.Text;
+using Nui;
+using Dravevia;
+using UnityEngine;
+
+/// <summary>
+/// Popup shown after a stunt attempt. Buttons are indexed 0 choose challenge, 1 garage, 2 main
+/// menu, 3 OK, 4 new stunt, and ButtonPressed maps each index to one event. Refresh decides which
+/// buttons are visible.
+/// </summary>
+public class EndOfStuntPopupBox : PopupBox
+{
+	/// <summary>
+	/// Each event starts with an empty delegate, so raising it needs no null check even when
+	/// nothing is subscribed.
+	/// </summary>
+	public new event EndOfStuntPopupBox.ButtonClickedEventHandler onPlayAgain = delegate()
+	{
+	};
+
+	public new event EndOfStuntPopupBox.ButtonClickedEventHandler onSelectStage = delegate()
+	{
+	};
+
+	public event EndOfStuntPopupBox.ButtonClickedEventHandler onGarage = delegate()
+	{
+	};
+
+	public event EndOfStuntPopupBox.ButtonClickedEventHandler onMainMenu = delegate()
+	{
+	};
+
+	public event EndOfStuntPopupBox.ButtonClickedEventHandler onOK = delegate()
+	{
+	};
+
+	public event EndOfStuntPopupBox.ButtonClickedEventHandler onNewStunt = delegate()
+	{
+	};
+
+	/// <summary>
+	/// Controls whether button 1 is hidden and how the buttons are spaced. The setter does not
+	/// refresh the layout, so the change appears only after the next Refresh.
+	/// </summary>
+	public bool selectStageButtonHidden
+	{
+		get
+		{
+			return this.m_SelectStageButtonHidden;
+		}
+		set
+		{
+			if (this.m_SelectStageButtonHidden != value)
+			{
+				this.m_SelectStageButtonHidden = value;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Builds the controls once, from Start. Refresh and Update index m_Buttons, so Create must run
+	/// before either of them.
+	/// </summary>
+	private void Create()
+	{
+		NuiContainer nuiContainer = NuiContainer.Create("container", new Vector2(0f, 0f));
+		nuiContainer.parent = this.m_Root;
+		this.m_stig = NuiPicture.Create("stig", this.m_StigRenderer, new Vector2(0f, 230f), "PlayerInfoStig_Normal.png", UIDEPTH.G);
+		this.m_stig.parent = nuiContainer;
+		this.m_Buttons = new NuiButton[EndOfStuntPopupBox.NUM_BUTTONS];
+		string[] array = new string[]
+		{
+			"chooseChallengeMess",
+			"garageMess",
+			"mainmenuMess",
+			"okMess",
+			"newstuntMess"
+		};
+		// Button i gets the label array[i], and its press passes i to ButtonPressed. Reordering
+		// the label array changes the text but not which event fires.
+		for (int i = 0; i < EndOfStuntPopupBox.NUM_BUTTONS; i++)
+		{
+			// Copies the loop variable so each handler keeps its own index, not the value i has
+			// after the loop ends.
+			int temp_i = i;
+			NuiButton nuiButton = NuiButton.Create("button " + i, this.m_Renderer, new Vector2(0f, 0f), "GreenButton_Normal.png", "GreenButton_Pressed.png", "ButtonGray_880x192_Normal.png", UIDEPTH.G);
+			nuiButton.parent = nuiContainer;
+			nuiButton.onTouchEnded += delegate(NuiButton button, CustomTouch touch)
+			{
+				UIAudio.comp.Play(UIAudio.Clip.DefaultSelect);
+				this.ButtonPressed(temp_i);
+			};
+			string @string = TextHandler.GetString(array[i]);
+			@string = @string.ToUpper();
+			NuiText nuiText = NuiText.Create("label", this.m_StencilFontRenderer, new Vector2(0f, 30f), @string, 0.55f, Color.white, UIDEPTH.F);
+			nuiText.parent = nuiButton;
+			nuiText.spacing = -2f;
+			this.m_Buttons[i] = nuiButton;
+		}
+		this.m_DescriptionText = NuiFlowingText.Create("desc", this.m_GothicFontRenderer, new Vector2(0f, 200f), 480f, string.Empty, 0.55f, Color.white, UIDEPTH.G);
+		this.m_DescriptionText.horizontalAnchor = HorizontalAnchor.Center;
+		this.m_DescriptionText.alignment = Nui.Alignment.Center;
+		this.m_DescriptionText.lineSpacingScale = 0.8f;
+		this.m_DescriptionText.characterSpacing = -3f;
+		this.m_DescriptionText.parent = nuiContainer;
+		this.m_DescriptionText2 = NuiFlowingText.Create("desc", this.m_GothicFontRenderer, new Vector2(0f, 80f), 480f, string.Empty, 0.55f, Color.white, UIDEPTH.G);
+		this.m_DescriptionText2.horizontalAnchor = HorizontalAnchor.Center;
+		this.m_DescriptionText2.alignment = Nui.Alignment.Center;
+		this.m_DescriptionText2.lineSpacingScale = 0.8f;
+		this.m_DescriptionText2.characterSpacing = -3f;
+		this.m_DescriptionText2.parent = nuiContainer;
+		// Japanese, Korean and Chinese text uses full line spacing instead of 0.8.
+		if (Game.isJapanese || Game.isKorean || Game.isChinese)
+		{
+			this.m_DescriptionText.lineSpacingScale = 1f;
+			this.m_DescriptionText2.lineSpacingScale = 1f;
+		}
+		this.m_winsheadingText = NuiText.Create("winsheading", this.m_GothicFontRenderer, new Vector2(-80f, 150f), TextHandler.GetString("winsMess"), 0.5f, Color.white, UIDEPTH.G);
+		this.m_winsheadingText.parent = nuiContainer;
+		this.m_winsheadingText.spacing = -3f;
+		this.m_lossesheadingText = NuiText.Create("lossesheading", this.m_GothicFontRenderer, new Vector2(80f, 150f), TextHandler.GetString("lossesMess"), 0.5f, Color.white, UIDEPTH.G);
+		this.m_lossesheadingText.parent = nuiContainer;
+		this.m_lossesheadingText.spacing = -3f;
+		// "123" and "456" are placeholder digits. Refresh overwrites them before the wins and
+		// losses are shown.
+		this.m_winsText = NuiText.Create("wins", this.m_GothicFontRenderer, new Vector2(0f, -50f), "123", 1f, Color.white, UIDEPTH.G);
+		this.m_winsText.parent = this.m_winsheadingText;
+		this.m_winsText.spacing = -3f;
+		this.m_lossesText = NuiText.Create("losses", this.m_GothicFontRenderer, new Vector2(0f, -50f), "456", 1f, Color.white, UIDEPTH.G);
+		this.m_lossesText.parent = this.m_lossesheadingText;
+		this.m_lossesText.spacing = -3f;
+	}
+
+	/// <summary>
+	/// Runs a pending refresh, makes the new stunt button cycle through colours, and in a friend
+	/// challenge animates the losses count.
+	/// </summary>
+	private void Update()
+	{
+		if (this.m_RefreshRequired)
+		{
+			this.m_RefreshRequired = false;
+			this.Refresh();
+		}
+		Color black = default(Color);
+		black.a = 1f;
+		// Each channel is a triangle wave. The tick count is masked to 0..31, folded to 0..15,
+		// then mapped to 0.5..0.97. For example, tick 20 folds to 11 and gives 11/32 + 0.5 ≈ 0.84.
+		// The three channels use different rates (60, 50 and 40 per second) and offsets (0, 8 and
+		// 13), so the colour keeps shifting instead of pulsing grey.
+		float f = Time.time * 60f;
+		int num = (int)f;
+		num &= 31;
+		if (num > 15)
+		{
+			num = 31 - num;
+		}
+		f = (float)num / 32f;
+		f += 0.5f;
+		black.r = f;
+		f = Time.time * 50f;
+		num = (int)f + 8;
+		num &= 31;
+		if (num > 15)
+		{
+			num = 31 - num;
+		}
+		f = (float)num / 32f;
+		f += 0.5f;
+		black.g = f;
+		f = Time.time * 40f;
+		num = (int)f + 13;
+		num &= 31;
+		if (num > 15)
+		{
+			num = 31 - num;
+		}
+		f = (float)num / 32f;
+		f += 0.5f;
+		black.b = f;
+		this.m_Buttons[4].upColour = black;
+		if (Game.comp.IsPlayingFC())
+		{
+			// 64-frame cycle. In frames 0–19 the current losses count shrinks from scale 1 towards
+			// 0. In frames 20–39 the count plus one grows from 0 towards 1. In frames 40–63 the
+			// count plus one stays at full scale. This previews the losses total a concede would
+			// produce.
+			int num2 = Time.frameCount & 63;
+			bool flag = num2 < 20;
+			Vector2 localScale = new Vector2(1f, 1f);
+			if (!flag)
+			{
+				this.m_lossesText.text = string.Empty + (FriendChallengesMenuPage.GetFCLosses() + 1);
+				if (num2 < 40)
+				{
+					float num3 = (float)(num2 - 20);
+					num3 /= 20f;
+					localScale.x = num3;
+					localScale.y = num3;
+				}
+			}
+			else
+			{
+				this.m_lossesText.text = string.Empty + FriendChallengesMenuPage.GetFCLosses();
+				float num4 = (float)num2 / 20f;
+				num4 = 1f - num4;
+				localScale.x = num4;
+				localScale.y = num4;
+			}
+			((NuiBaseControl)this.m_lossesText).scale = localScale;
+		}
+	}
+
+	/// <summary>
+	/// Lays out the popup for its current state. The checks run in a fixed order and the first
+	/// match wins: friend challenge, then upgrade lesson, then the permit lessons, then newly
+	/// opened stunts. Several branches change player progress, so each call can change what the
+	/// next call shows.
+	/// </summary>
+	private void Refresh()
+	{
+		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = this.m_SelectStageButtonHidden;
+		// Default layout is a column starting at y 105 with a step of 106. With button 1 hidden
+		// the step becomes 130, and the hidden button does not advance the column.
+		float x = 0f;
+		float num = 105f;
+		float num2 = -106f;
+		if (this.m_SelectStageButtonHidden)
+		{
+			num2 = -130f;
+		}
+		for (int i = 0; i < EndOfStuntPopupBox.NUM_BUTTONS; i++)
+		{
+			((NuiBaseControl)this.m_Buttons[i]).localPosition = new Vector2(x, num);
+			if (i != 1 || !this.m_SelectStageButtonHidden)
+			{
+				num += num2;
+			}
+		}
+		// Resets to the default view: text cleared, buttons 0–2 shown, OK and new stunt hidden,
+		// headings and picture hidden. The branches below only override parts of this.
+		this.m_DescriptionText.text = string.Empty;
+		this.m_DescriptionText2.text = string.Empty;
+		((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = false;
+		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
+		((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = false;
+		((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = true;
+		((NuiBaseControl)this.m_Buttons[4]).hiddenRecursive = true;
+		((NuiBaseControl)this.m_winsheadingText).hiddenRecursive = true;
+		((NuiBaseControl)this.m_lossesheadingText).hiddenRecursive = true;
+		((NuiBaseControl)this.m_stig).hidden = true;
+		// Friend challenge: shows the concede question with wins and losses, and offers only OK.
+		if (Game.comp.IsPlayingFC())
+		{
+			this.m_DescriptionText.text = TextHandler.GetString("concedequestionMess");
+			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.5f, 0.5f);
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 210f);
+			this.m_DescriptionText2.text = TextHandler.GetString("oktoconcedeandselectMess");
+			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.5f, 0.5f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 20f);
+			((NuiBaseControl)this.m_winsheadingText).hiddenRecursive = false;
+			((NuiBaseControl)this.m_lossesheadingText).hiddenRecursive = false;
+			this.m_winsText.text = string.Empty + FriendChallengesMenuPage.GetFCWins();
+			this.m_lossesText.text = string.Empty + FriendChallengesMenuPage.GetFCLosses();
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			// Returning here skips the lessons and stunt notices during a friend challenge.
+			return;
+		}
+		// Upgrade lesson: only the garage button stays visible, moved down to y -140.
+		if (PlayerProgress.IsItAppropriateToShowUpgradeLesson())
+		{
+			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_DescriptionText.text = TextHandler.GetString("tobeatupgradeMess");
+			this.m_DescriptionText2.text = TextHandler.GetString("tobeatupgrade2Mess");
+			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.475f, 0.475f);
+			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.475f, 0.475f);
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, -10f);
+			if (Game.isJapanese || Game.isChinese)
+			{
+				float width = this.m_DescriptionText.width;
+				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width);
+				width = this.m_DescriptionText2.width;
+				this.m_DescriptionText2.text = Game.FixEasternWrappingText(this.m_DescriptionText2.text, width);
+			}
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).localPosition = new Vector2(x, -140f);
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			// Grants one permit if the player has none, so the player can still race after
+			// upgrading.
+			if (PlayerProgress.GetRacePermits() == 0)
+			{
+				PlayerProgress.SetRacePermits(PlayerProgress.GetRacePermits() + 1);
+			}
+			return;
+		}
+		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowFirstPermitsLesson())
+		{
+			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_DescriptionText.text = TextHandler.GetString("outofpermitsMess");
+			if (Game.UsingAlternateFont())
+			{
+				((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.45f, 0.45f);
+			}
+			// The permit gap is in milliseconds. Exactly 60 s reads as "1 minute", 120–300 s in
+			// whole minutes read as minutes, and anything else as seconds. For example, 90000 ms
+			// gives "90 seconds".
+			string text = TextHandler.GetString("newpermiteveryMess");
+			int num3 = PlayerProgress.GetTimeGapForPermits() / 1000;
+			text += " ";
+			if (num3 == 60)
+			{
+				text = text + "1 " + TextHandler.GetString("miscminuteMess");
+			}
+			else if (num3 == 120 || num3 == 180 || num3 == 240 || num3 == 300)
+			{
+				text = string.Concat(new object[]
+				{
+					text,
+					num3 / 60,
+					" ",
+					TextHandler.GetString("miscminutesMess")
+				});
+			}
+			else
+			{
+				text = string.Concat(new object[]
+				{
+					text,
+					num3,
+					" ",
+					TextHandler.GetString("miscsecondsMess")
+				});
+			}
+			// Japanese and Chinese omit the clause with the maximum permit count.
+			if (!Game.isJapanese && !Game.isChinese)
+			{
+				text = text + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				text = text + PlayerProgress.GetMaxRacePermits() + ") ";
+			}
+			text += TextHandler.GetString("evennotplayingMess");
+			this.m_DescriptionText2.text = text;
+			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.475f, 0.475f);
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 50f);
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -155f);
+			// Records lesson 1 as shown.
+			PlayerProgress.SetPermitLessonStatus(1);
+			return;
+		}
+		else if (PlayerProgress.ShouldWeShowSecondPermitsLesson())
+		{
+			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_DescriptionText.text = TextHandler.GetString("goodnewsMess");
+			string text2 = TextHandler.GetString("givingyouanotherMess");
+			// For Polish the count goes after the "permits" text, and for other languages before
+			// it. The same count is added to the player's permits below.
+			int @int = ConfigHandler.GetInt("FreePermitsWhenRunOut");
+			text2 += " ";
+			if (Game.systemLanguage != "POLISH")
+			{
+				text2 = text2 + @int + " ";
+			}
+			text2 += TextHandler.GetString("xpermitsMess");
+			if (Game.systemLanguage == "POLISH")
+			{
+				text2 += @int;
+			}
+			this.m_DescriptionText2.text = text2;
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 40f);
+			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.55f, 0.55f);
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -150f);
+			// Sets the lesson status before granting the permits.
+			PlayerProgress.SetPermitLessonStatus(2);
+			PlayerProgress.SetRacePermits(PlayerProgress.GetRacePermits() + @int);
+			return;
+		}
+		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowThirdPermitsLesson())
+		{
+			((NuiBaseControl)this.m_stig).hidden = false;
+			// The two spaces between the sentences are part of the text.
+			string text3 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
+			int num4 = PlayerProgress.GetTimeGapForPermits() / 1000;
+			text3 += " ";
+			if (num4 == 60)
+			{
+				text3 = text3 + "1 " + TextHandler.GetString("miscminuteMess");
+			}
+			else if (num4 == 120 || num4 == 180 || num4 == 240 || num4 == 300)
+			{
+				text3 = string.Concat(new object[]
+				{
+					text3,
+					num4 / 60,
+					" ",
+					TextHandler.GetString("miscminutesMess")
+				});
+			}
+			else
+			{
+				text3 = string.Concat(new object[]
+				{
+					text3,
+					num4,
+					" ",
+					TextHandler.GetString("miscsecondsMess")
+				});
+			}
+			if (!Game.isJapanese && !Game.isChinese)
+			{
+				text3 = text3 + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				text3 = text3 + PlayerProgress.GetMaxRacePermits() + ") ";
+			}
+			text3 += TextHandler.GetString("youcanbuymoreMess");
+			this.m_DescriptionText.text = text3;
+			if (Game.isJapanese || Game.isChinese)
+			{
+				float width2 = this.m_DescriptionText.width;
+				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width2);
+			}
+			// The second text is replaced, not appended to.
+			text3 = TextHandler.GetString("okspecialofferMess");
+			this.m_DescriptionText2.text = text3;
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 104f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, -45f);
+			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.425f, 0.425f);
+			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.425f, 0.425f);
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -168f);
+			// Records lesson status 3.
+			PlayerProgress.SetPermitLessonStatus(3);
+			return;
+		}
+		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowFifthPermitsLesson())
+		{
+			((NuiBaseControl)this.m_stig).hidden = false;
+			string text4 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
+			int num5 = PlayerProgress.GetTimeGapForPermits() / 1000;
+			text4 += " ";
+			if (num5 == 60)
+			{
+				text4 = text4 + "1 " + TextHandler.GetString("miscminuteMess");
+			}
+			else if (num5 == 120 || num5 == 180 || num5 == 240 || num5 == 300)
+			{
+				text4 = string.Concat(new object[]
+				{
+					text4,
+					num5 / 60,
+					" ",
+					TextHandler.GetString("miscminutesMess")
+				});
+			}
+			else
+			{
+				text4 = string.Concat(new object[]
+				{
+					text4,
+					num5,
+					" ",
+					TextHandler.GetString("miscsecondsMess")
+				});
+			}
+			if (!Game.isJapanese && !Game.isChinese)
+			{
+				text4 = text4 + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				text4 = text4 + PlayerProgress.GetMaxRacePermits() + ") ";
+			}
+			text4 += TextHandler.GetString("youcanbuymoreMess");
+			this.m_DescriptionText.text = text4;
+			if (Game.isJapanese || Game.isChinese)
+			{
+				float width3 = this.m_DescriptionText.width;
+				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width3);
+			}
+			text4 = string.Empty;
+			this.m_DescriptionText2.text = text4;
+			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
+			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 55f);
+			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.475f, 0.475f);
+			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -150f);
+			// This branch records status 6, not 5.
+			PlayerProgress.SetPermitLessonStatus(6);
+			return;
+		}
+		else
+		{
+			// Records status 5 when the seventh lesson is due. Nothing is displayed for it, and
+			// the stunt checks still run.
+			if (PlayerProgress.ShouldWeShowSeventhPermitsLesson())
+			{
+				PlayerProgress.SetPermitLessonStatus(5);
+			}
+			// 0 means no new stunt, -1 means several opened, and any other value is the id of the
+			// single stunt that opened.
+			int newlyOpenedStunt = StuntRewards.GetNewlyOpenedStunt();
+			if (newlyOpenedStunt != 0)
+			{
+				((NuiBaseControl)this.m_stig).hidden = false;
+				if (newlyOpenedStunt != -1)
+				{
+					string text5 = TextHandler.GetString("justopenednewstuntMess") + " ";
+					text5 += StuntDataManager.GetStuntName(newlyOpenedStunt);
+					this.m_DescriptionText.text = text5;
+					// Remembers the stunt so a later Refresh shows the new stunt button.
+					StuntRewards.SetDirectToNewlyOpenedStunt(newlyOpenedStunt);
+					Vector2 localPosition = new Vector2(0f, 70f);
+					((NuiBaseControl)this.m_DescriptionText).localPosition = localPosition;
+				}
+				else
+				{
+					this.m_DescriptionText.text = TextHandler.GetString("justopenedlotsnewstuntMess");
+					Vector2 localPosition2 = new Vector2(0f, 70f);
+					((NuiBaseControl)this.m_DescriptionText).localPosition = localPosition2;
+				}
+				if (Game.isJapanese || Game.isChinese)
+				{
+					float width4 = this.m_DescriptionText.width;
+					this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width4);
+				}
+				((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+				((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
+				((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+				((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+				((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -140f);
+				// Clears the notice so it appears only once.
+				StuntRewards.SetNewlyOpenedStunt(0);
+			}
+			else if (StuntRewards.GetDirectToNewlyOpenedStunt() != 0)
+			{
+				((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = false;
+				((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
+				((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = false;
+				((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = true;
+				((NuiBaseControl)this.m_Buttons[0]).localPosition = new Vector2(x, 54f);
+				((NuiBaseControl)this.m_Buttons[1]).localPosition = new Vector2(x, -52f);
+				((NuiBaseControl)this.m_Buttons[2]).localPosition = new Vector2(x, -158f);
+				((NuiBaseControl)this.m_Buttons[4]).hiddenRecursive = false;
+				((NuiBaseControl)this.m_Buttons[4]).localPosition = new Vector2(x, 160f);
+			}
+			// With neither notice, the default view from the reset above remains.
+			return;
+		}
+	}
+
+	private void ButtonPressed(int index)
+	{
+		switch (index)
+		{
+		case 0:
+			this.onSelectStage();
+			break;
+		case 1:
+			this.onGarage();
+			break;
+		case 2:
+			this.onMainMenu();
+			break;
+		case 3:
+			this.onOK();
+			break;
+		case 4:
+			this.onNewStunt();
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Create runs before the base Start so the controls exist for anything the base class does on
+	/// start.
+	/// </summary>
+	protected override void Start()
+	{
+		this.Create();
+		base.Start();
+	}
+
+	/// <summary>
+	/// Refreshes only when the base class actually opened the popup.
+	/// </summary>
+	public override bool Open()
+	{
+		if (base.Open())
+		{
+			this.Refresh();
+			return true;
+		}
+		return false;
+	}
+
+	public override void Close()
+	{
+		base.Close();
+		base.StopAllCoroutines();
+	}
+
+	/// <summary>
+	/// Renderers are assigned in the inspector. Create uses them and will fail if they are left
+	/// unset.
+	/// </summary>
+	public NuiControlRenderer m_StencilFontRenderer;
+
+	public NuiControlRenderer m_GothicFontRenderer;
+
+	public NuiControlRenderer m_Renderer;
+
+	public NuiControlRenderer m_StigRenderer;
+
+	private NuiButton[] m_Buttons;
+
+	private NuiFlowingText m_DescriptionText;
+
+	private NuiFlowingText m_DescriptionText2;
+
+	private NuiText m_winsheadingText;
+
+	private NuiText m_lossesheadingText;
+
+	private NuiText m_winsText;
+
+	private NuiText m_lossesText;
+
+	private NuiPicture m_stig;
+
+	private static readonly int NUM_BUTTONS = 5;
+
+	/// <summary>
+	/// Set externally to ask for one Refresh on the next Update. It is cleared before Refresh runs.
+	/// </summary>
+	public bool m_RefreshRequired;
+
+	private bool m_SelectStageButtonHidden;
+
+	public delegate void ButtonClickedEventHandler();
+}

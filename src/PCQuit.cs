@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty component; it adds no behaviour to the object it sits on.
+/// </summary>
+public class PCQuit : UnityEngine.MonoBehaviour
+{
+}

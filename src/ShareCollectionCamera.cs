@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Has only empty Unity callbacks.
+/// </summary>
+public class ShareCollectionCamera : MonoBehaviour 
+{
+	void Awake()
+	{
+	
+	}
+	
+	void Start()
+	{
+	
+	}
+	
+	void Update()
+	{
+	}
+}
