@@ -349,7 +349,7 @@ public class AddOnPlayer : CustomMonoBehaviour, IBroadcastListener
         {
             SpecialTypeBroadcast.Content message = (SpecialTypeBroadcast.Content)broadcast.content;
             
-            if(message.m_Id == SpecialTypeBroadcast.Id.BigRedButtonStart)
+            if(message.m_Id == SpecialTypeBroadcast.Id.BeginUse)
             {
                 m_State = States.BigRedButtonPressed;
             }

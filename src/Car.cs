@@ -65,7 +65,7 @@ bool IBroadcastListener.Listen(IBroadcast broadcast)
     if (broadcast.name == "ChallengeManagerBroadcast") {
         var type = (ChallengeManagerBroadcast.Content) broadcast.content;
 
-        if (type == ChallengeManagerBroadcast.Content.ChallengeStarted || type == (ChallengeManagerBroadcast.Content.RestartedChallenge)) {
+        if (type == ChallengeManagerBroadcast.Content.ActivatedChallenge || type == (ChallengeManagerBroadcast.Content.RestartedChallenge)) {
             var carStartPoint = ChallengeManager.comp.currentChallenge.m_CarStartPoint;
             ResetCar(carStartPoint.position, carStartPoint.rotation);
 

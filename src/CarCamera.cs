@@ -29,7 +29,7 @@ public class CarCamera : CustomMonoBehaviour, IBroadcastListener
 		if (broadcast.name == "ChallengeManagerBroadcast") {
 			ChallengeManagerBroadcast.Content content = (ChallengeManagerBroadcast.Content) broadcast.content;
 
-			if (content == ChallengeManagerBroadcast.Content.Start) {
+			if (content == ChallengeManagerBroadcast.Content.ActivatedChallenge) {
 				Restart();
 			}
 			else if (content == ChallengeManagerBroadcast.Content.RestartedChallenge) {

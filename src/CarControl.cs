@@ -82,7 +82,7 @@ public class CarControl : CustomMonoBehaviour, IBroadcastListener
 		
 	protected virtual void Update ()
 	{
-		if (Settings.comp.controlType == Settings.ControlType.TiltAndTouch)
+		if (Settings.comp.controlType == Settings.ControlType.Accelerometer)
 		{
 			float lerpParam = Settings.comp.accelerometerSensitivity;
 			

@@ -10,6 +10,7 @@ public class CarLocators : MonoBehaviour
 		Back,
 		Sides,
 		Engine,
+		Centre,
 	}
 	
 	public GameObject m_Top;

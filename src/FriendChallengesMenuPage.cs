@@ -2824,7 +2824,7 @@
 				{
 					data.state = 2;
 				}
-				data.weHaveTopGear = friend.weHaveTopGear;
+				data.weHaveTopGear = friend.weHaveZalneRen;
 				
 				friendsData.Add(data);
 			}

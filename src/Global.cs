@@ -27,19 +27,19 @@ public class Global : UnityEngine.MonoBehaviour
     
     // Negative half-width and positive half-height place the text at the top-left corner.
     this.m_FPS = NuiText.Create("fps", this.m_TextRenderer, new UnityEngine.Vector2(-this.m_TextRenderer.halfOrthoSize.x, this.m_TextRenderer.halfOrthoSize.y), "??", 0.6f, UnityEngine.Color.white, UIDEPTH.C);
-    this.m_FPS.horizontalAnchor = Dravevia.Nui.HorizontalAnchor.LEFT;
-    this.m_FPS.verticalAnchor = Dravevia.Nui.VerticalAnchor.TOP;
+    this.m_FPS.horizontalAnchor = Nui.HorizontalAnchor.LEFT;
+    this.m_FPS.verticalAnchor = Nui.VerticalAnchor.TOP;
     this.m_FPS.parent = this.m_Root;
     
     this.m_InputH = NuiText.Create("input h", this.m_TextRenderer, new UnityEngine.Vector2(0, -50.0f), "??", 0.6f, UnityEngine.Color.white, UIDEPTH.C);
-    this.m_InputH.horizontalAnchor = Dravevia.Nui.HorizontalAnchor.LEFT;
-    this.m_InputH.verticalAnchor = Dravevia.Nui.VerticalAnchor.TOP;
+    this.m_InputH.horizontalAnchor = Nui.HorizontalAnchor.LEFT;
+    this.m_InputH.verticalAnchor = Nui.VerticalAnchor.TOP;
     // Each input line is parented to the one above, so its -50 offset stacks it below that line.
     this.m_InputH.parent = this.m_FPS;
     
     this.m_InputV = NuiText.Create("input v", this.m_TextRenderer, new UnityEngine.Vector2(0, -50.0f), "??", 0.6f, UnityEngine.Color.white, UIDEPTH.C);
-    this.m_InputV.horizontalAnchor = Dravevia.Nui.HorizontalAnchor.LEFT;
-    this.m_InputV.verticalAnchor = Dravevia.Nui.VerticalAnchor.TOP;
+    this.m_InputV.horizontalAnchor = Nui.HorizontalAnchor.LEFT;
+    this.m_InputV.verticalAnchor = Nui.VerticalAnchor.TOP;
     this.m_InputV.parent = this.m_InputH;
   }
   

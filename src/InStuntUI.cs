@@ -402,7 +402,7 @@ public class InStuntUI : MonoBehaviour {
 		RewardHandler.rewardFlags s = RewardHandler.GetLastReward();
 		// The social buttons pulse only after a real reward. If the challenge failed or there was
 		// no reward, they stay plain white.
-		if (s == RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED || s == RewardHandler.rewardFlags.R_NONE)
+		if (s == RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED || s == RewardHandler.rewardFlags.R_NULL)
 		{
 			m_FacebookButton.upColour = Color.white;
 			m_TwitterButton.upColour = Color.white;
@@ -504,7 +504,7 @@ public class InStuntUI : MonoBehaviour {
 			// The reward icons and text are only ever hidden here and never shown again, so once
 			// hidden they stay hidden.
 			RewardHandler.rewardFlags s = RewardHandler.GetLastReward();
-			if(s == RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED || s == RewardHandler.rewardFlags.R_NONE)
+			if(s == RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED || s == RewardHandler.rewardFlags.R_NULL)
 			{
 				m_FacebookButtonNuts.hidden = true;
 				m_FacebookButtonRewardText.hidden = true;

@@ -155,7 +155,7 @@ public class MainMenu : CustomMonoBehaviour, IBroadcastListener
         if( broadcast.name == "SettingsMenuBroadcast" )
         {
             SettingsMenuBroadcast.Content content = (SettingsMenuBroadcast.Content)(int)broadcast.content;
-            if( content == SettingsMenuBroadcast.Content.Opening )
+            if( content == SettingsMenuBroadcast.Content.Opened )
             {
             }
             else if( content == SettingsMenuBroadcast.Content.Closed )

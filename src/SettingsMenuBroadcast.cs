@@ -6,7 +6,8 @@ public class SettingsMenuBroadcast : GenericBroadcast<SettingsMenuBroadcast.Cont
     public enum Content
     {
         Opened,
-        Closed
+        Closed,
+        None
     }
 
     public SettingsMenuBroadcast(Content content) : base(content) {}

@@ -104,7 +104,7 @@ public class SocialPostConfirmPopupBox : PopupBox
 		// The reward is shown only after a last reward other than a failed challenge or none, and
 		// only when the configured amount is non-zero.
 		if (rewardFlags  != RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED &&
-		    rewardFlags != RewardHandler.rewardFlags.R_NONE)
+		    rewardFlags != RewardHandler.rewardFlags.R_NULL)
 		{
 			if (Dravevia.ConfigHandler.GetInt("StandardSocialPostReward") == 0)
 			{

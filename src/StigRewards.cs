@@ -46,7 +46,7 @@ public class StigRewards : MonoBehaviour
         // Must satisfy unlock conditions to show.
 
         bool highIsGood;
-        if( StuntDataManager.GetHighIsGood( 0u /* stunt ID */ ) == 1 )
+        if( StuntDataManager.GetHighIsGood( 0 /* stunt ID */ ) == 1 )
         {
             highIsGood = true;
         }

@@ -17,6 +17,7 @@ public class Stunt :
         distance,
         time,
         points,
+        null_measure,
     }
 
     /// <summary>
@@ -28,7 +29,8 @@ public class Stunt :
         TimeTrial,  // speed time
         CarDarts,   // speed time
         Collectemup, // collect items
-        HighJump	// distance
+        HighJump,	// distance
+        Null
     }
 
     /// <summary>

@@ -208,7 +208,7 @@ protected virtual void Start()
 	{
 		// With accelerometer control the pedals are ignored while flying, leaving vertical input
 		// to the up and down buttons.
-		if (Settings.comp.controlType != Settings.ControlType.AccelerometerAndTouchButtons || !Car.comp.isFlying)
+		if (Settings.comp.controlType != Settings.ControlType.Accelerometer || !Car.comp.isFlying)
 		{
 			Car.comp.inputVertical = 1f;
 			EnginePlayer.SetAccelerating(true);
@@ -217,7 +217,7 @@ protected virtual void Start()
 
 	StuntCommon.comp.inStuntHud.onAcceleratorButtonReleased += delegate()
 	{
-		if (Settings.comp.controlType != Settings.ControlType.AccelerometerAndTouchButtons || !Car.comp.isFlying)
+		if (Settings.comp.controlType != Settings.ControlType.Accelerometer || !Car.comp.isFlying)
 		{
 			Car.comp.inputVertical = 0f;
 			EnginePlayer.SetAccelerating(false);
@@ -226,13 +226,13 @@ protected virtual void Start()
 
 	StuntCommon.comp.inStuntHud.onBrakeButtonDown += delegate()
 	{
-		if (Settings.comp.controlType != Settings.ControlType.AccelerometerAndTouchButtons || !Car.comp.isFlying)
+		if (Settings.comp.controlType != Settings.ControlType.Accelerometer || !Car.comp.isFlying)
 			Car.comp.inputVertical = -1f;
 	};
 
 	StuntCommon.comp.inStuntHud.onBrakeButtonReleased += delegate()
 	{
-		if (Settings.comp.controlType != Settings.ControlType.AccelerometerAndTouchButtons || !Car.comp.isFlying)
+		if (Settings.comp.controlType != Settings.ControlType.Accelerometer || !Car.comp.isFlying)
 			Car.comp.inputVertical = 0f;
 	};
 

@@ -415,7 +415,7 @@ public class StuntUI : CustomMonoBehaviour, IBroadcastListener
 				// A post earns the configured coin reward only when the last result was neither a
 				// failed challenge nor no reward; the button is hidden first so the same site
 				// cannot pay out twice from this screen.
-				if ((RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED) && (RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_NOREWARDS))
+				if ((RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED) && (RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_NULL))
 				{
 					int standardSocialPostReward = Dravevia.ConfigHandler.GetInt("StandardSocialPostReward");
 					PlayerProgress.SetStigCoins(PlayerProgress.GetStigCoins() + standardSocialPostReward);
@@ -427,7 +427,7 @@ public class StuntUI : CustomMonoBehaviour, IBroadcastListener
 				TwitterWrapper.instance.imageToPost = SocialSnapshotCamera.instance.imageBytes;
 				TwitterWrapper.instance.Post();
 				StuntCommon.comp.inStuntUI.twitterButtonHidden = true;
-				if ((RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED) && (RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_NOREWARDS))
+				if ((RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED) && (RewardHandler.GetLastReward() != RewardHandler.rewardFlags.R_NULL))
 				{
 					int standardSocialPostReward = Dravevia.ConfigHandler.GetInt("StandardSocialPostReward");
 					PlayerProgress.SetStigCoins(PlayerProgress.GetStigCoins() + standardSocialPostReward);

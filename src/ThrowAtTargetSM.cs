@@ -67,7 +67,7 @@ public class ThrowAtTargetSM : StuntMechanism
 		CarAddOn  throwerAddOn = Car.comp.GetAddOnAtLocation(CarLocators.Location.Top);
 		Dev.Assert(throwerAddOn.id == "ID_throwera", "Need thrower add-on");
 
-		// The projectile is parented back to this locator on each CarAndCamera reset.
+		// The projectile is parented back to this locator on each reset of the car at the start point.
 		m_Locator = throwerAddOn.bits[0].locators[0].transform;
 		m_Projectile = m_SimpleCollisions[0].gameObject;
 		
@@ -232,7 +232,7 @@ public class ThrowAtTargetSM : StuntMechanism
 		{
 			CarBroadcast.Content content = (CarBroadcast.Content)broadcast.content;
 			
-			if (content == CarBroadcast.Content.CarAndCamera)
+			if (content == CarBroadcast.Content.ResetOnStartPoint)
 			{
 				ResetProjectile();
 			}
@@ -241,7 +241,7 @@ public class ThrowAtTargetSM : StuntMechanism
 		{
 			SpecialTypeBroadcast.Content content = (SpecialTypeBroadcast.Content)broadcast.content;
 			
-			if (content.m_Id == SpecialTypeBroadcast.Id.Use)
+			if (content.m_Id == SpecialTypeBroadcast.Id.BeginUse)
 			{
 				StartAiming();
 			}

@@ -256,7 +256,7 @@ public class ThrowSM : StuntMechanism
 		{
 			CarBroadcast.Content content = (CarBroadcast.Content)broadcast.content;
 			
-			if (content == CarBroadcast.Content.CarAndCamera)
+			if (content == CarBroadcast.Content.ResetOnStartPoint)
 			{
 				ResetProjectile();
 			}
@@ -265,7 +265,7 @@ public class ThrowSM : StuntMechanism
 		{
 			SpecialTypeBroadcast.Content content = (SpecialTypeBroadcast.Content)broadcast.content;
 			
-			if (content.m_Id == SpecialTypeBroadcast.Id.Use)
+			if (content.m_Id == SpecialTypeBroadcast.Id.BeginUse)
 			{
 				StartThrowing();
 			}

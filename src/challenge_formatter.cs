@@ -18,8 +18,8 @@ public class challenge_formatter : UnityEngine.Object {
         data_structures.challenge_player_id_plus_friend_idJSON = "{ \"player_id\" : " + playerid + ", \"friend_id\" : " + friendid + " }";
     }
 
-    public static void formatDeleteChallengePackage(ulong playerid, ulong friendid) {
-        data_structures.delete_challengeJSON = "{ \"player_id\" : " + playerid + ", \"friend_id\" : " + friendid + " }";
+    public static string formatDeleteChallengePackage(ulong playerid, ulong friendid) {
+        return data_structures.delete_challengeJSON = "{ \"player_id\" : " + playerid + ", \"friend_id\" : " + friendid + " }";
     }
     
 	/// <summary>
@@ -32,8 +32,8 @@ public class challenge_formatter : UnityEngine.Object {
 		data_structures.challenge_dataJSON = "{ \"player_id\" : " + data_structures.player_id + ", \"friend_id\" : " + data_structures.challengee_id + ", \"challenge_data\" : " + data_structures.challenge_data.toJson() + ", \"is_accepted\" : false, \"in_progress\" : true }";
 	}
 
-    public static void formatUpdateChallengePackage(ulong playerid, ulong friendid) {
-        data_structures.challenge_dataJSON = "{ \"player_id\" : " + playerid + ", \"friend_id\" : " + friendid + ", \"challenge_data\" : " + data_structures.challenge_data.toJson() + ", \"is_accepted\" : false, \"in_progress\" : true }";
+    public static string formatUpdateChallengePackage(ulong playerid, ulong friendid) {
+        return data_structures.challenge_dataJSON = "{ \"player_id\" : " + playerid + ", \"friend_id\" : " + friendid + ", \"challenge_data\" : " + data_structures.challenge_data.toJson() + ", \"is_accepted\" : false, \"in_progress\" : true }";
     }
 
     public static void formatIncomingChallenges(WWW www) {

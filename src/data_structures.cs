@@ -55,6 +55,10 @@ public class data_structures:MonoBehaviour{
 	/// challenge.
 	/// </summary>
 	public enum States{None=0,ChallengeSet=1,ChallengeAttempted=2,ChallengedBack=3,ChallengeComplete=4};
+	/// <summary>
+	/// The same states as the older challenge screens name them.
+	/// </summary>
+	public enum states{STATE_NOT_READY=0,CHALLENGE=1,CHALLENGE_BACK=2,NEED_NEW_CHALLENGE=3,WIN_LOSE=4};
 	
 	public static List<UnifiedFriendsData> CompleteFriendsData=new List<UnifiedFriendsData>();
 	public static bool bootCheck = false;
@@ -65,7 +69,7 @@ public class data_structures:MonoBehaviour{
 		public string name;
 		public ulong id;
 		public bool activeChallenge;
-		public bool weHaveTopGear;
+		public bool weHaveZalneRen;
 		public int status;
 		public int challengeNumber;	
 		public int nudgeStatus;

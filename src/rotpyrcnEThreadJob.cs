@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using UnityEngine;
 
-public class rotpyrcnEThreadJob : threadJob
+public class rotpyrcnEThreadJob : ThreadedJob
 {
 	public string dataIn;
 	public string dataOut;

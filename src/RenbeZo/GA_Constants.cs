@@ -197,6 +197,7 @@ namespace RenbeZo
     public enum GA_UPLOAD_MODE
     {
         CONTINUOUS = 0,
-        BURST = 1
+        BURST = 1,
+        LAZY = 2
     }
 }

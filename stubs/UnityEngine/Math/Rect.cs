@@ -1,0 +1,51 @@
+// Engine stand-in: Rect. Not Unity's code; only what the game's scripts use.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        float m_x, m_y, m_w, m_h;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            m_x = x;
+            m_y = y;
+            m_w = width;
+            m_h = height;
+        }
+
+        public float x { get { return m_x; } set { m_x = value; } }
+        public float y { get { return m_y; } set { m_y = value; } }
+        public float width { get { return m_w; } set { m_w = value; } }
+        public float height { get { return m_h; } set { m_h = value; } }
+        public float xMin { get { return m_x; } }
+        public float yMin { get { return m_y; } }
+        public float xMax { get { return m_x + m_w; } }
+        public float yMax { get { return m_y + m_h; } }
+        public Vector2 center { get { return new Vector2(m_x + m_w / 2f, m_y + m_h / 2f); } }
+        public Vector2 position { get { return new Vector2(m_x, m_y); } }
+        public Vector2 size { get { return new Vector2(m_w, m_h); } }
+
+        public bool Contains(Vector2 p)
+        {
+            return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
+        }
+
+        public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
+
+        public static bool operator ==(Rect a, Rect b)
+        {
+            return a.m_x == b.m_x && a.m_y == b.m_y && a.m_w == b.m_w && a.m_h == b.m_h;
+        }
+
+        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+        public override bool Equals(object obj) { return obj is Rect && this == (Rect)obj; }
+        public override int GetHashCode() { return m_x.GetHashCode() ^ (m_y.GetHashCode() << 2) ^ (m_w.GetHashCode() >> 2) ^ (m_h.GetHashCode() >> 1); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_w, m_h);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+// Engine stand-in: Application (platform, folders, level loading, OpenURL/Quit records). Not Unity's code; only what the game's scripts use.
+using System.IO;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isMobilePlatform { get { return true; } }
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static bool genuine { get { return true; } }
+        public static bool genuineCheckAvailable { get { return true; } }
+        public static int targetFrameRate { get; set; } = 30;
+        public static bool runInBackground { get; set; }
+        public static string unityVersion { get { return "4.6.0f1"; } }
+
+        public static string persistentDataPath { get { return Folder("persistent"); } }
+        public static string temporaryCachePath { get { return Folder("cache"); } }
+
+        static string Folder(string name)
+        {
+            string path = Path.Combine(Engine.DataFolderOrDefault, name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        public static string loadedLevelName { get { return Scenes.LoadedName; } }
+        public static int loadedLevel { get { return Scenes.LoadedIndex; } }
+        public static int levelCount { get { return Scenes.Count; } }
+        public static bool isLoadingLevel { get { return Scenes.IsLoading; } }
+
+        // Takes effect at the end of the current frame.
+        public static void LoadLevel(string name) { Scenes.Request(name); }
+        public static void LoadLevel(int index) { Scenes.Request(Scenes.NameOf(index)); }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scenes.RequestAdditive(name); }
+        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Scenes.RequestAdditive(Scenes.NameOf(index)); }
+
+        public static void OpenURL(string url) { Records.OpenUrl(url); }
+        public static void Quit() { Records.Quit(); }
+    }
+}
