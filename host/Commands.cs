@@ -39,10 +39,21 @@ namespace Host
         {
             List<string> lines = new List<string>();
             lines.Add("== screen at " + Time.time.ToString("F2", CultureInfo.InvariantCulture) + " s, scene " + Engine.LoadedLevelName);
-            lines.Add("active objects: " + string.Join(", ", Engine.AllObjects.Where(go => go.active && go.transform.parent == null).Select(go => go.name)));
+            List<string> events = ScreenRecord.Take();
+            if (events.Count > 0)
+            {
+                lines.Add("-- since the last print:");
+                lines.AddRange(events.Select(e => "  " + e));
+            }
+            lines.Add("-- on screen:");
+            lines.AddRange(NuiScreen.Describe());
             foreach (string line in Engine.GuiLines)
             {
                 lines.Add("gui " + line);
+            }
+            foreach (string dialog in StandIn.NativeDialogs.Open)
+            {
+                lines.Add("native dialog " + dialog);
             }
             foreach (string movie in Engine.MoviesPlayed)
             {

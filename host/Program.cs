@@ -26,9 +26,14 @@ namespace Host
                 {
                     verbose = true;
                 }
+                else if (args[i] == "--debug-build")
+                {
+                    Engine.DebugBuild = true;
+                }
             }
 
             Start.Setup(data);
+            ScreenRecord.Attach();
             string logPath = Path.Combine(data, "log.txt");
             StreamWriter log = new StreamWriter(logPath, false) { AutoFlush = true };
             Engine.Log += line =>

@@ -174,6 +174,19 @@ namespace Host
             return o is Object && o == null;
         }
 
+        /// <summary>A sprite or font renderer with its own camera, framing the 16:9 screen (one Nui
+        /// unit a pixel of 1280x720), so that a list scrolled by moving its camera moves alone.</summary>
+        NuiControlRenderer MakeRenderer(Component owner, string name)
+        {
+            GameObject go = AddChild(owner, name, typeof(NuiControlRenderer), typeof(NuiCamera), typeof(Camera));
+            Camera camera = go.GetComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = Start.ScreenHeight / 2;
+            NuiControlRenderer renderer = go.GetComponent<NuiControlRenderer>();
+            renderer.m_RenderingCamera = go.GetComponent<NuiCamera>();
+            return renderer;
+        }
+
         object Make(Type type, string fieldName, Component owner, string key, bool element)
         {
             string name = fieldName.StartsWith("m_") ? fieldName.Substring(2) : fieldName;
@@ -192,6 +205,10 @@ namespace Host
             if (type == typeof(Transform))
             {
                 return AddChild(owner, name).transform;
+            }
+            if (type == typeof(NuiControlRenderer))
+            {
+                return MakeRenderer(owner, name);
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -226,7 +243,7 @@ namespace Host
             {
                 return Activator.CreateInstance(type);
             }
-            if (type.IsClass && !type.IsAbstract && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+            if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
             {
                 object instance = Activator.CreateInstance(type);
                 FillObject(instance, owner);

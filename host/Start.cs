@@ -20,6 +20,12 @@ namespace Host
             Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
             Engine.DataFolder = dataFolder;
             Engine.SetScreen(ScreenWidth, ScreenHeight);
+            // Every server host the code names is answered by a stand-in on this machine.
+            Engine.HostMap.Clear();
+            foreach (var entry in Servers.StandInServers.Start(dataFolder))
+            {
+                Engine.HostMap[entry.Key] = entry.Value;
+            }
             Scenes.Register();
         }
 
@@ -32,6 +38,7 @@ namespace Host
         public static void Stop()
         {
             Engine.Reset();
+            Servers.StandInServers.Stop();
         }
     }
 }

@@ -2,13 +2,24 @@ using UnityEngine;
 
 public static class GameObjectUtils
 {
-	public static void ActivateRecursively(GameObject go)
+	public static void ActivateRecursively(params GameObject[] objects)
 	{
-		go.SetActiveRecursively(true);
+		SetActiveRecursively(objects, true);
 	}
 
-	public static void DeactivateRecursively(GameObject go)
+	public static void DeactivateRecursively(params GameObject[] objects)
 	{
-		go.SetActiveRecursively(false);
+		SetActiveRecursively(objects, false);
+	}
+
+	static void SetActiveRecursively(GameObject[] objects, bool active)
+	{
+		foreach (GameObject go in objects)
+		{
+			if (go != null)
+			{
+				go.SetActiveRecursively(active);
+			}
+		}
 	}
 }

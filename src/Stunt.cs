@@ -21,6 +21,14 @@ public class Stunt :
     }
 
     /// <summary>
+    /// Stunts known by index: LIVE is the live show's stunt, the last row of TG_Stunts.
+    /// </summary>
+    public enum Id
+    {
+        LIVE = 9,
+    }
+
+    /// <summary>
     /// Stunt type.
     /// </summary>
     public enum StuntType

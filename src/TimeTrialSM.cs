@@ -89,7 +89,7 @@ public class TimeTrialSM : StuntMechanismWithTriggers
 			//
 			// Stunt is active so check for any triggers being hit
 			//
-			Collider colliderHit = IsTriggerHit(m_EndTriggers);
+			SimpleTrigger colliderHit = IsTriggerHit(m_EndTriggers);
 			// When the finish is hit, this frame's collisions and time are still added below
 			// before the score is taken next frame.
 			if (colliderHit)

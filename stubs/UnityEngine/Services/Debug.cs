@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
+        public static bool isDebugBuild { get { return StandIn.Engine.DebugBuild; } }
 
         public static void Log(object message) { Engine.WriteLog(Text(message)); }
         public static void Log(object message, Object context) { Log(message); }

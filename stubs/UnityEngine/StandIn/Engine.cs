@@ -17,6 +17,10 @@ namespace UnityEngine.StandIn
 
         public static event Action<string> Log;
         public static event Action QuitCalled;
+        // After each frame, for the host's record of what changed on screen.
+        public static event Action FrameEnded;
+        // A development build (Debug.isDebugBuild); the phone's release build is not.
+        public static bool DebugBuild;
 
         static List<Action> s_later = new List<Action>();
         static bool s_inFrame;
@@ -124,6 +128,10 @@ namespace UnityEngine.StandIn
             Player.ProcessDestroys();
             Scenes.ProcessPending();
             PlayerPrefs.SaveIfDirty();
+            if (FrameEnded != null)
+            {
+                FrameEnded();
+            }
         }
 
         // Nothing is drawn, but each enabled camera "renders": its target is active while its scripts get OnPostRender.
