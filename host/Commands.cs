@@ -10,7 +10,7 @@ namespace Host
 {
     public static class Commands
     {
-        public const string Help = "wait <seconds> | escape | screen | quit";
+        public const string Help = "wait <seconds> | screen | tap <text or name> | drag <text or name> <dx> <dy> | escape | tilt <x> <y> <z> | answer <button> | type <text> | quit";
 
         public static IEnumerable<string> Run(string command)
         {
@@ -20,6 +20,30 @@ namespace Host
             {
                 case "wait":
                     Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                    return Empty;
+                case "tap":
+                    return Tap(rest);
+                case "drag":
+                    {
+                        // The last two words are the move in pixels; the rest names the control.
+                        string target = string.Join(" ", words.Skip(1).Take(words.Length - 3));
+                        bool dragged = NuiScreen.Drag(target, Number(words[words.Length - 2]), Number(words[words.Length - 1]), 10);
+                        return dragged ? Empty : new[] { "nothing to drag shows \"" + target + "\"" };
+                    }
+                case "tilt":
+                    Engine.Acceleration = new Vector3(Number(words[1]), Number(words[2]), Number(words[3]));
+                    Engine.Frame();
+                    return Empty;
+                case "answer":
+                    if (!StandIn.NativeDialogs.Answer(rest))
+                    {
+                        return new[] { "no open dialog has a button \"" + rest + "\"" };
+                    }
+                    Engine.Run(0.1f);
+                    return Empty;
+                case "type":
+                    Engine.SetGuiText(rest);
+                    Engine.Frame();
                     return Empty;
                 case "escape":
                     Engine.PressKey(KeyCode.Escape);
@@ -33,6 +57,28 @@ namespace Host
         }
 
         static readonly string[] Empty = new string[0];
+
+        static float Number(string word)
+        {
+            return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A tap on the control that shows the text (or has the name), or on the OnGUI
+        /// button with that text; then the frames for the game to answer it.</summary>
+        static IEnumerable<string> Tap(string target)
+        {
+            if (!NuiScreen.Tap(target))
+            {
+                if (!Engine.GuiItems.Any(item => item.Text == target))
+                {
+                    return new[] { "nothing on screen shows \"" + target + "\"" };
+                }
+                Engine.TapGuiButton(target);
+                Engine.Frame();
+            }
+            Engine.Run(0.1f);
+            return Empty;
+        }
 
         /// <summary>What the phone's screen shows now.</summary>
         public static List<string> Screen()

@@ -26,7 +26,11 @@ namespace Host
         readonly Dictionary<string, Type> m_Concrete = new Dictionary<string, Type>();
         readonly Dictionary<string, int> m_Sizes = new Dictionary<string, int>();
         readonly HashSet<string> m_Leave = new HashSet<string>();
+        readonly Dictionary<string, HashSet<string>> m_CameraRenderers = new Dictionary<string, HashSet<string>>();
         readonly bool m_Persistent;
+
+        /// <summary>Where the objects made for fields go (none: the top of the scene).</summary>
+        public GameObject Under;
 
         public SceneBuilder(bool persistent = false)
         {
@@ -56,8 +60,17 @@ namespace Host
         /// <summary>A child object holding these components.</summary>
         public GameObject AddChild(Component parent, string name, params Type[] components)
         {
-            GameObject go = Add(name, components);
+            return AddChild(parent.gameObject, name, components);
+        }
+
+        public GameObject AddChild(GameObject parent, string name, params Type[] components)
+        {
+            GameObject go = new GameObject(name);
             go.transform.parent = parent.transform;
+            foreach (Type t in components)
+            {
+                m_Created.Add(go.AddComponent(t));
+            }
             return go;
         }
 
@@ -92,7 +105,7 @@ namespace Host
             }
             if (found == null)
             {
-                found = Add(type.Name, type).GetComponent(type);
+                found = (Under != null ? AddChild(Under, type.Name, type) : Add(type.Name, type)).GetComponent(type);
             }
             return found;
         }
@@ -109,6 +122,7 @@ namespace Host
             for (int i = 0; i < m_Created.Count; i++)
             {
                 FillObject(m_Created[i], m_Created[i]);
+                ShareCameras(m_Created[i]);
             }
         }
 
@@ -178,13 +192,55 @@ namespace Host
         /// unit a pixel of 1280x720), so that a list scrolled by moving its camera moves alone.</summary>
         NuiControlRenderer MakeRenderer(Component owner, string name)
         {
-            GameObject go = AddChild(owner, name, typeof(NuiControlRenderer), typeof(NuiCamera), typeof(Camera));
+            GameObject go = MakeCamera(owner, name);
+            NuiControlRenderer renderer = go.AddComponent<NuiControlRenderer>();
+            m_Created.Add(renderer);
+            renderer.m_RenderingCamera = go.GetComponent<NuiCamera>();
+            return renderer;
+        }
+
+        GameObject MakeCamera(Component owner, string name)
+        {
+            GameObject go = AddChild(owner, name, typeof(NuiCamera), typeof(Camera));
             Camera camera = go.GetComponent<Camera>();
             camera.orthographic = true;
             camera.orthographicSize = Start.ScreenHeight / 2;
-            NuiControlRenderer renderer = go.GetComponent<NuiControlRenderer>();
-            renderer.m_RenderingCamera = go.GetComponent<NuiCamera>();
-            return renderer;
+            return go;
+        }
+
+        /// <summary>A page's scrolling renderers (named "Scrolling...", or those the table names)
+        /// draw through the page's own camera field, which the page moves to scroll them.</summary>
+        void ShareCameras(Component owner)
+        {
+            FieldInfo[] fields = owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+            foreach (FieldInfo cameraField in fields.Where(f => f.FieldType == typeof(NuiCamera)))
+            {
+                NuiCamera camera = (NuiCamera)cameraField.GetValue(owner);
+                string key = owner.GetType().Name + "." + cameraField.Name;
+                foreach (FieldInfo field in fields.Where(f => f.FieldType == typeof(NuiControlRenderer) || f.FieldType == typeof(NuiControlRenderer[])))
+                {
+                    bool listed = m_CameraRenderers.ContainsKey(key) ? m_CameraRenderers[key].Contains(field.Name) : field.Name.Contains("Scrolling");
+                    if (!listed || camera == null)
+                    {
+                        continue;
+                    }
+                    object value = field.GetValue(owner);
+                    foreach (NuiControlRenderer renderer in value is NuiControlRenderer[] ? (NuiControlRenderer[])value : new[] { (NuiControlRenderer)value })
+                    {
+                        if (renderer != null)
+                        {
+                            renderer.m_RenderingCamera = camera;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>These renderer fields of the owner draw through its camera field.</summary>
+        public SceneBuilder CameraFor<TOwner>(string cameraField, params string[] rendererFields)
+        {
+            m_CameraRenderers[typeof(TOwner).Name + "." + cameraField] = new HashSet<string>(rendererFields);
+            return this;
         }
 
         object Make(Type type, string fieldName, Component owner, string key, bool element)
@@ -218,6 +274,10 @@ namespace Host
                 }
                 // The engine's components (cameras, lights, sources, bodies) and list elements are
                 // each their own object; the game's components are one per scene.
+                if (type == typeof(NuiCamera) || type == typeof(Camera))
+                {
+                    return MakeCamera(owner, name).GetComponent(type);
+                }
                 if (element || type.Assembly == typeof(Object).Assembly)
                 {
                     return AddChild(owner, name, type).GetComponent(type);
@@ -237,6 +297,10 @@ namespace Host
                 }
                 Object asset = (Object)Activator.CreateInstance(type);
                 asset.name = name;
+                if (type.Assembly != typeof(Object).Assembly)
+                {
+                    FillObject(asset, owner);
+                }
                 return asset;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))

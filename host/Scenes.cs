@@ -27,13 +27,111 @@ namespace Host
                 b.Fill();
             });
             Engine.RegisterScene(Main, BuildMain);
+            Engine.RegisterScene(Game.FrontEndScene, BuildFrontEnd);
         }
 
-        /// <summary>The persistent objects, kept across every later load.</summary>
+        /// <summary>The persistent objects, reached from every part of the game and kept across
+        /// every later load.</summary>
         static void BuildMain()
         {
             SceneBuilder b = new SceneBuilder(persistent: true);
-            b.Add<BroadcastManager>();
+            Game game = b.Add<Game>();
+            b.Find<Downloader>();
+            // What the start and the data load need.
+            foreach (Type t in new[]
+            {
+                typeof(BroadcastManager), typeof(SceneLoader), typeof(TextFiles), typeof(Analytics), typeof(ScreenOverlay),
+                typeof(Engage), typeof(Integrity), typeof(Settings), typeof(LoadingScreen), typeof(StigStore), typeof(AlternateFonts),
+                typeof(FontSheets), typeof(Layers), typeof(PhysicMaterials),
+            })
+            {
+                b.Add(t.Name, t);
+            }
+            // What reads the tables as it starts waits, switched off, until Game has them parsed.
+            GameObject needsData = b.AddChild(game, "NeedsData");
+            needsData.active = false;
+            game.m_NeedsData = needsData;
+            b.Under = needsData;
+            foreach (Type t in new[]
+            {
+                typeof(PermitTimer), typeof(WidgetBar), typeof(Store), typeof(CollectionImageMap),
+                typeof(CarBodyManager), typeof(CarAddOnManager), typeof(CloneablePartManager),
+                typeof(ModalAd), typeof(Flurry), typeof(FlurryGetDeviceID), typeof(FlurryEventListener),
+                typeof(FlurryRewardsController), typeof(FlurryRewardsData), typeof(FlurryRewardsDBAccess),
+                typeof(LocalNotifications), typeof(PushNotifications), typeof(RateThisApp), typeof(NativeMessageHandler),
+                typeof(MoreFromTheEVLEDEX), typeof(StigRewards), typeof(LoopMeOffers),
+                typeof(Controller), typeof(database_access), typeof(data_structures), typeof(Facebook_FC),
+                typeof(Facebook_FC_EventListener), typeof(FriendChallenges),
+                typeof(TouchAndDrag), typeof(Global), typeof(AndroidQuit),
+            })
+            {
+                b.AddChild(needsData, t.Name, t);
+            }
+            b.AddChild(needsData, "UIAudio", typeof(UIAudio), typeof(AudioSource));
+            b.AddChild(needsData, "SFX", typeof(SFX), typeof(AudioSource));
+            b.AddChild(needsData, "MusicPlayer", typeof(MusicPlayer), typeof(AudioSource));
+            b.AddChild(needsData, "SettingsMenu", typeof(SettingsMenu), typeof(SettingsMenuMainButtons), typeof(SettingsSubMenuControls),
+                typeof(SettingsSubMenuSound), typeof(SettingsSubMenuStats), typeof(SettingsSubMenuCredits));
+            b.AddChild(needsData, "Car", typeof(Car), typeof(Rigidbody), typeof(EnginePlayer), typeof(AddOnAudio), typeof(AddOnPlayer),
+                typeof(SpecialType), typeof(CarCommon));
+            // The snapshot camera renders into a texture that it reads back.
+            GameObject snapshot = b.AddChild(needsData, "SocialSnapshotCamera", typeof(SocialSnapshotCamera), typeof(Camera));
+            snapshot.GetComponent<Camera>().targetTexture = new RenderTexture(512, 512, 24);
+            // The plugins' listeners, which the wrappers look up.
+            b.AddChild(b.AddChild(needsData, "FacebookWrapper", typeof(FacebookWrapper)), "FacebookEventListener", typeof(FacebookEventListener));
+            b.AddChild(b.AddChild(needsData, "TwitterWrapper", typeof(TwitterWrapper)), "TwitterEventListener", typeof(TwitterEventListener));
+            b.AddChild(needsData, "GameCenter", typeof(GameCenter), typeof(GameCenterEventListener));
+            b.Size<EnginePlayer>("m_EngineProperties", 5);
+            b.Fill();
+        }
+
+        /// <summary>The front end: the main menu and its pages and popups.</summary>
+        static void BuildFrontEnd()
+        {
+            SceneBuilder b = new SceneBuilder();
+            b.Add("MainMenu", typeof(MainMenu), typeof(MenuPageManager));
+            b.Add("TopMenuPage", typeof(NewTopMenuPage), typeof(QuickPlay), typeof(Xmas));
+            b.Add("MoreMenuPage", typeof(MoreMenuPage), typeof(InfoBar));
+            b.Add("StuntsMenuPage", typeof(NewStuntsMenuPage), typeof(StuntGroupsBar));
+            b.Add<StageSelectMenuPage>();
+            b.Add<GoalsMenuPage>();
+            b.Add("CollectionMenuPage", typeof(CollectionMenuPage), typeof(CollectionImageMap), typeof(ShareCollection));
+            b.Add("FriendChallengesMenuPage", typeof(FriendChallengesMenuPage), typeof(Scroller), typeof(ScrollJumper));
+            b.Add("StigStoreMenuPage", typeof(StigStoreMenuPage), typeof(Scroller));
+            b.Add<DebugMenuPage>();
+            b.Add<NewSettingsMenuPage>();
+            b.Add<Lessons>();
+            GameObject stw = b.Add("STW", typeof(STW), typeof(STWData), typeof(STWWheel), typeof(STWSpin), typeof(STWPrizePanel),
+                typeof(STWClacker), typeof(STWAwardPrize), typeof(CollectionImageMap));
+            b.AddChild(stw, "STWDailyBonusPopup", typeof(STWDailyBonusPopup));
+            b.AddChild(stw, "STWSpinCostPopup", typeof(STWSpinCostPopup));
+            b.AddChild(stw, "STWAwardPrizePopup", typeof(STWAwardPrizePopup), typeof(CollectionImageMap));
+
+            b.Use<MainMenu, NewTopMenuPage>("m_TopPage")
+                .Use<MainMenu, NewStuntsMenuPage>("m_StuntSelectPage")
+                .Use<MainMenu, StageSelectMenuPage>("m_StageSelectPage")
+                .Use<MainMenu, FriendChallengesMenuPage>("m_FCSelectPage")
+                .Use<NewTopMenuPage, MoreMenuPage>("m_MoreMenuPage")
+                .Use<NewTopMenuPage, StigStoreMenuPage>("m_StigStoreMenuPage")
+                .Use<NewTopMenuPage, DebugMenuPage>("m_DebugMenuPage")
+                .Use<MoreMenuPage, GoalsMenuPage>("m_GoalsMenuPage")
+                .Use<MoreMenuPage, CollectionMenuPage>("m_CollectionMenuPage")
+                .Use<MoreMenuPage, FriendChallengesMenuPage>("m_FriendChallengesMenuPage")
+                .Use<FriendChallengesMenuPage, NewStuntsMenuPage>("m_StuntsPage")
+                .Use<NewStuntsMenuPage, StageSelectMenuPage>("m_Next")
+                .Use<NewStuntsMenuPage, NewTopMenuPage>("m_Previous")
+                .Use<StageSelectMenuPage, NewStuntsMenuPage>("m_Previous")
+                .Use<MoreMenuPage, NewTopMenuPage>("m_Previous")
+                .Use<GoalsMenuPage, MoreMenuPage>("m_Previous")
+                .Use<CollectionMenuPage, MoreMenuPage>("m_Previous")
+                .Use<FriendChallengesMenuPage, MoreMenuPage>("m_Previous")
+                .Use<StigStoreMenuPage, NewTopMenuPage>("m_Previous")
+                .Use<DebugMenuPage, NewTopMenuPage>("m_Previous")
+                .Size<StuntImageLUT>("m_Material", 10)
+                .Size<NewStuntsMenuPage>("m_StuntImageRenderers", 4)
+                .Size<FriendChallengesMenuPage>("m_FBImageRenderers", 5)
+                .Size<FriendChallengesMenuPage>("m_StuntImageRenderers", 5)
+                .CameraFor<GoalsMenuPage>("m_Camera", "m_BlendRenderer", "m_GothicFontRenderer", "m_StencilFontRenderer", "m_StuntImageRenderers");
             b.Fill();
         }
     }

@@ -59,6 +59,11 @@ public class Game : MonoBehaviour, IBroadcastListener
 	public TextFiles m_TextFiles;
 	public Downloader m_DownloadManager;
 	public AudioListener m_AudioListener;
+	/// <summary>
+	/// The persistent objects that read the tables as they start: switched on once the tables are
+	/// parsed.
+	/// </summary>
+	public GameObject m_NeedsData;
 
 	// The selection: which stunt, stage (challenge), vehicle class, goal, group and friend
 	// challenge the player has picked. A goal of -1 and a friend challenge of 0 mean none.
@@ -100,6 +105,7 @@ public class Game : MonoBehaviour, IBroadcastListener
 		yield return StartCoroutine(m_TextFiles.WaitUntilReady());
 		m_TextFiles.ParseAll();
 
+		m_NeedsData.active = true;
 		Flurry.Init();
 
 		ShowFrontEnd(FrontEndPage.Top);

@@ -50,8 +50,10 @@ public class Job
 
 	IEnumerator Step(int run)
 	{
-		// A pause ends this loop; a later resume starts a new one, which carries on the same
-		// routine from its last yield.
+		// The routine moves on the runner's frames, from the frame after the call: its owner has
+		// started by then. A pause ends this loop; a later resume starts a new one, which carries
+		// on the same routine from its last yield.
+		yield return null;
 		while (m_Running && run == m_Run)
 		{
 			if (!m_Routine.MoveNext())
