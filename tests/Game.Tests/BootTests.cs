@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,11 +12,17 @@ public class BootTests
 	public void BootGoesThroughTheSplashToMain()
 	{
 		string folder = TestGame.Boot();
-		Engine.Run(2f);
-		Assert.Equal("BootUp", Engine.LoadedLevelName);
-		Engine.Run(18f);
+		List<string> scenes = new List<string> { Engine.LoadedLevelName };
+		for (int frame = 0; frame < 600 && Engine.LoadedLevelName != "Main"; frame++)
+		{
+			Engine.Frame();
+			if (scenes[scenes.Count - 1] != Engine.LoadedLevelName)
+			{
+				scenes.Add(Engine.LoadedLevelName);
+			}
+		}
 
-		Assert.Equal("Main", Engine.LoadedLevelName);
+		Assert.Equal(new[] { "AndroidBootup", "BootUp", "Main" }, scenes);
 		Assert.Contains("EVLEDEX_Masterbrand_Animation_Retina_Landscape.mp4", Engine.MoviesPlayed);
 		string prefs = File.ReadAllText(Path.Combine(folder, "playerprefs.txt"));
 		Assert.Contains("AndroidUtils.LoadingState\t0", prefs);
