@@ -104,6 +104,8 @@ public class Game : MonoBehaviour, IBroadcastListener
 		yield return null;
 		yield return StartCoroutine(m_TextFiles.WaitUntilReady());
 		m_TextFiles.ParseAll();
+		// The profile, read once the part tables are there to give a new player's parts.
+		PlayerProgress.Load();
 
 		m_NeedsData.active = true;
 		Flurry.Init();

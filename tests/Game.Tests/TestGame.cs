@@ -13,6 +13,18 @@ public static class TestGame
 		return folder;
 	}
 
+	/// <summary>Boots and runs until the main menu shows; returns the data folder.</summary>
+	public static string ToMainMenu(string folder = null)
+	{
+		folder = Boot(folder);
+		for (int frame = 0; frame < 1200 && (Engine.LoadedLevelName != Game.FrontEndScene || MainMenu.comp == null); frame++)
+		{
+			Engine.Frame();
+		}
+		Engine.Run(1f);
+		return folder;
+	}
+
 	/// <summary>The host's setup and scene 0; returns the data folder.</summary>
 	public static string Boot(string folder = null)
 	{
