@@ -37,7 +37,7 @@ namespace Host
 
 		/// <summary>
 		/// Taps the on-screen control that shows the text (exact, then case-insensitive part) or has
-		/// the name, where a control takes the touch. False when there is none.
+		/// the name (or ends a "parent/name" path), where a control takes the touch. False when there is none.
 		/// </summary>
 		public static bool Tap(string textOrName)
 		{
@@ -83,14 +83,32 @@ namespace Host
 				{
 					string text = TextOf(c);
 					bool match = pass == 0
-						? c.name == textOrName || text == textOrName
+						? c.name == textOrName || text == textOrName || PathOf(c).EndsWith("/" + textOrName)
 						: text != null && text.IndexOf(textOrName, StringComparison.OrdinalIgnoreCase) >= 0;
 					if (!match || !OnScreen(c))
 					{
 						continue;
 					}
-					Vector2 screen = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre);
-					if (TakesTouchThere(c, NuiInput.ControlsAt(screen)))
+					// The centre, unless another button shares it and a spot nearer the edge has none.
+					bool found = false;
+					Vector2 screen = Vector2.zero;
+					Vector2 size = c.boxSize / 3;
+					for (int i = 0; i < 9; i++)
+					{
+						Vector2 spot = c.boxCentre + new Vector2(size.x * ((i + 1) % 3 - 1), size.y * ((i / 3 + 1) % 3 - 1));
+						Vector2 at = NuiControlRenderer.WorldToScreen(c.controlRenderer, spot);
+						List<NuiBaseControl> hits = NuiInput.ControlsAt(at);
+						if (TakesTouchThere(c, hits) && (!found || Alone(c, hits)))
+						{
+							screen = at;
+							found = true;
+							if (Alone(c, hits))
+							{
+								break;
+							}
+						}
+					}
+					if (found)
 					{
 						pixel = new Vector2((screen.x + 1) * Screen.width * 0.5f, (screen.y + 1) * Screen.height * 0.5f);
 						return true;
@@ -119,6 +137,25 @@ namespace Host
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The names from the root down, "/"-separated, so "touchanddrag/bar/button" tells apart
+		/// controls that share a name.
+		/// </summary>
+		static string PathOf(NuiBaseControl c)
+		{
+			return c == null ? "" : PathOf(c.parent) + "/" + c.name;
+		}
+
+		static bool Alone(NuiBaseControl c, List<NuiBaseControl> hits)
+		{
+			NuiBaseControl owner = c;
+			while (owner != null && !owner.takesTouches)
+			{
+				owner = owner.parent;
+			}
+			return hits.TrueForAll(h => h == owner || !(h is NuiButton || h is NuiTextButton));
 		}
 
 		static bool OnScreen(NuiBaseControl c)

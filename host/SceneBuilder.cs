@@ -74,6 +74,17 @@ namespace Host
             return go;
         }
 
+        /// <summary>More components on an object already made: they start after those made before
+        /// them, as a scene's script execution order sets.</summary>
+        public GameObject AddTo(GameObject go, params Type[] components)
+        {
+            foreach (Type t in components)
+            {
+                m_Created.Add(go.AddComponent(t));
+            }
+            return go;
+        }
+
         /// <summary>The abstract (or base) field "Type.m_Field" gets this concrete type.</summary>
         public SceneBuilder Use<TOwner, TConcrete>(string field)
         {

@@ -28,6 +28,7 @@ namespace Host
             });
             Engine.RegisterScene(Main, BuildMain);
             Engine.RegisterScene(Game.FrontEndScene, BuildFrontEnd);
+            GarageScenes.Register();
         }
 
         /// <summary>The persistent objects, reached from every part of the game and kept across
@@ -70,8 +71,9 @@ namespace Host
             b.AddChild(needsData, "UIAudio", typeof(UIAudio), typeof(AudioSource));
             b.AddChild(needsData, "SFX", typeof(SFX), typeof(AudioSource));
             b.AddChild(needsData, "MusicPlayer", typeof(MusicPlayer), typeof(AudioSource));
-            b.AddChild(needsData, "SettingsMenu", typeof(SettingsMenu), typeof(SettingsMenuMainButtons), typeof(SettingsSubMenuControls),
-                typeof(SettingsSubMenuSound), typeof(SettingsSubMenuStats), typeof(SettingsSubMenuCredits));
+            // SettingsMenu last: its Start switches the object off, so the sub menus must have started.
+            b.AddChild(needsData, "SettingsMenu", typeof(SettingsMenuMainButtons), typeof(SettingsSubMenuControls),
+                typeof(SettingsSubMenuSound), typeof(SettingsSubMenuStats), typeof(SettingsSubMenuCredits), typeof(SettingsMenu));
             b.AddChild(needsData, "Car", typeof(Car), typeof(Rigidbody), typeof(EnginePlayer), typeof(AddOnAudio), typeof(AddOnPlayer),
                 typeof(SpecialType), typeof(CarCommon));
             // The snapshot camera renders into a texture that it reads back.
@@ -83,6 +85,11 @@ namespace Host
             b.AddChild(needsData, "GameCenter", typeof(GameCenter), typeof(GameCenterEventListener));
             b.Size<EnginePlayer>("m_EngineProperties", 5);
             b.Fill();
+            // The widget bar's camera puts the bar (top edge at y 96) at the top of the screen, or above it.
+            WidgetBar widgetBar = b.Find<WidgetBar>();
+            widgetBar.m_OnScreenY = 96 - Start.ScreenHeight / 2;
+            widgetBar.m_OffScreenY = widgetBar.m_OnScreenY - 200;
+            widgetBar.m_ReferenceCamera.orthographicSize = Start.ScreenHeight / 2;
         }
 
         /// <summary>The front end: the main menu and its pages and popups.</summary>
@@ -92,20 +99,28 @@ namespace Host
             b.Add("MainMenu", typeof(MainMenu), typeof(MenuPageManager));
             b.Add("TopMenuPage", typeof(NewTopMenuPage), typeof(QuickPlay), typeof(Xmas));
             b.Add("MoreMenuPage", typeof(MoreMenuPage), typeof(InfoBar));
-            b.Add("StuntsMenuPage", typeof(NewStuntsMenuPage), typeof(StuntGroupsBar));
+            // The bar first: the page's Start switches the object off, and the page's Enable uses the bar.
+            b.Add("StuntsMenuPage", typeof(StuntGroupsBar), typeof(NewStuntsMenuPage));
             b.Add<StageSelectMenuPage>();
             b.Add<GoalsMenuPage>();
-            b.Add("CollectionMenuPage", typeof(CollectionMenuPage), typeof(CollectionImageMap), typeof(ShareCollection));
+            GameObject collection = b.Add("CollectionMenuPage", typeof(CollectionMenuPage), typeof(CollectionImageMap), typeof(ShareCollection));
+            // The share picture's camera renders into a texture that it reads back.
+            b.AddChild(collection, "PNGCamera", typeof(Camera), typeof(PNGCamera)).GetComponent<Camera>().targetTexture = new RenderTexture(1024, 768, 24);
             b.Add("FriendChallengesMenuPage", typeof(FriendChallengesMenuPage), typeof(Scroller), typeof(ScrollJumper));
             b.Add("StigStoreMenuPage", typeof(StigStoreMenuPage), typeof(Scroller));
             b.Add<DebugMenuPage>();
             b.Add<NewSettingsMenuPage>();
             b.Add<Lessons>();
+            // The engage offers of the stunt and goal select pages (ssl, csl).
+            b.Add<EngageRewardPopup>();
+            b.Add<EngageBuyMorePopup>();
             GameObject stw = b.Add("STW", typeof(STW), typeof(STWData), typeof(STWWheel), typeof(STWSpin), typeof(STWPrizePanel),
                 typeof(STWClacker), typeof(STWAwardPrize), typeof(CollectionImageMap));
             b.AddChild(stw, "STWDailyBonusPopup", typeof(STWDailyBonusPopup));
             b.AddChild(stw, "STWSpinCostPopup", typeof(STWSpinCostPopup));
             b.AddChild(stw, "STWAwardPrizePopup", typeof(STWAwardPrizePopup), typeof(CollectionImageMap));
+            // The wheel's speed over the spin: fast at the start, slowing to a crawl (never stopping) at the target.
+            stw.GetComponent<STWWheel>().m_Curve2 = new AnimationCurve(new Keyframe(0, 2), new Keyframe(1, 0.25f));
 
             b.Use<MainMenu, NewTopMenuPage>("m_TopPage")
                 .Use<MainMenu, NewStuntsMenuPage>("m_StuntSelectPage")
@@ -133,6 +148,18 @@ namespace Host
                 .Size<FriendChallengesMenuPage>("m_StuntImageRenderers", 5)
                 .CameraFor<GoalsMenuPage>("m_Camera", "m_BlendRenderer", "m_GothicFontRenderer", "m_StencilFontRenderer", "m_StuntImageRenderers");
             b.Fill();
+            // Every page but the top one shows the widget bar's back button.
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                foreach (NewMenuPage page in go.GetComponents<NewMenuPage>())
+                {
+                    page.m_RequiresBackButton = !(page is NewTopMenuPage);
+                }
+            }
+            // The store's list scrolls by the page's scrolling camera, touched below its title bar.
+            StigStoreMenuPage store = b.Find<StigStoreMenuPage>();
+            store.GetComponent<Scroller>().m_Camera = store.m_ScrollingCamera.camera;
+            store.GetComponent<Scroller>().m_Rect = new Rect(-640, -360, 1280, 590);
         }
     }
 }

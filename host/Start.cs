@@ -17,7 +17,7 @@ namespace Host
         {
             Directory.CreateDirectory(dataFolder);
             Engine.Reset();
-            Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+            Engine.ResourcesFolder = ResourcesFolder(dataFolder);
             Engine.DataFolder = dataFolder;
             Engine.SetScreen(ScreenWidth, ScreenHeight);
             // Every server host the code names is answered by a stand-in on this machine.
@@ -27,6 +27,30 @@ namespace Host
                 Engine.HostMap[entry.Key] = entry.Value;
             }
             Scenes.Register();
+        }
+
+        /// <summary>The shipped data files; where the data folder has a Resources folder, a copy
+        /// in which its files replace the shipped ones of the same name (e.g. a config that names a
+        /// newer version).</summary>
+        static string ResourcesFolder(string dataFolder)
+        {
+            string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+            string own = Path.Combine(dataFolder, "Resources");
+            if (!Directory.Exists(own))
+            {
+                return shipped;
+            }
+            string merged = Path.Combine(dataFolder, "merged-resources");
+            foreach (string root in new[] { shipped, own })
+            {
+                foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+                {
+                    string to = Path.Combine(merged, Path.GetRelativePath(root, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to, true);
+                }
+            }
+            return merged;
         }
 
         /// <summary>Scene 0, as the phone loads it.</summary>

@@ -1,3 +1,6 @@
+// Engage.HandleEngageResponsePositive is Conditional on this symbol: defined here, at its call site,
+// so that an engage offer reaches the game's offer popups.
+#define HANDLE_POSITIVE_RESPONSE
 using System;
 using System.Collections;
 using System.Diagnostics;

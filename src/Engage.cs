@@ -379,7 +379,8 @@ public class Engage : MonoBehaviour
 
     private void BuyMorePopupHandleOk()
     {
-        if (m_BuyMorePopup.state == EngageBuyMorePopup.State.ProductDataError)
+        // OK on the offer (Confirm) or after a failed product request asks for the products.
+        if (m_BuyMorePopup.state == EngageBuyMorePopup.State.Confirm || m_BuyMorePopup.state == EngageBuyMorePopup.State.ProductDataError)
         {
             m_BuyMorePopup.state = EngageBuyMorePopup.State.WaitForProductData;
 

@@ -65,6 +65,8 @@ public class Flurry : MonoBehaviour
 		}
 
 		getAdForSpace ("results_banner");
+		// Rewards earned by watching reward ads wait on the ad-reward server: collect them as the session starts.
+		BroadcastManager.comp.QueueBroadcast(new FlurryBroadcast(FlurryBroadcast.FlurryRewardsContent.retrieveRewards));
 	}
 	
 	void OnDestroy()

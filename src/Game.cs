@@ -109,6 +109,10 @@ public class Game : MonoBehaviour, IBroadcastListener
 
 		m_NeedsData.active = true;
 		Flurry.Init();
+		// The services switched on get their Start done before the front end asks for them
+		// (RateThisApp reads its texts once the config wait in its Start is over, a frame later).
+		yield return null;
+		yield return null;
 
 		ShowFrontEnd(FrontEndPage.Top);
 	}

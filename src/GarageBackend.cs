@@ -919,6 +919,8 @@ public class GarageBackend : MonoBehaviour
         PlayerProgress.m_frontweightfromGarage= m_CurrentPartDataSet.GetProperty(PartDataSet.FRONT_WEIGHT);
         PlayerProgress.m_backweightfromGarage= m_CurrentPartDataSet.GetProperty(PartDataSet.BACK_WEIGHT);
         PlayerProgress.m_viewerappealfromGarage= m_CurrentPartDataSet.GetProperty(PartDataSet.VIEWER_APPEAL);
+        // The car on show takes them too: its mass is the weights' sum, and its flight code divides by it.
+        Car.comp.SetupCarPhysicsProperties();
 		
 		
         // Clearing the flag stops Update from recalculating and rebuilding the car every frame. It

@@ -274,8 +274,8 @@ public class InStuntHud : MonoBehaviour
 		m_TitleText.text = m_Title;
 		m_ScoreText.text = m_Score;
 		m_BestText.text = m_Best;
-		m_BestBar.hidden = !m_ShowBest;
-		m_ExtraBar.hidden = !m_ShowExtraBar;
+		m_BestBar.hiddenRecursive = !m_ShowBest;
+		m_ExtraBar.hiddenRecursive = !m_ShowExtraBar;
 		for (int i = 0; i < 4; i++)
 		{
 			m_ExtraTexts[i].text = m_Extra[i];
@@ -285,14 +285,14 @@ public class InStuntHud : MonoBehaviour
 		m_DamageText.colour = m_DamageColour;
 
 		bool playing = !m_ShowBarsOnly;
-		m_Speedo.hidden = !playing;
+		m_Speedo.hiddenRecursive = !playing;
 		m_Needle.localRotation = 135.0f + m_NeedleRotation;
-		m_Pedals.hidden = !(playing && m_ShowPedalButtons);
-		m_DigitalButtons.hidden = !(playing && m_ShowDigitalButtons);
-		m_SpecialButton.hidden = !(playing && m_ShowSpecialButton);
+		m_Pedals.hiddenRecursive = !(playing && m_ShowPedalButtons);
+		m_DigitalButtons.hiddenRecursive = !(playing && m_ShowDigitalButtons);
+		m_SpecialButton.hiddenRecursive = !(playing && m_ShowSpecialButton);
 		m_SpecialButton.locked = m_SpecialButtonDisabled;
-		m_PauseButton.hidden = !(playing && m_ShowPauseButton);
-		m_HireStigButton.hidden = !(playing && m_ShowHireStigButton);
+		m_PauseButton.hiddenRecursive = !(playing && m_ShowPauseButton);
+		m_HireStigButton.hiddenRecursive = !(playing && m_ShowHireStigButton);
 		m_HireStigCountText.text = m_HireStigCount;
 		m_TouchCircle.hidden = !(playing && m_ShowTouchCircle);
 		m_TouchCircle.localPosition = m_TouchCirclePosition;
@@ -301,7 +301,7 @@ public class InStuntHud : MonoBehaviour
 		m_AboveCarText.text = m_AboveCarString;
 		m_AboveCarText.colour = m_AboveCarColour;
 
-		m_ResultBox.hidden = m_Result == Result.None;
+		m_ResultBox.hiddenRecursive = m_Result == Result.None;
 		m_ResultText.text = m_Result == Result.Success ? m_SuccessString : m_FailString;
 	}
 }

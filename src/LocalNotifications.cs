@@ -25,14 +25,16 @@ public class LocalNotifications : MonoBehaviour
 
 
     /// <summary>
-    /// Empty body: calls to create or cancel notifications do nothing in this class.
+    /// No notification service on this build: creating or cancelling notifications is only logged.
     /// </summary>
     public void CreateNew(int secondsFromNow, string alertText)
     {
+        Dev.Log("LocalNotifications: in {0} s: {1}", secondsFromNow, alertText);
     }
 
 
     public void CancelAll()
     {
+        Dev.Log("LocalNotifications: all cancelled");
     }
 }

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A node of a Nui control tree. Position and rotation are relative to the parent's anchor point;
-/// scale is the control's own (not inherited). A hidden or not enabled control hides its subtree, a
-/// disabled one takes its subtree out of touch. Lower depth is drawn in front.
+/// scale is the control's own (not inherited). hidden and disabled are the control's own (the
+/// *Recursive setters set them on a subtree), except on a root, where they hide or disable the whole
+/// tree; a control that is not enabled hides its subtree. Lower depth is drawn in front.
 /// </summary>
 public abstract class NuiBaseControl
 {
@@ -155,7 +156,8 @@ public abstract class NuiBaseControl
 	public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 	/// <summary>
-	/// Drawn now: enabled and not hidden along the whole chain up to a live root.
+	/// Drawn now: not hidden itself, its root not hidden, and enabled along the whole chain up to a
+	/// live root.
 	/// </summary>
 	public bool visible
 	{
@@ -163,7 +165,7 @@ public abstract class NuiBaseControl
 		{
 			for (NuiBaseControl c = this; c != null; c = c.m_Parent)
 			{
-				if (c.m_Hidden || !c.m_Enabled)
+				if ((c.m_Hidden && (c == this || c.m_Parent == null)) || !c.m_Enabled)
 				{
 					return false;
 				}
@@ -186,7 +188,7 @@ public abstract class NuiBaseControl
 		{
 			for (NuiBaseControl c = this; c != null; c = c.m_Parent)
 			{
-				if (c.m_Disabled)
+				if (c.m_Disabled && (c == this || c.m_Parent == null))
 				{
 					return false;
 				}

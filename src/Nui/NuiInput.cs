@@ -169,9 +169,9 @@ public class NuiInput : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every drawn control of every live root (not hidden in its chain, enabled). Ordered back to
-	/// front (highest depth first), or front to back when frontFirst; touchOnly keeps the controls
-	/// that take touches and are not disabled in their chain.
+	/// Every drawn control of every live root (not hidden itself, its root not hidden, enabled in its
+	/// chain). Ordered back to front (highest depth first), or front to back when frontFirst;
+	/// touchOnly keeps the controls that take touches and are not disabled (nor their root).
 	/// </summary>
 	public static List<NuiBaseControl> VisibleControls(bool frontFirst, bool touchOnly)
 	{
@@ -186,11 +186,12 @@ public class NuiInput : MonoBehaviour
 
 	static void Collect(NuiBaseControl c, bool touchOnly, List<NuiBaseControl> list)
 	{
-		if (c.hidden || !c.enabled || (touchOnly && c.disabled))
+		bool root = c is NuiRoot;
+		if (!c.enabled || (root && (c.hidden || (touchOnly && c.disabled))))
 		{
 			return;
 		}
-		if (!touchOnly || c.takesTouches)
+		if (!c.hidden && (!touchOnly || (c.takesTouches && !c.disabled)))
 		{
 			list.Add(c);
 		}

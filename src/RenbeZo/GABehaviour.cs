@@ -12,6 +12,20 @@ namespace RenbeZo
         protected void InitGA(string userId, string collectUrl, string apiKey, string engageUrl)
         {
             GA.Instance.GAInit(userId, collectUrl, apiKey, engageUrl);
+            StartCoroutine(UploadTicker());
+        }
+
+        /// <summary>
+        /// The SDK's own schedule: an upload (which first negotiates a user id) at once, then one
+        /// every GA_REQUEST_DELAY seconds while the game runs.
+        /// </summary>
+        private IEnumerator UploadTicker()
+        {
+            while (true)
+            {
+                yield return StartCoroutine(GA.Instance.UploadData());
+                yield return new WaitForSeconds(GA.Instance.GA_REQUEST_DELAY);
+            }
         }
 
         protected void Upload()

@@ -64,14 +64,16 @@ public class NuiTests
 		List<string> events = new List<string>();
 		MakeButton(renderer, container, Vector2.zero, events);
 
-		container.hidden = true;
+		container.hiddenRecursive = true;
 		TouchCentre();
-		container.hidden = false;
-		container.disabled = true;
+		container.hiddenRecursive = false;
+		container.disabledRecursive = true;
 		TouchCentre();
 		Assert.Empty(events);
 
-		container.disabled = false;
+		// A container's own flags are its own: only a root's cover its whole tree.
+		container.disabledRecursive = false;
+		container.hidden = true;
 		TouchCentre();
 		Assert.Equal(new[] { "began", "ended" }, events);
 	}

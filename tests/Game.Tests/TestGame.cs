@@ -30,7 +30,21 @@ public static class TestGame
 	{
 		folder = folder ?? NewDataFolder();
 		Host.Start.Setup(folder);
+		NewAnalyticsProcess();
 		Host.Start.Boot();
 		return folder;
+	}
+
+	/// <summary>
+	/// As a new process would have: the analytics SDK's singleton (RenbeZo.GA) starts over, reading
+	/// its settings and queue from the new data folder.
+	/// </summary>
+	public static void NewAnalyticsProcess()
+	{
+		object fresh = System.Activator.CreateInstance(typeof(RenbeZo.GA), true);
+		foreach (System.Reflection.FieldInfo f in typeof(RenbeZo.GA).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+		{
+			f.SetValue(RenbeZo.GA.Instance, f.GetValue(fresh));
+		}
 	}
 }
