@@ -82,11 +82,12 @@ namespace Host
                     // Sides hang a bit on each side locator; other add-ons one bit on theirs.
                     CarAddOnBit.Position[] positions = type == CarPartData.carpartType.T_Sides
                         ? new[] { CarAddOnBit.Position.Left, CarAddOnBit.Position.Right } : new[] { CarAddOnBit.Position.Default };
-                    CarAddOnBit[] bits = positions.Select((p, i) => b.AddChild(part, "Bit" + i, typeof(CarAddOnBit)).GetComponent<CarAddOnBit>()).ToArray();
-                    for (int i = 0; i < bits.Length; i++)
+                    CarAddOnBit[] bits = positions.Select((position, i) =>
                     {
-                        bits[i].m_Position = positions[i];
-                    }
+                        CarAddOnBit bit = b.AddChild(part, "Bit" + i, typeof(CarAddOnBit)).GetComponent<CarAddOnBit>();
+                        bit.m_Position = position;
+                        return bit;
+                    }).ToArray();
                     CarAddOn addOn = b.AddTo(part, typeof(CarAddOn)).GetComponent<CarAddOn>();
                     addOn.m_Id = id;
                     addOn.m_Bits = bits;

@@ -89,27 +89,22 @@ namespace Host
 					{
 						continue;
 					}
-					// The centre, unless another button shares it and a spot nearer the edge has none.
-					bool found = false;
-					Vector2 screen = Vector2.zero;
-					Vector2 size = c.boxSize / 3;
-					for (int i = 0; i < 9; i++)
+					Vector2 screen = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre);
+					List<NuiBaseControl> hits = NuiInput.ControlsAt(screen);
+					if (TakesTouchThere(c, hits))
 					{
-						Vector2 spot = c.boxCentre + new Vector2(size.x * ((i + 1) % 3 - 1), size.y * ((i / 3 + 1) % 3 - 1));
-						Vector2 at = NuiControlRenderer.WorldToScreen(c.controlRenderer, spot);
-						List<NuiBaseControl> hits = NuiInput.ControlsAt(at);
-						if (TakesTouchThere(c, hits) && (!found || Alone(c, hits)))
+						// Where another button shares the centre, a spot nearer the edge that has none.
+						Vector2 size = c.boxSize / 3;
+						for (int i = 1; i < 9 && !Alone(c, hits); i++)
 						{
-							screen = at;
-							found = true;
-							if (Alone(c, hits))
+							Vector2 at = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre + new Vector2(size.x * ((i + 1) % 3 - 1), size.y * ((i / 3 + 1) % 3 - 1)));
+							List<NuiBaseControl> there = NuiInput.ControlsAt(at);
+							if (TakesTouchThere(c, there) && Alone(c, there))
 							{
-								break;
+								screen = at;
+								hits = there;
 							}
 						}
-					}
-					if (found)
-					{
 						pixel = new Vector2((screen.x + 1) * Screen.width * 0.5f, (screen.y + 1) * Screen.height * 0.5f);
 						return true;
 					}

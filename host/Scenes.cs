@@ -85,8 +85,11 @@ namespace Host
             b.AddChild(needsData, "GameCenter", typeof(GameCenter), typeof(GameCenterEventListener));
             b.Size<EnginePlayer>("m_EngineProperties", 5);
             b.Fill();
-            // The widget bar's camera puts the bar (top edge at y 96) at the top of the screen, or above it.
+            // The widget bar's one camera (its texts draw through it too) puts the bar (top edge at y 96) at the top
+            // of the screen, or above it.
             WidgetBar widgetBar = b.Find<WidgetBar>();
+            widgetBar.m_GothicFontRenderer.m_RenderingCamera = widgetBar.m_WidgetRenderer.m_RenderingCamera;
+            widgetBar.m_StencilFontRenderer.m_RenderingCamera = widgetBar.m_WidgetRenderer.m_RenderingCamera;
             widgetBar.m_OnScreenY = 96 - Start.ScreenHeight / 2;
             widgetBar.m_OffScreenY = widgetBar.m_OnScreenY - 200;
             widgetBar.m_ReferenceCamera.orthographicSize = Start.ScreenHeight / 2;

@@ -17,7 +17,7 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 				FacebookWrapper.instance.GetAppRequests();
 				break;
 			case (int)UIBroadcast.Content.Booting:
-				// bootCheck makes a later GetProfilePics wait in IsBootCheckOver until it is
+				// bootCheck makes a later FacebookLogin wait in IsBootCheckOver until it is
 				// cleared.
 				data_structures.bootCheck = true;
 				FacebookWrapper.instance.GetMe();
@@ -26,9 +26,9 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 				database_access.comp.PostGetNewChallenges(data_structures.player_idJSON);
 				break;
 			
-			////////////////////get facebook pictures///////////////////////
+			////////////////////sign in to facebook///////////////////////
 			
-			case (int)UIBroadcast.Content.GetProfilePics:
+			case (int)UIBroadcast.Content.FacebookLogin:
 				// The wait coroutine calls GetMe only once bootCheck is false, so GetMe is not
 				// issued twice during boot.
 				StartCoroutine(IsBootCheckOver());
@@ -38,7 +38,7 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 			
 			/////////////////////// get friends from facebook /////////////////////
 			
-			case (int)UIBroadcast.Content.GetFriends:
+			case (int)UIBroadcast.Content.GetPlayersFriendsFromFacebook:
 				FacebookWrapper.instance.GetFriends();
 				FriendChallengesMenuPage.setSpinnerDebugMess("Facebook Get Friends");
 				break;
@@ -53,7 +53,7 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 	
 			/////////////////////// does player exist? /////////////////////
 			
-			case (int)UIBroadcast.Content.DoesPlayerExist:
+			case (int)UIBroadcast.Content.DoesPlayerExistOnDB:
 				database_access.comp.PostDoesPlayerExist(data_structures.player_idJSON);
 				FriendChallengesMenuPage.setSpinnerDebugMess("Player Exist on TGDB?");
 				FriendChallengesMenuPage.setSpinnerMess(Dravevia.TextHandler.GetString("checkingwithtgssrMess"));
@@ -75,14 +75,14 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 			
 			/////////////////////// get friends /////////////////////
 			
-			case (int)UIBroadcast.Content.GetTGDBFriends:
+			case (int)UIBroadcast.Content.GetFriends:
 				database_access.comp.PostGetFriends(data_structures.player_idJSON);
 				FriendChallengesMenuPage.setSpinnerDebugMess("Get TGDB friends");
 				break;
 			
 			/////////////////////// get profile pictures /////////////////////
 				
-			case (int)UIBroadcast.Content.GetProfilePictures:
+			case (int)UIBroadcast.Content.GetProfilePics:
 				Facebook_FC.comp.getFacebookPictures();
 				FriendChallengesMenuPage.setSpinnerDebugMess("Get Pics");
 				break;
@@ -114,10 +114,16 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 			
 			/////////////////////// update a challenge /////////////////////
 				
+			// The senders format challenge_dataJSON first: the older screens' send, the stunt's end and
+			// the nudge.
 			case (int)UIBroadcast.Content.UpdateAChallenge:
+			case (int)UIBroadcast.Content.SendChallenge:
+			case (int)UIBroadcast.Content.SendNewChallenge:
+			case (int)UIBroadcast.Content.UpdateNudgeStatus:
 				database_access.comp.PostUpdateAChallenge(data_structures.challenge_dataJSON);
 				break;
 			case (int)UIBroadcast.Content.DeclineAChallenge:
+			case (int)UIBroadcast.Content.SendConcedeChallenge:
 				database_access.comp.PostUpdateAChallenge(data_structures.challenge_dataJSON);
 				break;
 			case (int)UIBroadcast.Content.AcceptAChallenge:
@@ -152,12 +158,15 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 			/////////////////////// challenge back /////////////////////
 				
 			case (int)UIBroadcast.Content.ChallengeBack:
+			case (int)UIBroadcast.Content.SendChallengeBack:
+			case (int)UIBroadcast.Content.SendNewChallengeBack:
+			case (int)UIBroadcast.Content.SendSameChallengeBack:
 				database_access.comp.PostChallengeBack(data_structures.challenge_dataJSON);
 				break;
 
 			/////////////////////// Challenge a Random Player /////////////////////
 
-			case (int)UIBroadcast.Content.RandomChallenge:
+			case (int)UIBroadcast.Content.ChallengeRandom:
 				database_access.comp.PostRandomChallenge(data_structures.player_idJSON);
 				break;
 			case (int)UIBroadcast.Content.RandomChallengeGetName:
@@ -179,7 +188,7 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 			
 			/////////////////////// Pending Delete a challenge ////////////////////
 			
-			case (int)UIBroadcast.Content.DeleteAChallengePending:
+			case (int)UIBroadcast.Content.PendingDeleteAChallenge:
 				database_access.comp.PostPendingDeleteAChallenge(data_structures.challenge_dataJSON);
 				break;
 			

@@ -66,13 +66,14 @@ public class Game : MonoBehaviour, IBroadcastListener
 	public GameObject m_NeedsData;
 
 	// The selection: which stunt, stage (challenge), vehicle class, goal, group and friend
-	// challenge the player has picked. A goal of -1 and a friend challenge of 0 mean none.
+	// challenge the player has picked. A goal or friend challenge of -1 means none; a friend
+	// challenge of 0 is one whose stunt is being chosen (FriendChallengesMenuPage.gotoStuntSelect).
 	public uint selectedStunt;
 	public uint selectedChallenge;
 	public uint selectedCar;
 	public int selectedGoal = -1;
 	public uint selectedGroup;
-	public int selectedFC;
+	public int selectedFC = -1;
 
 	public bool doUnloadUnusedAssets = true;
 
@@ -138,7 +139,7 @@ public class Game : MonoBehaviour, IBroadcastListener
 
 	public bool IsPlayingFC()
 	{
-		return selectedFC != 0;
+		return selectedFC >= 0;
 	}
 
 	/// <summary>
@@ -263,7 +264,7 @@ public class Game : MonoBehaviour, IBroadcastListener
 		if (page == FrontEndPage.Top || page == FrontEndPage.StuntSelect)
 		{
 			selectedGoal = -1;
-			selectedFC = 0;
+			selectedFC = -1;
 		}
 		LoadScene(GameState.FrontEnd, FrontEndScene, page);
 	}

@@ -173,6 +173,8 @@ public class NewTopMenuPage : NewMenuPage
 	//-------------------------------------------------------------------
 	public override void Enable()
 	{
+		// Back at the top, a friend challenge is over (as Game.ShowFrontEnd has it).
+		Game.comp.selectedFC = -1;
 		if (!m_Started)
 		{
 			m_EnableRequested = true;
@@ -334,7 +336,7 @@ public class NewTopMenuPage : NewMenuPage
 	{
 		Game game = Game.comp;
 		game.selectedGoal = -1;
-		game.selectedFC = 0;
+		game.selectedFC = -1;
 
 		int goal = Goals.GetFirstActiveGoalNumber();
 		if (goal != -1 && (goal == WheelGoal || !StuntDataManager.IsThereAFreshStunt()))

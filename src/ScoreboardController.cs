@@ -456,11 +456,13 @@ public class ScoreboardController : CustomMonoBehaviour, IBroadcastListener
             if (Game.comp.IsPlayingGoal())
             {
                 PlayerProgress.UpdateLastGoalFailedCount(Game.comp.selectedGoal);
+                Game.comp.analytics.EngageGoalFail(Game.comp.selectedGoal, PlayerProgress.m_lastgoalfailcount);
             }
             else
             {
                 PlayerProgress.UpdateLastStuntFailedCount((int)Game.comp.selectedStunt,
                     (int)Game.comp.selectedChallenge);
+                Game.comp.analytics.EngageStuntFail((int)Game.comp.selectedStunt, (int)Game.comp.selectedChallenge, PlayerProgress.m_laststuntfailcount);
             }
         }
         else

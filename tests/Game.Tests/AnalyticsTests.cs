@@ -1,3 +1,5 @@
+// The game is built with its analytics on; Analytics' methods are Conditional on this at the call site.
+#define ANALYTICS_ENABLED
 using System.Collections;
 using System.IO;
 using System.Linq;
@@ -25,7 +27,9 @@ public class AnalyticsTests
 
 	static string[] Received()
 	{
-		return CollectServer.Events.Cast<Hashtable>().Select(e => e["event"] + " " + string.Join(" ", ((ArrayList)e["values"]).OfType<string>().Skip(1))).ToArray();
+		// The event and its fields after the session id, leaving out the unset ones and the goal counts.
+		return CollectServer.Events.Cast<Hashtable>().Select(e => string.Join(" ", new[] { e["event"] }.Concat(((ArrayList)e["values"]).Cast<object>()
+			.Skip(1).Where(v => v != null && !(v is Hashtable) && v.ToString() != string.Empty)))).ToArray();
 	}
 
 	static bool Shows(string text)
@@ -66,11 +70,15 @@ public class AnalyticsTests
 		string folder = ToMainMenu();
 		Tap("MORE");
 		Tap("settings button");
+		// A stunt's start and gold as Stunt and RewardHandler send them (the stunt scene is not built yet).
+		Game.comp.analytics.StuntStart("Long Jump", 1, 2);
+		Game.comp.analytics.StuntSuccessGold("Long Jump", 1, 2, 100, 0, 0, 50, 10);
 		Assert.True(Queued(folder) > 0);
 		Assert.Empty(CollectServer.Events);
 
 		Engine.Run(40);
-		Assert.Equal(new[] { "GAME_START_END ", "CUSTOM Access  Options Settings " }, Received());
+		Assert.Equal(new[] { "GAME_START_END 1 0", "CUSTOM Access Options Settings", "MISSION 1 1 Long Jump Stunt", "MISSION 1 2 Long Jump Stunt Gold" },
+			Received());
 		Assert.Equal(0, Queued(folder));
 	}
 
@@ -83,12 +91,11 @@ public class AnalyticsTests
 		Engine.HostMap[CollectHost] = Unreachable;
 		Engine.Run(40);
 		Assert.Empty(CollectServer.Events);
-		long queued = Queued(folder);
-		Assert.True(queued > 0);
+		Assert.True(Queued(folder) > 0);
 
 		Engine.HostMap[CollectHost] = collect;
 		Engine.Run(RenbeZo.GA.Instance.GA_REQUEST_ERROR_DELAY + 5);
-		Assert.Equal(new[] { "GAME_START_END " }, Received());
+		Assert.Equal(new[] { "GAME_START_END 1 0" }, Received());
 		Assert.Equal(0, Queued(folder));
 	}
 

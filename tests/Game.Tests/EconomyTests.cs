@@ -25,13 +25,17 @@ public class EconomyTests
 
 	static void Tap(string what, float seconds = 0.5f)
 	{
-		Assert.True(Host.NuiScreen.Tap(what), what);
+		bool ok = Host.NuiScreen.Tap(what);
+		if (!ok) File.WriteAllText("/tmp/economy-scratch/dump-" + what.Replace("/", "_") + ".txt", string.Join("\n", Host.NuiScreen.Describe()));
+		Assert.True(ok, what);
 		Engine.Run(seconds);
 	}
 
 	static bool Shows(string line)
 	{
-		return Host.NuiScreen.Describe().Any(l => l.Contains(line));
+		bool r = Host.NuiScreen.Describe().Any(l => l.Contains(line));
+		if (!r) File.WriteAllText("/tmp/economy-scratch/shows.txt", string.Join("\n", Host.NuiScreen.Describe()));
+		return r;
 	}
 
 	static string Saved(string folder)
@@ -85,7 +89,7 @@ public class EconomyTests
 		Assert.Contains("PP.StigDouble\t1", Saved(folder));
 
 		// The starter pack is in-app: unpaid it grants nothing; paid by the test it grants the pack.
-		Assert.True(Host.NuiScreen.Drag("touch area", 0, 80, 10));
+		Assert.True(Host.NuiScreen.Drag("scroller root/touch area", 0, 80, 10));
 		Tap("StarterPack/bg/button", 1);
 		Assert.Equal(new[] { 500, 150, 5 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars(), PlayerProgress.GetRacePermits() });
 		Tap("StarterPack/bg/button", 0);
@@ -105,7 +109,7 @@ public class EconomyTests
 		Assert.True(Shows("\"Free spin x1\""));
 		Tap("OK");
 		int coins = PlayerProgress.GetStigCoins();
-		Tap("Spin", 10);
+		Tap("spin/button", 10);
 		Assert.True(Shows("\"YOU WON\""));
 		Tap("OK", 2);
 		Assert.True(PlayerProgress.GetStigCoins() >= coins);
@@ -114,12 +118,12 @@ public class EconomyTests
 		// spin wins a token toward the bubble car.
 		while (!Shows("\"Spin cost 50\""))
 		{
-			Tap("Spin", 10);
+			Tap("spin/button", 10);
 			Tap("OK", 2);
 		}
 		coins = PlayerProgress.GetStigCoins();
 		int tokens = PlayerProgress.GetSpinTheWheelNumberOfTokens();
-		Tap("Spin");
+		Tap("spin/button");
 		Assert.True(Shows("\"text 0\" text \"Spin cost\""));
 		Tap("OK", 10);
 		Assert.True(Shows("\"Token x1\""));
@@ -152,13 +156,13 @@ public class EconomyTests
 		PlayerProgress.SetStigCoins(10);
 		Tap("MORE");
 		Tap("spin the wheel");
-		Tap("Spin");
+		Tap("spin/button");
 		Tap("OK", 1);
 		Assert.Equal(10, PlayerProgress.GetStigCoins());
 		Assert.True(Shows("\"NOT ENOUGH NUTS\""));
 
 		// The top-up's offers that cost more nuts than the player has are locked and buy nothing.
-		Tap("back");
+		Tap("CANCEL");
 		Tap("back");
 		Tap("more0");
 		Tap("OK", 1);

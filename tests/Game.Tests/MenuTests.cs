@@ -12,14 +12,15 @@ using Xunit;
 /// </summary>
 public class MenuTests
 {
-	/// <summary>A new run of the game: the top page's once-a-session popups come again and the
-	/// stunt page opens on the first group.</summary>
+	/// <summary>A new run of the game: the top page's once-a-session popups and the rate timer start
+	/// again, and the stunt page opens on the first group.</summary>
 	static string Start(string folder = null)
 	{
 		foreach (string flag in new[] { "s_NagShown", "s_TipShown", "s_StigRewardsShown" })
 		{
 			typeof(NewTopMenuPage).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
+		PlayerProgress.ratethisapptimer = 0;
 		folder = TestGame.ToMainMenu(folder);
 		StuntGroupsBar.SetGroupToShow(0);
 		return folder;
@@ -198,6 +199,8 @@ public class MenuTests
 		BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.ExitToMainMenu));
 		Engine.Run(2f);
 		Assert.True(Shows("New stunt"));
+		// The same bronze brings the rate prompt (a native dialog): put off.
+		Assert.True(StandIn.NativeDialogs.Answer("Later"));
 
 		// The promoted stunt (config StigRewardsType) is shown in its group.
 		Tap("GO THERE NOW");
