@@ -297,6 +297,13 @@ public class Game : MonoBehaviour, IBroadcastListener
 			BroadcastManager.comp.QueueBroadcast(new ChangeMenuPageBroadcast(new ChangeMenuPageBroadcast.Content(menu.m_TopPage, to)));
 		}
 
+		// The theme plays in the menus and the garage; each stunt plays the next of the stunt
+		// tracks.
+		MusicPlayer music = MusicPlayer.comp;
+		MusicPlayer.Track last = music.previousTrack;
+		music.currentTrack = state != GameState.Stunt ? MusicPlayer.Track.Theme : last >= MusicPlayer.Track.A && last < MusicPlayer.Track.D ? last + 1 : MusicPlayer.Track.A;
+		music.Play();
+
 		LoadingScreen.comp.visible = false;
 		if (onLoadingScreenHidden != null)
 		{

@@ -37,6 +37,9 @@ public class DataTests
 		Assert.True(Engage.instance.GetNumProducts() > 0);
 		Assert.NotEmpty(StigStore.instance.items);
 		Assert.NotNull(STWData.textAsset);
+		// The menus play the theme.
+		Assert.Equal(MusicPlayer.Track.Theme, MusicPlayer.comp.currentTrack);
+		Assert.True(MusicPlayer.comp.GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]

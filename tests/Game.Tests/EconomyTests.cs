@@ -166,7 +166,7 @@ public class EconomyTests
 		Tap("back");
 		Tap("more0");
 		Tap("OK", 1);
-		Assert.True(Shows("\"button 0\" sprite GreenButton_Normal.png at (0, 50) depth 60 locked"));
+		Assert.True(Shows("\"button 0\" sprite ButtonGray_880x192_Normal.png at (0, 50) depth 60 locked"));
 		Tap("button 0");
 		Assert.Equal(new[] { 10, 5 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetRacePermits() });
 	}

@@ -183,8 +183,9 @@ public class MenuTests
 		int nuts = PlayerProgress.GetStigCoins();
 
 		Start(folder);
-		Assert.True(Shows("Daily reward") && Shows("Day 2 rewards"));
-		Assert.Equal("" + (nuts + RewardHandler.GetTodaysCoinsReward(1)), Saved(folder, "PP.Coins"));
+		int bonus = RewardHandler.GetTodaysCoinsReward(1);
+		Assert.True(Shows("Daily reward") && Shows("Day 2 rewards") && Shows("x" + bonus));
+		Assert.Equal("" + (nuts + bonus), Saved(folder, "PP.Coins"));
 	}
 
 	[Fact]

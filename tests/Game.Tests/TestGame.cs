@@ -31,8 +31,22 @@ public static class TestGame
 		folder = folder ?? NewDataFolder();
 		Host.Start.Setup(folder);
 		NewAnalyticsProcess();
+		NewStoreProcess();
 		Host.Start.Boot();
 		return folder;
+	}
+
+	/// <summary>
+	/// As a new process would have: the real-money catalogue's events start empty (each start's
+	/// top-up popup and store subscribe to them once, for the life of the process).
+	/// </summary>
+	public static void NewStoreProcess()
+	{
+		StoreKitProducts.onRequestSucceeded = delegate { };
+		StoreKitProducts.onRequestFailed = delegate { };
+		StoreKitProducts.onPurchaseSucceeded = delegate { };
+		StoreKitProducts.onPurchaseFailed = delegate { };
+		StoreKitProducts.onPurchaseCancelled = delegate { };
 	}
 
 	/// <summary>
