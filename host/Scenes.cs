@@ -83,6 +83,10 @@ namespace Host
             b.AddChild(b.AddChild(needsData, "FacebookWrapper", typeof(FacebookWrapper)), "FacebookEventListener", typeof(FacebookEventListener));
             b.AddChild(b.AddChild(needsData, "TwitterWrapper", typeof(TwitterWrapper)), "TwitterEventListener", typeof(TwitterEventListener));
             b.AddChild(needsData, "GameCenter", typeof(GameCenter), typeof(GameCenterEventListener));
+            // The older OnGUI friend-challenge screens, a developer's front end to the same back end: debug builds only.
+            b.AddChild(needsData, "FriendChallengeScreens", typeof(Start_Here), typeof(Facebook_Or_Random), typeof(Challenge_A_Friend_List),
+                typeof(Challenge_List), typeof(Send_Challenge), typeof(Challenge_Again), typeof(Challenge_Back), typeof(Attempt_Challenge),
+                typeof(Generic_Error), typeof(FriendChallengeScreens)).active = Debug.isDebugBuild;
             b.Size<EnginePlayer>("m_EngineProperties", 5);
             b.Fill();
             // The widget bar's one camera (its texts draw through it too) puts the bar (top edge at y 96) at the top

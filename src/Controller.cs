@@ -157,7 +157,6 @@ public class Controller : CustomMonoBehaviour, IBroadcastListener{
 				
 			/////////////////////// challenge back /////////////////////
 				
-			case (int)UIBroadcast.Content.ChallengeBack:
 			case (int)UIBroadcast.Content.SendChallengeBack:
 			case (int)UIBroadcast.Content.SendNewChallengeBack:
 			case (int)UIBroadcast.Content.SendSameChallengeBack:

@@ -442,7 +442,7 @@ public class ScoreboardController : CustomMonoBehaviour, IBroadcastListener
 
         // Either failure flag counts as a failure. Any other reward is sent as a success along
         // with the failure count so far, and that count is then reset to zero.
-        if (rf == RewardHandler.rewardFlags.R_ANYCHALLENGEFAILED)
+        if (rf == RewardHandler.rewardFlags.R_FAILEDFC)
         {
             fail = true;
         }

@@ -99,12 +99,13 @@ public static class UI_Helper
 	}
 
 	/// <summary>
-	/// Makes the row's challenge the one the next step works on.
+	/// Makes the row's challenge the one the next step works on, its data the one the editors fill.
 	/// </summary>
 	static void SelectChallenge(int row)
 	{
 		data_structures.challenge_selected = row;
 		data_structures.setPlayerandFriendIDs();
+		data_structures.challenge_data = (System.Collections.Hashtable)((System.Collections.Hashtable)data_structures.allChallenges[row])["challenge_data"];
 	}
 
 	/// <summary>
@@ -152,7 +153,7 @@ public static class UI_Helper
 	}
 
 	/// <summary>
-	/// The friend asks to be challenged back: sends the row's challenge back to them.
+	/// The friend asks to be challenged back: set the challenge to send back (Challenge_Back).
 	/// </summary>
 	public static bool DrawReChallengeButton(int row)
 	{
@@ -161,8 +162,6 @@ public static class UI_Helper
 			return false;
 		}
 		SelectChallenge(row);
-		data_structures.challenge_data = (System.Collections.Hashtable)((System.Collections.Hashtable)data_structures.allChallenges[row])["challenge_data"];
-		challenge_formatter.formatUpdateChallengePackage(data_structures.currentChallenge_player_id, data_structures.currentChallenge_friend_id);
 		Queue(UIBroadcast.Content.ChallengeBack);
 		return true;
 	}

@@ -25,17 +25,13 @@ public class EconomyTests
 
 	static void Tap(string what, float seconds = 0.5f)
 	{
-		bool ok = Host.NuiScreen.Tap(what);
-		if (!ok) File.WriteAllText("/tmp/economy-scratch/dump-" + what.Replace("/", "_") + ".txt", string.Join("\n", Host.NuiScreen.Describe()));
-		Assert.True(ok, what);
+		Assert.True(Host.NuiScreen.Tap(what), what);
 		Engine.Run(seconds);
 	}
 
 	static bool Shows(string line)
 	{
-		bool r = Host.NuiScreen.Describe().Any(l => l.Contains(line));
-		if (!r) File.WriteAllText("/tmp/economy-scratch/shows.txt", string.Join("\n", Host.NuiScreen.Describe()));
-		return r;
+		return Host.NuiScreen.Describe().Any(l => l.Contains(line));
 	}
 
 	static string Saved(string folder)
@@ -96,6 +92,13 @@ public class EconomyTests
 		Assert.True(StoreKit.TestCompletePurchase("CARSTUNTS_STARTER_PACK"));
 		Engine.Run(0.5f);
 		Assert.Equal(new[] { 2500, 170, 25 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars(), PlayerProgress.GetRacePermits() });
+
+		// Restoring purchases, at the foot of the list, finds nothing to give back.
+		Assert.True(Host.NuiScreen.Drag("scroller root/touch area", 0, 500, 40));
+		File.WriteAllText("/tmp/economy-scratch/r.txt", string.Join("\n", Host.NuiScreen.Describe()));
+		Tap("RESTORE PURCHASES", 1);
+		Assert.Equal(new[] { 2500, 170, 25 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars(), PlayerProgress.GetRacePermits() });
+		Assert.False(PopupBox.isActivePopupBox || Shows("\"restore button\" sprite GreenButton_Normal.png at (0, -2060) depth 220 disabled"));
 	}
 
 	[Fact]
@@ -116,7 +119,7 @@ public class EconomyTests
 
 		// Once the free spins are used, a spin costs 50 nuts after a confirmation; the first paid
 		// spin wins a token toward the bubble car.
-		while (!Shows("\"Spin cost 50\""))
+		for (int i = 0; i < 5 && !Shows("\"Spin cost 50\""); i++)
 		{
 			Tap("spin/button", 10);
 			Tap("OK", 2);
