@@ -109,10 +109,6 @@ namespace Host
             {
                 lines.Add("url opened: " + url);
             }
-            foreach (string sent in StandIn.Recorded.Lines)
-            {
-                lines.Add("sent out: " + sent);
-            }
             return lines;
         }
     }

@@ -95,7 +95,7 @@ public class EconomyTests
 
 		// Restoring purchases, at the foot of the list, finds nothing to give back.
 		Assert.True(Host.NuiScreen.Drag("scroller root/touch area", 0, 500, 40));
-		File.WriteAllText("/tmp/economy-scratch/r.txt", string.Join("\n", Host.NuiScreen.Describe()));
+		Assert.True(Host.NuiScreen.Drag("scroller root/touch area", 0, 500, 40));
 		Tap("RESTORE PURCHASES", 1);
 		Assert.Equal(new[] { 2500, 170, 25 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars(), PlayerProgress.GetRacePermits() });
 		Assert.False(PopupBox.isActivePopupBox || Shows("\"restore button\" sprite GreenButton_Normal.png at (0, -2060) depth 220 disabled"));
