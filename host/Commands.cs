@@ -10,7 +10,7 @@ namespace Host
 {
     public static class Commands
     {
-        public const string Help = "wait <seconds> | screen | tap <text or name> | drag <text or name> <dx> <dy> | escape | tilt <x> <y> <z> | answer <button> | type <text> | quit";
+        public const string Help = "wait <seconds> | screen | tap <text or name> | drag <text or name> <dx> <dy> | escape | tilt <x> <y> <z> | answer <button> | type <text> | place <object> <x> <y> <z> [<vx> <vy> <vz>] | trigger <trigger> <other> [enter|stay|exit] | collide <a> <b> [<x> <y> <z>] | quit";
 
         public static IEnumerable<string> Run(string command)
         {
@@ -51,6 +51,10 @@ namespace Host
                     return Empty;
                 case "screen":
                     return Screen();
+                case "place":
+                case "trigger":
+                case "collide":
+                    return Physics(words);
                 default:
                     return new[] { "unknown command: " + command + " (commands: " + Help + ")" };
             }
@@ -78,6 +82,43 @@ namespace Host
             }
             Engine.Run(0.1f);
             return Empty;
+        }
+
+        /// <summary>What the physics engine would do or send: an object set at a place (and speed),
+        /// a trigger entered (stayed in, left) by another object, two objects colliding (at the first
+        /// one's place, or the point given); then the frames for the game to answer it.</summary>
+        static IEnumerable<string> Physics(string[] words)
+        {
+            GameObject a = Object(words.Length > 1 ? words[1] : "");
+            GameObject b = words[0] != "place" && words.Length > 2 ? Object(words[2]) : a;
+            if (a == null || b == null)
+            {
+                return new[] { "no object is named \"" + (a == null ? words.ElementAtOrDefault(1) : words[2]) + "\"" };
+            }
+            if (words[0] == "place")
+            {
+                a.transform.position = new Vector3(Number(words[2]), Number(words[3]), Number(words[4]));
+                if (words.Length > 7 && a.GetComponent<Rigidbody>() != null)
+                {
+                    a.GetComponent<Rigidbody>().velocity = new Vector3(Number(words[5]), Number(words[6]), Number(words[7]));
+                }
+            }
+            else if (words[0] == "trigger")
+            {
+                Engine.SendTrigger(a.GetComponentInChildren<Collider>(), b.GetComponentInChildren<Collider>(), words.Length > 3 ? words[3] : "enter");
+            }
+            else
+            {
+                Engine.SendCollision(a, b, "enter", words.Length > 5 ? new Vector3(Number(words[3]), Number(words[4]), Number(words[5])) : a.transform.position);
+            }
+            Engine.Run(0.1f);
+            return Empty;
+        }
+
+        /// <summary>The object of that name, an active one first.</summary>
+        static GameObject Object(string name)
+        {
+            return Engine.AllObjects.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
         }
 
         /// <summary>What the phone's screen shows now.</summary>

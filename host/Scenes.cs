@@ -29,6 +29,7 @@ namespace Host
             Engine.RegisterScene(Main, BuildMain);
             Engine.RegisterScene(Game.FrontEndScene, BuildFrontEnd);
             GarageScenes.Register();
+            StuntScenes.Register();
         }
 
         /// <summary>The persistent objects, reached from every part of the game and kept across
@@ -167,6 +168,11 @@ namespace Host
             StigStoreMenuPage store = b.Find<StigStoreMenuPage>();
             store.GetComponent<Scroller>().m_Camera = store.m_ScrollingCamera.camera;
             store.GetComponent<Scroller>().m_Rect = new Rect(-640, -360, 1280, 590);
+            // So does the challenge list, between its title and button bars; the A-Z bar beside it jumps.
+            FriendChallengesMenuPage challenges = b.Find<FriendChallengesMenuPage>();
+            challenges.GetComponent<Scroller>().m_Camera = challenges.m_ScrollingCamera.camera;
+            challenges.GetComponent<Scroller>().m_Rect = new Rect(-640, -250, 1280, 480);
+            challenges.GetComponent<ScrollJumper>().m_Rect = new Rect(-502, -225, 60, 400);
         }
     }
 }

@@ -2869,7 +2869,8 @@
 		}
 		
 		/// <summary>
-		/// Clears selectedFC after queuing the page change.
+		/// Sets selectedFC to 0, a challenge whose stunt is still to be chosen, after queuing the page
+		/// change.
 		/// </summary>
 		public void gotoStuntSelect()
 		{

@@ -404,6 +404,12 @@ public class Stunt :
             StuntHUD.ZeroStartLights();
             BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.Play));
             state = State.Playing;
+            // Every play, a restart too, spends a permit where one is needed (the HUD shows it
+            // going as the lights start).
+            if (PlayerProgress.IsPermitNeeded(Game.comp.selectedStunt, Game.comp.selectedChallenge) && PlayerProgress.GetRacePermits() > 0)
+            {
+                RewardHandler.TakePermits(1);
+            }
 
             if (Game.comp.IsPlayingGoal())
             {

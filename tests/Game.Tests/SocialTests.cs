@@ -1,0 +1,266 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using Host;
+using Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// J31 friend challenges, J31b the older OnGUI challenge screens, J18 posting a result, J21's share
+/// of the collection; and the rules under them: a challenge's state after beat and fail, a failed
+/// or empty server reply.
+/// </summary>
+public class SocialTests
+{
+	const ulong Me = 100000000000001, Alex = 100000000000002, Jo = 100000000000003;
+
+	/// <summary>
+	/// As a new process would have: the friend-challenge classes' statics and the social plugins'
+	/// sign-in start over (the plugins' recorded lines are kept; tests count from where they are).
+	/// </summary>
+	static string Start()
+	{
+		foreach (Type t in new[] { typeof(data_structures), typeof(FriendChallengesMenuPage), typeof(database_access), typeof(Generic_Error),
+			typeof(FacebookWrapper), typeof(TwitterWrapper), typeof(FacebookManager), typeof(Prime31.FacebookAndroid), typeof(TwitterAndroid) })
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+			{
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+			if (t.TypeInitializer != null)
+			{
+				// The static initializers again (TypeInitializer.Invoke does not rerun them).
+				DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
+				ILGenerator il = init.GetILGenerator();
+				il.Emit(OpCodes.Call, t.TypeInitializer);
+				il.Emit(OpCodes.Ret);
+				init.Invoke(null, null);
+			}
+		}
+		string folder = TestGame.ToMainMenu();
+		// A session's first visit shows the tip of the day.
+		if (Shows("Tip of the day"))
+		{
+			Tap("back");
+		}
+		return folder;
+	}
+
+	static void Tap(string what)
+	{
+		Assert.True(NuiScreen.Tap(what), what + " is not on the screen:\n" + string.Join("\n", NuiScreen.Describe()));
+		Engine.Run(0.5f);
+	}
+
+	static void TapGui(string text)
+	{
+		Assert.True(Engine.GuiItems.Any(i => i.Text == text), text + " is not on the screen:\n" + string.Join("\n", Engine.GuiLines));
+		Engine.TapGuiButton(text);
+		Engine.Run(5f);
+	}
+
+	static bool Shows(string text)
+	{
+		return NuiScreen.Describe().Any(l => l.Contains("\"" + text + "\"") && !l.Contains("offscreen"));
+	}
+
+	static Hashtable Between(ulong a, ulong b)
+	{
+		return (Hashtable)ChallengeServer.Challenges.Cast<Hashtable>().Single(c => new[] { a + "", b + "" }.All(id => (string)c["player_id"] == id || (string)c["friend_id"] == id))["challenge_data"];
+	}
+
+	/// <summary>The posts the social plugins were asked to send since line from.</summary>
+	static string[] Sent(int from)
+	{
+		return StandIn.Recorded.Lines.Skip(from).Where(l => l.StartsWith("facebook") || l.StartsWith("twitter")).ToArray();
+	}
+
+	static int Number(Hashtable data, string key)
+	{
+		return Convert.ToInt32(data[key]);
+	}
+
+	/// <summary>Signs in from the top page: the player is made on the server on the first visit.</summary>
+	static void SignIn()
+	{
+		Tap("PLAY FRIENDS");
+		Engine.Run(10f);
+		Assert.True(ChallengeServer.Players.ContainsKey(Me + ""));
+	}
+
+	[Fact]
+	public void FriendChallengesSignInChallengeConcedeAndPlayAFriendsChallenge()
+	{
+		Start();
+		ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 1 }, { "CurrentStuntStage", 1 },
+			{ "CurrentThreshold", 60000 }, { "CurrentCoinsreward", 50 }, { "CurrentDollarsreward", 1 } });
+		SignIn();
+		Assert.True(Shows("No current challenges"));
+
+		// A random player (the first without a challenge) and Jo's challenge, from the server.
+		Tap("Challenge a random player");
+		Engine.Run(5f);
+		Assert.Equal(0, Number(Between(Me, Alex), "state"));
+		Assert.True(Shows("Alex Racer") && Shows("Jo Banks") && Shows("CHALLENGES YOU TO"));
+
+		// Conceding the random one marks it pending delete by this player (player 1), which hides it.
+		Tap("fbc1/bg/Xbutton");
+		Tap("OK");
+		Engine.Run(5f);
+		Assert.Equal((int)FriendChallengesMenuPage.FCDataState.PendingDeleteP1, Number(Between(Me, Alex), "state"));
+		Assert.False(Shows("Alex Racer"));
+
+		// Playing Jo's challenge opens its stunt (the track scene is not built yet).
+		int coins = PlayerProgress.GetStigCoins();
+		int dollars = PlayerProgress.GetStigDollars();
+		Tap("fbc0/bg/button");
+		Assert.Equal(1, Game.comp.selectedFC);
+		Assert.Equal(Game.GameState.Stunt, Game.comp.GetGameState());
+
+		// The stunt's end when the challenge is beaten: its reward, the win, and the same challenge
+		// sent back (player 2's move, state 9); the server keeps the tallies from player 1's side.
+		RewardHandler.GiveRewards(RewardHandler.rewardFlags.R_BEATENFC);
+		FriendChallengesMenuPage.AddtoFCWins();
+		PlayerProgress.SetLastPlayResult(59000);
+		FriendChallengesMenuPage.SetFCLastChallenge();
+		data_structures.setChallengeDataForResend(9, 59000, FriendChallengesMenuPage.GetRawFCWins(), FriendChallengesMenuPage.GetRawFCLosses());
+		BroadcastManager.comp.QueueBroadcast(new UIBroadcast(UIBroadcast.Content.SendSameChallengeBack));
+		Engine.Run(3f);
+		Hashtable jo = Between(Jo, Me);
+		Assert.Equal(new[] { 9, 0, 1, 59000 }, new[] { "state", "wins", "losses", "LastAttempt" }.Select(k => Number(jo, k)));
+		Assert.Equal(new[] { coins + 50, dollars + 1 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars() });
+	}
+
+	[Fact]
+	public void OldChallengeScreensTakeAFriendsChallengeThroughToChallengingBack()
+	{
+		Engine.DebugBuild = true;
+		try
+		{
+			Start();
+			ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 1 }, { "wins", 0 }, { "losses", 0 } });
+			TapGui("Start");
+			TapGui("Challenge Random");
+			Assert.Contains("label your turn", Engine.GuiLines);
+
+			TapGui("Challenge");
+			Assert.Contains("button Beat Challenge", Engine.GuiLines);
+			TapGui("Beat Challenge");
+			Assert.Equal(new[] { 2, 1 }, new[] { Number(Between(Jo, Me), "state"), Number(Between(Jo, Me), "losses") });
+
+			TapGui("Challenge Back");
+			Assert.Contains("button Challenge Back", Engine.GuiLines);
+			TapGui("Challenge Back");
+			Assert.Equal((int)data_structures.states.NEED_NEW_CHALLENGE, Number(Between(Jo, Me), "state"));
+			Assert.Contains("label waiting for Jo Banks", Engine.GuiLines);
+		}
+		finally
+		{
+			Engine.DebugBuild = false;
+		}
+	}
+
+	[Fact]
+	public void PostingAStuntResultSendsItAndPaysTheReward()
+	{
+		Start();
+		// The stunt's end screen (StuntCommon and StuntUI), until the stunt scenes are built.
+		Engine.RegisterScene("StuntEnd", () =>
+		{
+			SceneBuilder b = new SceneBuilder();
+			b.Add("StuntCommon", typeof(StuntCommon), typeof(InStuntUI), typeof(InStuntHud), typeof(StartLights), typeof(InStuntScoreboard), typeof(ScoreboardController));
+			b.Add<StuntUI>();
+			b.Fill();
+		});
+		Application.LoadLevelAdditiveAsync("StuntEnd");
+		Engine.Run(1f);
+		RewardHandler.GiveRewards(RewardHandler.rewardFlags.R_NOVICEBRONZEBEATEN);
+		SocialSnapshotCamera.instance.TakeSnapshot(null, null);
+		StuntCommon.comp.inStuntUI.facebookButtonHidden = false;
+		StuntCommon.comp.inStuntUI.Show();
+		Engine.Run(1f);
+		int coins = PlayerProgress.GetStigCoins();
+		int sent = StandIn.Recorded.Lines.Count;
+
+		Tap("facebook");
+		Assert.True(Shows("POST TO FACEBOOK") && Shows("+5"));
+		Tap("OK");
+		Engine.Run(5f);
+		Assert.Equal(coins + 5, PlayerProgress.GetStigCoins());
+		Assert.StartsWith("facebook image: " + SocialHelper.GetTextToPostOnFacebook(), Sent(sent).Single());
+		Assert.True(File.Exists(SocialSnapshotCamera.instance.fullPathToImage));
+	}
+
+	[Fact]
+	public void SharingTheCollectionPostsItsPicture()
+	{
+		Start();
+		Tap("MORE");
+		Tap("collection button");
+		Engine.Run(2f);
+		Assert.True(File.Exists(Path.Combine(Application.temporaryCachePath, "ShareCollection.png")));
+		int sent = StandIn.Recorded.Lines.Count;
+		Tap("facebook");
+		Tap("twitter");
+		Engine.Run(5f);
+		Assert.Equal(new[] { "facebook image: Look at my car collection in Car Stunts! [", "twitter post by Sam Driver: My Car Stunts car collection #CarStunts [" },
+			Sent(sent).Select(l => l.Substring(0, l.IndexOf('[') + 1)));
+	}
+
+	/// <summary>
+	/// Beat and fail move the challenge on a state and score for the side that won: the creator's
+	/// tally is wins, the friend's losses.
+	/// </summary>
+	[Fact]
+	public void BeatAndFailMoveTheChallengeOnAndScoreForTheWinner()
+	{
+		foreach (bool mine in new[] { true, false })
+		{
+			foreach (bool beat in new[] { true, false })
+			{
+				Hashtable data = new Hashtable { { "state", 1 }, { "wins", 3 }, { "losses", 5 } };
+				data_structures.allChallenges = new ArrayList { new Hashtable { { "player_id", Me }, { "friend_id", Jo }, { "challenge_data", data } } };
+				data_structures.challenge_selected = 0;
+				data_structures.my_challenge[0] = mine;
+				if (beat)
+				{
+					data_structures.beatCurrentChallenge();
+				}
+				else
+				{
+					data_structures.failCurrentChallenge();
+				}
+				bool creatorScores = mine == beat;
+				Assert.Equal(new[] { 2, creatorScores ? 4 : 3, creatorScores ? 5 : 6 }, new[] { Number(data, "state"), Number(data, "wins"), Number(data, "losses") });
+				Assert.StartsWith("{ \"player_id\" : " + Me + ", \"friend_id\" : " + Jo + ", \"challenge_data\" : {", data_structures.challenge_dataJSON);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A challenge list the server refused, or no reply at all, shows the page's connection error.
+	/// </summary>
+	[Fact]
+	public void ARefusedOrMissingChallengeListShowsTheConnectionError()
+	{
+		Start();
+		SignIn();
+		Tap("back");
+		Tap("back");
+		Engine.HostMap["www.challenge-server.example"] = "127.0.0.1:1";
+		Tap("PLAY FRIENDS");
+		Engine.Run(5f);
+		Assert.Null(Generic_Error.error_text);
+		Assert.True(Shows("Error") && Shows("Could not connect. Please try again later."));
+
+		database_access.comp.FormatRefreshChallenges("{\"success\":false}");
+		Engine.Run(2f);
+		Assert.Equal("{\"success\":false}", Generic_Error.error_text);
+		Assert.True(Shows("Error"));
+	}
+}
