@@ -10,7 +10,7 @@ namespace Host
 {
     public static class Commands
     {
-        public const string Help = "wait <seconds> | screen | tap <text or name> | drag <text or name> <dx> <dy> | escape | tilt <x> <y> <z> | answer <button> | type <text> | place <object> <x> <y> <z> [<vx> <vy> <vz>] | trigger <trigger> <other> [enter|stay|exit] | collide <a> <b> [<x> <y> <z>] | quit";
+        public const string Help = "wait <seconds> | screen | tap <text or name> | drag <text or name> <dx> <dy> | escape | tilt <x> <y> <z> | answer <button> | type <text> | touch <x> <y> | place <object> <x> <y> <z> [<vx> <vy> <vz>] | trigger <trigger> <other> [enter|stay|exit] | collide <a> <b> [<x> <y> <z>] | quit";
 
         public static IEnumerable<string> Run(string command)
         {
@@ -51,6 +51,17 @@ namespace Host
                     return Empty;
                 case "screen":
                     return Screen();
+                case "touch":
+                    {
+                        // A tap at a point of the screen as the print gives it (Nui units from the centre).
+                        Vector2 at = new Vector2(Number(words[1]) + Start.ScreenWidth / 2, Number(words[2]) + Start.ScreenHeight / 2);
+                        Engine.SetTouches(new Touch(1, at, Vector2.zero, TouchPhase.Began));
+                        Engine.Frame();
+                        Engine.SetTouches(new Touch(1, at, Vector2.zero, TouchPhase.Ended));
+                        Engine.Frame();
+                        Engine.Run(0.1f);
+                        return Empty;
+                    }
                 case "place":
                 case "trigger":
                 case "collide":

@@ -58,6 +58,8 @@ namespace Host
         static void BuildParts(string[] ids)
         {
             SceneBuilder b = new SceneBuilder();
+            // Each bit's locator: where a thrower's projectile sits, for one.
+            b.Size<CarAddOnBit>("m_Locators", 1);
             foreach (string id in ids)
             {
                 CarPartData.carpartType type = CarPartData.FindTypefromIDString(id);

@@ -37,9 +37,14 @@ namespace Host
                 Car.go.AddComponent<BoxCollider>();
             }
 
-            b.Add("Stunt", typeof(Stunt));
-            ChallengeManager manager = b.Add<ChallengeManager>();
-            Challenge[] challenges = Stages.Select(stage => b.Add<Challenge>(stage)).ToArray();
+            // The track starts once the car is built from its parts (at once after the garage,
+            // a few frames on when the stunt is played straight from the menus).
+            GameObject track = b.Add("Track");
+            track.active = false;
+            b.Find<GarageBackend>().onPartsAttached += () => track.active = true;
+            b.AddChild(track, "Stunt", typeof(Stunt));
+            ChallengeManager manager = b.AddChild(track, "ChallengeManager", typeof(ChallengeManager)).GetComponent<ChallengeManager>();
+            Challenge[] challenges = Stages.Select(stage => b.AddChild(track, stage, typeof(Challenge)).GetComponent<Challenge>()).ToArray();
             manager.m_NoviceChallenge = challenges[0];
             manager.m_RookieChallenge = challenges[1];
             manager.m_ExpertChallenge = challenges[2];

@@ -90,6 +90,13 @@ public class GarageBackend : MonoBehaviour
 
         m_VehicleClass = GarageHelper.GetVehicleClass((int)Game.comp.selectedCar);
 
+        // The roof the stunt fixes for this class (TG_StuntsPartsAccess FixedParts, e.g. a thrower) is the one fitted.
+        string fixedRoof = StuntCarPartDataManager.FindRoofIDForStuntAndCarclass(m_Stunt, (int)m_VehicleClass);
+        if (fixedRoof != string.Empty)
+        {
+            PlayerProgress.WhichRoofSelected[(int)m_VehicleClass, m_Stunt] = GetIndexForPart(CarPartData.carpartType.T_Roof, fixedRoof);
+        }
+
         // Handle hacky goal-specific code
         if (Game.comp.IsPlayingGoal())
         {

@@ -417,6 +417,14 @@ public static class PlayerProgress
 		{
 			m_PermitsUsed.value += old - permits;
 		}
+		if (old >= MaxRacePermits && permits < MaxRacePermits)
+		{
+			// The timer stands still while the permits are full: the next one comes a whole gap
+			// after the first is spent (seconds since the start of the year, as PermitTimer counts).
+			System.DateTime now = System.DateTime.Now;
+			int timeNow = now.DayOfYear * 24 * 60 * 60 + (int)now.TimeOfDay.TotalSeconds;
+			Set(m_TimeForNextPermit, timeNow + TimeGapForPermitsMs / 1000);
+		}
 		Set(m_Permits, permits);
 	}
 

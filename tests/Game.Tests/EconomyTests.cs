@@ -150,6 +150,11 @@ public class EconomyTests
 		Engine.Frame();
 		Assert.Equal(PlayerProgress.GetMaxRacePermits(), PlayerProgress.GetRacePermits());
 		Assert.Contains("PP.Permits\t5", Saved(folder));
+
+		// A permit spent from full comes back a whole gap later, not at once.
+		PlayerProgress.SetRacePermits(4);
+		Engine.Run(1f);
+		Assert.Equal(4, PlayerProgress.GetRacePermits());
 	}
 
 	[Fact]

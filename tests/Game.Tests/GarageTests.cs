@@ -138,7 +138,6 @@ public class GarageTests
 
 		Buy(1, "300");
 		Assert.StartsWith("0,0,", PlayerPrefs.GetString("PP.Car.0"));
-		Engine.RegisterScene("Track_LongJump", () => { });
 		Tap("PLAY");
 		Engine.Run(1);
 		Assert.Equal("Track_LongJump", Engine.LoadedLevelName);
