@@ -149,8 +149,10 @@ namespace Host
             // The car camera starts before StuntCommon switches it off until the play.
             b.Add("CarCamera", typeof(Camera), typeof(AudioListener), typeof(CarCamera));
             b.Add("StuntCommon", typeof(StuntCommon), typeof(InStuntUI), typeof(InStuntHud), typeof(StartLights), typeof(InStuntScoreboard), typeof(ScoreboardController));
+            // The engage offers of the stunt (lst, mif, mis) register with Engage as they start.
             foreach (Type popup in new[] { typeof(PausePopupBox), typeof(EndOfStuntPopupBox), typeof(PauseExitConfirmPopupBox), typeof(ComingSoonPopupBox),
-                typeof(WonAMedalPopupBox), typeof(SocialPostConfirmPopupBox), typeof(LevelPassUsedPopup) })
+                typeof(WonAMedalPopupBox), typeof(SocialPostConfirmPopupBox), typeof(LevelPassUsedPopup),
+                typeof(EngageLevelPassPopup), typeof(EngageRewardPopup), typeof(EngageBuyMorePopup) })
             {
                 b.Add(popup.Name, popup);
             }

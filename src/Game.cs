@@ -257,13 +257,17 @@ public class Game : MonoBehaviour, IBroadcastListener
 
 	/// <summary>
 	/// Opens the front end at its top page, or at the page given. Leaving for the top page or
-	/// a new stunt ends a goal or a friend challenge.
+	/// a new stunt ends a goal; only the top page ends a friend challenge (a new stunt is the one
+	/// chosen for it, after a concede or "set new challenge").
 	/// </summary>
 	void ShowFrontEnd(FrontEndPage page)
 	{
 		if (page == FrontEndPage.Top || page == FrontEndPage.StuntSelect)
 		{
 			selectedGoal = -1;
+		}
+		if (page == FrontEndPage.Top)
+		{
 			selectedFC = -1;
 		}
 		LoadScene(GameState.FrontEnd, FrontEndScene, page);
@@ -284,14 +288,17 @@ public class Game : MonoBehaviour, IBroadcastListener
 		}
 
 		// The level changes at the end of this frame; its objects start on the next.
+		int fc = selectedFC;
 		Application.LoadLevel(scene);
 		m_GameState = state;
 		yield return null;
 		yield return null;
 
-		// The main menu opens at its top page; a page further in is reached from there.
+		// The main menu opens at its top page; a page further in is reached from there. The top
+		// page ended the friend challenge as it opened: a new stunt for one keeps it.
 		if (state == GameState.FrontEnd && page != FrontEndPage.Top)
 		{
+			selectedFC = page == FrontEndPage.StuntSelect ? fc : selectedFC;
 			MainMenu menu = MainMenu.comp;
 			NewMenuPage to = page == FrontEndPage.StuntSelect ? menu.m_StuntSelectPage : page == FrontEndPage.StageSelect ? menu.m_StageSelectPage : menu.m_FCSelectPage;
 			BroadcastManager.comp.QueueBroadcast(new ChangeMenuPageBroadcast(new ChangeMenuPageBroadcast.Content(menu.m_TopPage, to)));

@@ -4,7 +4,9 @@ using UnityEngine;
 /// Base of each stunt's state machine, one per challenge. A subclass queues a
 /// StuntMechanismBroadcast Finished or Failed. The base answers its own Finished: it calls EndNow
 /// and queues Completed, the second broadcast that ChallengeManager acts on (a Failed goes
-/// straight through). It also gates and collects the hits of m_SimpleCollisions.
+/// straight through), and has the snapshot camera take the moment from the challenge's viewpoint,
+/// the picture that a result post shows. It also gates and collects the hits of
+/// m_SimpleCollisions.
 /// </summary>
 public abstract class StuntMechanism : CustomMonoBehaviour, IBroadcastListener
 {
@@ -134,6 +136,8 @@ public abstract class StuntMechanism : CustomMonoBehaviour, IBroadcastListener
 			Dev.Log("StuntMechanism {0}: finished, completing", name);
 			EndNow();
 			BroadcastManager.comp.QueueBroadcast(new StuntMechanismBroadcast(StuntMechanismBroadcast.Content.Completed));
+			Challenge challenge = ChallengeManager.comp.currentChallenge;
+			SocialSnapshotCamera.instance.TakeSnapshot(challenge.socialSnapshotLookFrom, challenge.socialSnapshotLookAt);
 		}
 		return false;
 	}

@@ -128,6 +128,11 @@ public static class StuntRewards
 		// Cleared here so a failure flag from SetLastPlayWasAFail only lasts until the next scored
 		// attempt.
 		m_waslastplayafail = false;
+		// Cleared every attempt, a goal's or a friend challenge's too, so the results buttons never
+		// react to a medal of a previous play.
+		m_justbeatenbronze = false;
+		m_justbeatensilver = false;
+		m_justbeatengold = false;
 
 		if (Game.comp.IsPlayingGoal())
 		{
@@ -287,11 +292,6 @@ public static class StuntRewards
 					retval = RewardHandler.rewardFlags.R_PROVPRECORDBEAT;
 				}
 			}
-
-			// Cleared every medal attempt so the results button never reacts to a previous play.
-			m_justbeatenbronze = false;
-			m_justbeatensilver = false;
-			m_justbeatengold = false;
 
 			// Medal and record flags are only considered when this attempt improves the personal
 			// best; otherwise retval stays failed or the viewer-appeal record.

@@ -10,8 +10,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J36 analytics, J25 engage offers, J19 the house ad after a stunt, J37 ad rewards; and the rules
-/// under them: the upload queue, the engage replies, the house ads' language and conditions.
+/// J36 a stunt's analytics, J25 engage offers, J19 the house ad after a stunt, J37 ad rewards; and
+/// the rules under them: the upload queue, the engage replies, the house ads' language and conditions.
 /// </summary>
 public class AnalyticsTests
 {
@@ -65,20 +65,21 @@ public class AnalyticsTests
 	}
 
 	[Fact]
-	public void J36_TheStartAndAMenuVisitAreQueuedThenUploaded()
+	public void J36_APlayedStuntsEventsAreQueuedThenUploaded()
 	{
 		string folder = ToMainMenu();
-		Tap("MORE");
-		Tap("settings button");
-		// A stunt's start and gold as Stunt and RewardHandler send them (the stunt scene is not built yet).
-		Game.comp.analytics.StuntStart("Long Jump", 1, 2);
-		Game.comp.analytics.StuntSuccessGold("Long Jump", 1, 2, 100, 0, 0, 50, 10);
+		// A start left for the main menu from the pause menu (an abort); a start, a restart from the
+		// pause menu (an abort, then the start again: from the restart and from the play it sets), a
+		// fail, the garage; a start and a gold.
+		TestGame.Do("tap STUNTS;tap Play;tap stage 1 button;wait 12;tap PLAY;wait 4;tap pause;tap MAIN MENU;tap OK;wait 2;" +
+			"tap STUNTS;tap Play;tap stage 1 button;wait 3;tap PLAY;wait 4;tap pause;tap RESTART;wait 4;trigger OutOfBounds Car;wait 6;" +
+			"tap Continue;tap GARAGE;wait 3;tap PLAY;wait 3;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 95;trigger EndTrigger Car;wait 2");
 		Assert.True(Queued(folder) > 0);
-		Assert.Empty(CollectServer.Events);
 
 		Engine.Run(40);
-		Assert.Equal(new[] { "GAME_START_END 1 0", "CUSTOM Access Options Settings", "MISSION 1 1 Long Jump Stunt", "MISSION 1 2 Long Jump Stunt Gold" },
-			Received());
+		string start = "MISSION 0 1 Long jump Stunt", abort = "MISSION 0 4 Long jump Stunt";
+		Assert.Equal(new[] { start, abort, "CUSTOM Access Options Main Menu", start, abort, start, start, "MISSION 0 3 Long jump Stunt", "CUSTOM Access Options Garage", start, "MISSION 0 2 Long jump Stunt Gold" },
+			Received().Where(e => e.StartsWith("MISSION") || e.StartsWith("CUSTOM Access")));
 		Assert.Equal(0, Queued(folder));
 	}
 
@@ -99,18 +100,40 @@ public class AnalyticsTests
 		Assert.Equal(0, Queued(folder));
 	}
 
+	/// <summary>
+	/// The stunt select page's offer (ssl), then the stunt's level-pass offers while the stage has
+	/// no gold: at the start (lst), after a try short of bronze (mif) and after a medal (mis). OK
+	/// takes the pass's price and wins the gold.
+	/// </summary>
 	[Fact]
-	public void J25_AStuntSelectOfferShowsItsRewardAndGrantsIt()
+	public void J25_OffersAtTheStuntSelectAndInTheStuntAreShownAndGranted()
 	{
 		string folder = ToMainMenu();
+		foreach (string scenario in new[] { "lst", "mif", "mis" })
+		{
+			EngageServer.SetOffer(scenario, new Hashtable { { "kind", "LEVEL_PASS" }, { "currency", "PERMITS" }, { "amount", 1 }, { "title", "Pass " + scenario },
+				{ "message", "Take the gold" }, { "engagement_id", 8 }, { "message_id", 4 } });
+		}
 		int permits = PlayerProgress.GetRacePermits();
 		OpenStuntsWithOffer("REWARD", "PERMITS", 0);
 		Assert.True(Shows("OFFER") && Shows("JUST FOR YOU") && Shows("x5"));
-
 		Tap("OK");
 		Assert.False(Shows("OFFER"));
 		Assert.Equal(permits + 5, PlayerProgress.GetRacePermits());
-		Assert.Contains("PP.Permits\t" + (permits + 5), File.ReadAllText(Path.Combine(folder, "playerprefs.txt")));
+
+		TestGame.Do("tap Play;tap stage 1 button;wait 1");
+		Assert.True(Shows("PASS LST") && Shows("TAKE THE GOLD"));
+		TestGame.Do("tap back;wait 12;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 65;trigger EndTrigger Car;wait 12");
+		Assert.True(Shows("PASS MIF"));
+		TestGame.Do("tap back;wait 1;tap play again;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 75;trigger EndTrigger Car;wait 12");
+		Assert.True(Shows("PASS MIS"));
+		permits = PlayerProgress.GetRacePermits();
+		Tap("OK");
+		Assert.True(Shows("Level pass used"));
+		Assert.Equal(4000, PlayerProgress.GetCurrentPersonalBest(0, 0));
+		string prefs = File.ReadAllText(Path.Combine(folder, "playerprefs.txt"));
+		Assert.Contains("PP.Permits\t" + (permits - 1) + "\n", prefs);
+		Assert.Contains("PP.Best\t4000%2C", prefs);
 	}
 
 	[Fact]
@@ -147,25 +170,24 @@ public class AnalyticsTests
 	}
 
 	[Fact]
-	public void J19_AfterAStuntTheNextHouseAdShowsUntilDismissed()
+	public void J19_ContinuingAfterAStuntShowsTheNextHouseAdForWhichTheConditionHolds()
 	{
 		ToMainMenu();
-		// What StuntUI's ContinueCoroutine does: AdMob has no ad, so a house ad.
-		Assert.False(ModalAd.instance.Show());
-		int ad = HardAds.GetANewAdToShow();
-		ModalAd.instance.SetUpHardAd(ad);
-		Assert.True(ModalAd.instance.ShowHardAd());
-		System.Action dismiss = null;
-		dismiss = () => { ModalAd.onDismiss -= dismiss; ModalAd.instance.HideHardAd(); };
-		ModalAd.onDismiss += dismiss;
-		Engine.Frame();
-		Assert.Equal(0, ad);
-		Assert.True(Shows("HardCodedAd_01.png") && Shows("Spin the wheel"));
+		// Slot 1 is for players without the doubler: this one has it.
+		PlayerProgress.SetStigDoubleOwned();
+		PlayerProgress.SetWhichHardAdToShow(1);
+		int fetched = StandIn.Recorded.Lines.Count(l => l == "flurry fetch ads results_banner");
+		TestGame.Do("tap STUNTS;tap Play;tap stage 1 button;wait 12;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 65;trigger EndTrigger Car;wait 12");
+		// The play asked Flurry for the results banner (there is none to show).
+		Assert.Equal(fetched + 1, StandIn.Recorded.Lines.Count(l => l == "flurry fetch ads results_banner"));
 
+		// AdMob has no ad, so the house ad.
+		Tap("Continue");
+		Assert.True(Shows("HardCodedAd_03.png") && Shows("Never wait again"));
 		Tap("dismiss");
-		Assert.False(ModalAd.isActiveModalAd);
-		Assert.False(Shows("Spin the wheel"));
-		Assert.Equal(1, PlayerProgress.GetWhichHardAdToShow());
+		Assert.False(ModalAd.isActiveModalAd || Shows("Never wait again"));
+		Assert.True(Shows("CHOOSE STAGE"));
+		Assert.Equal(3, PlayerProgress.GetWhichHardAdToShow());
 	}
 
 	[Fact]

@@ -94,7 +94,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void FriendChallengesSignInChallengeConcedeAndPlayAFriendsChallenge()
+	public void J31_FriendChallengesSignInChallengeConcedeBeatAndSetThroughTheStunt()
 	{
 		Start();
 		ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 1 }, { "CurrentStuntStage", 1 },
@@ -115,25 +115,41 @@ public class SocialTests
 		Assert.Equal((int)FriendChallengesMenuPage.FCDataState.PendingDeleteP1, Number(Between(Me, Alex), "state"));
 		Assert.False(Shows("Alex Racer"));
 
-		// Playing Jo's challenge opens its stunt (the track scene is not built yet).
+		// Jo's challenge through its track, beaten: its reward and the win; then, after the house
+		// ad, the same challenge sent back (player 2's move, state 9, the tallies from player 1's
+		// side) with the play's reward, and the challenges page again.
 		int coins = PlayerProgress.GetStigCoins();
 		int dollars = PlayerProgress.GetStigDollars();
 		Tap("fbc0/bg/button");
-		Assert.Equal(1, Game.comp.selectedFC);
-		Assert.Equal(Game.GameState.Stunt, Game.comp.GetGameState());
-
-		// The stunt's end when the challenge is beaten: its reward, the win, and the same challenge
-		// sent back (player 2's move, state 9); the server keeps the tallies from player 1's side.
-		RewardHandler.GiveRewards(RewardHandler.rewardFlags.R_BEATENFC);
-		FriendChallengesMenuPage.AddtoFCWins();
-		PlayerProgress.SetLastPlayResult(59000);
-		FriendChallengesMenuPage.SetFCLastChallenge();
-		data_structures.setChallengeDataForResend(9, 59000, FriendChallengesMenuPage.GetRawFCWins(), FriendChallengesMenuPage.GetRawFCLosses());
-		BroadcastManager.comp.QueueBroadcast(new UIBroadcast(UIBroadcast.Content.SendSameChallengeBack));
-		Engine.Run(3f);
-		Hashtable jo = Between(Jo, Me);
-		Assert.Equal(new[] { 9, 0, 1, 59000 }, new[] { "state", "wins", "losses", "LastAttempt" }.Select(k => Number(jo, k)));
+		TestGame.Do("wait 3;tap PLAY;wait 4;trigger EndTrigger Car;wait 12");
+		Assert.Equal("Track_TimeTrial", Engine.LoadedLevelName);
+		Assert.True(Shows("Goal beaten!") && Shows("Return challenge"));
 		Assert.Equal(new[] { coins + 50, dollars + 1 }, new[] { PlayerProgress.GetStigCoins(), PlayerProgress.GetStigDollars() });
+		Tap("Return challenge");
+		Tap("dismiss");
+		Engine.Run(3f);
+		Assert.True(Shows("CHALLENGED BY YOU TO") && Shows("Waiting for their move"));
+		Assert.Equal(new[] { 9, 0, 1, PlayerProgress.GetLastPlayResult() }, new[] { "state", "wins", "losses", "LastAttempt" }.Select(k => Number(Between(Jo, Me), k)));
+		Assert.Equal(coins + 50 + 25, PlayerProgress.GetStigCoins());
+
+		// Jo's next challenge, failed and conceded (a loss; the player chooses the stunt to set
+		// back), then a new challenge set from the garage and the track: its reward, and the
+		// challenge sent (Jo's move again).
+		ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 1 }, { "CurrentStuntStage", 1 }, { "CurrentThreshold", 200 } });
+		Tap("Refresh");
+		Engine.Run(5f);
+		Tap("fbc0/bg/button");
+		TestGame.Do("wait 3;tap PLAY;wait 4;collide Barrel Car;wait 6;tap Concede;tap OK;wait 3");
+		Assert.Equal(new[] { 7, 1, 0 }, new[] { "state", "wins", "losses" }.Select(k => Number(Between(Jo, Me), k)));
+		coins = PlayerProgress.GetStigCoins();
+		TestGame.Do("tap Play;tap stage 1 button;wait 3");
+		Assert.True(Shows("SET A TARGET FOR YOUR FRIEND"));
+		TestGame.Do("tap PLAY;wait 3;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 95;trigger EndTrigger Car;wait 12");
+		Assert.True(Shows("Challenge set! You earn 25 gold nuts"));
+		TestGame.Do("tap SET CHALLENGE;wait 3");
+		Assert.True(Shows("Just jump 45.00 metres in"));
+		Assert.Equal(new[] { 9, 0, 4500 }, new[] { "state", "CurrentStuntNum", "CurrentThreshold" }.Select(k => Number(Between(Jo, Me), k)));
+		Assert.Equal(coins + 25, PlayerProgress.GetStigCoins());
 	}
 
 	[Fact]
@@ -165,35 +181,28 @@ public class SocialTests
 		}
 	}
 
+	/// <summary>
+	/// The stunt's end took the snapshot: Facebook gets it with the text.
+	/// </summary>
 	[Fact]
-	public void PostingAStuntResultSendsItAndPaysTheReward()
+	public void J18_TheEndOfAStuntPostsTheResultAndPaysTheReward()
 	{
 		Start();
-		// The stunt's end screen (StuntCommon and StuntUI), until the stunt scenes are built.
-		Engine.RegisterScene("StuntEnd", () =>
-		{
-			SceneBuilder b = new SceneBuilder();
-			b.Add("StuntCommon", typeof(StuntCommon), typeof(InStuntUI), typeof(InStuntHud), typeof(StartLights), typeof(InStuntScoreboard), typeof(ScoreboardController));
-			b.Add<StuntUI>();
-			b.Fill();
-		});
-		Application.LoadLevelAdditiveAsync("StuntEnd");
-		Engine.Run(1f);
-		RewardHandler.GiveRewards(RewardHandler.rewardFlags.R_NOVICEBRONZEBEATEN);
-		SocialSnapshotCamera.instance.TakeSnapshot(null, null);
-		StuntCommon.comp.inStuntUI.facebookButtonHidden = false;
-		StuntCommon.comp.inStuntUI.Show();
-		Engine.Run(1f);
+		TestGame.Do("tap STUNTS;tap Play;tap stage 1 button;wait 12;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 75;trigger EndTrigger Car;wait 12");
+		Assert.True(Shows("Bronze medal!"));
 		int coins = PlayerProgress.GetStigCoins();
 		int sent = StandIn.Recorded.Lines.Count;
 
 		Tap("facebook");
 		Assert.True(Shows("POST TO FACEBOOK") && Shows("+5"));
 		Tap("OK");
+		Tap("twitter");
+		Tap("OK");
 		Engine.Run(5f);
-		Assert.Equal(coins + 5, PlayerProgress.GetStigCoins());
-		Assert.StartsWith("facebook image: " + SocialHelper.GetTextToPostOnFacebook(), Sent(sent).Single());
-		Assert.True(File.Exists(SocialSnapshotCamera.instance.fullPathToImage));
+		Assert.Equal(coins + 5 + 5, PlayerProgress.GetStigCoins());
+		Assert.Equal(new[] { "facebook image: " + SocialHelper.GetTextToPostOnFacebook(), "twitter post by Sam Driver: " + SocialHelper.GetTextToPostOnTwitter() },
+			Sent(sent).Select(l => l.Split(" [")[0]));
+		Assert.False(Shows("facebook") || Shows("twitter"));
 	}
 
 	[Fact]

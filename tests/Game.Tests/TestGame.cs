@@ -25,6 +25,15 @@ public static class TestGame
 		return folder;
 	}
 
+	/// <summary>Host commands, as typed at the start program, ';' between them.</summary>
+	public static void Do(string commands)
+	{
+		foreach (string command in commands.Split(';'))
+		{
+			Xunit.Assert.Empty(Host.Commands.Run(command));
+		}
+	}
+
 	/// <summary>The host's setup and scene 0; returns the data folder.</summary>
 	public static string Boot(string folder = null)
 	{
