@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_go; } }
         public Transform transform { get { return ReferenceEquals(m_go, null) ? null : m_go.m_transform; } }
-        public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
-        public bool CompareTag(string tag) { return m_go.CompareTag(tag); }
 
         public T GetComponent<T>() { return (T)(object)Lookup.First(m_go, typeof(T)); }
         public Component GetComponent(Type type) { return Lookup.First(m_go, type); }
@@ -40,12 +38,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 
         // Engine state a clone must not inherit.
         internal virtual void ResetForClone(GameObject owner)
@@ -73,11 +65,6 @@ namespace UnityEngine
                 m_enabled = value;
                 Player.Sync(this);
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_enabled && !ReferenceEquals(m_go, null) && m_go.activeInHierarchy; }
         }
 
         internal override void ResetForClone(GameObject owner)

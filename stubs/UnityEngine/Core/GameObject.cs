@@ -10,7 +10,6 @@ namespace UnityEngine
         internal Transform m_transform;
         internal bool m_activeSelf = true;
         int m_layer;
-        string m_tag = "Untagged";
 
         public GameObject()
             : this("New Game Object") { }
@@ -34,8 +33,6 @@ namespace UnityEngine
         public Transform transform { get { return m_transform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get { return m_layer; } set { m_layer = value; } }
-        public string tag { get { return m_tag; } set { m_tag = value; } }
-        public bool CompareTag(string tag) { return m_tag == tag; }
 
         // Unity 4: the setter sets this object's own flag; the getter answers "active in hierarchy".
         public bool active
@@ -44,7 +41,6 @@ namespace UnityEngine
             set { SetActive(value); }
         }
 
-        public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy
         {
@@ -102,12 +98,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 
         // Legacy animation sampling: nothing is animated here.
         public void SampleAnimation(AnimationClip animation, float time) { }

@@ -123,8 +123,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
 
         public Transform Find(string name)
         {
@@ -165,7 +163,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
@@ -183,7 +180,5 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulerAngles) { m_localRotation = Quaternion.Normalize(m_localRotation * Quaternion.Euler(eulerAngles)); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 translation) { position = position + rotation * translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
     }
 }

@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public void SetStatic<T>(string fieldName, T val) { }
 
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
 
         public void Dispose() { }
 

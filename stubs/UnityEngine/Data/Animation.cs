@@ -13,14 +13,12 @@ namespace UnityEngine
         bool m_playing;
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public bool isPlaying { get { return m_playing; } }
 
         public bool Play() { m_playing = !Object.IsNull(clip); return m_playing; }
         public bool Play(string animation) { m_playing = true; return true; }
         public void Stop() { m_playing = false; }
         public void Stop(string name) { m_playing = false; }
-        public bool IsPlaying(string name) { return m_playing; }
     }
 
     public struct Keyframe

@@ -21,11 +21,8 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; }
         public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
         public bool isPlaying { get { return m_playing; } }
@@ -48,6 +45,5 @@ namespace UnityEngine
 
     public sealed class AudioDistortionFilter : Behaviour
     {
-        public float distortionLevel { get; set; } = 0.5f;
     }
 }

@@ -9,12 +9,7 @@ namespace UnityEngine
 
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
 
@@ -23,29 +18,6 @@ namespace UnityEngine
         {
             get { return m_aspect > 0f ? m_aspect : (float)Screen.width / Screen.height; }
             set { m_aspect = value; }
-        }
-
-        public void ResetAspect() { m_aspect = -1f; }
-
-        public void Render() { }
-
-        // The camera tagged MainCamera, else the first camera.
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (GameObject go in Engine.AllObjects)
-                {
-                    Camera c = go.GetComponent<Camera>();
-                    if (c != null && go.tag == "MainCamera")
-                    {
-                        return c;
-                    }
-                    first = first ?? c;
-                }
-                return first;
-            }
         }
     }
 
@@ -64,7 +36,6 @@ namespace UnityEngine
         public static bool fog { get; set; }
         public static Color fogColor { get; set; }
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static float fogDensity { get; set; }
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
     }
@@ -74,14 +45,9 @@ namespace UnityEngine
         public Material material { get; set; }
     }
 
-    public class GUIElement : Behaviour
-    {
-    }
-
-    public sealed class GUITexture : GUIElement
+    public sealed class GUITexture : Behaviour
     {
         public Texture texture { get; set; }
         public Color color { get; set; } = Color.gray;
-        public Rect pixelInset { get; set; }
     }
 }

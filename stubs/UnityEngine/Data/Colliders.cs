@@ -39,17 +39,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-    }
-
-    public class MeshCollider : Collider
-    {
-        public bool convex { get; set; }
-    }
-
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }

@@ -5,12 +5,8 @@ namespace UnityEngine
     {
         public bool emit { get; set; } = true;
         public bool enabled { get; set; } = true;
-        public float minEmission { get; set; }
-        public float maxEmission { get; set; }
-        public int particleCount { get { return 0; } }
 
         public void Emit() { }
 
-        public void ClearParticles() { }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public Vector3 centerOfMass { get; set; }
@@ -36,13 +35,10 @@ namespace UnityEngine
 
         public void AddTorque(float x, float y, float z) { }
 
-        public void AddRelativeForce(Vector3 force) { }
 
         public void Sleep() { }
 
-        public void WakeUp() { }
 
-        public bool IsSleeping() { return false; }
     }
 
     public sealed class PhysicMaterial : Object
@@ -54,9 +50,6 @@ namespace UnityEngine
             this.name = name;
         }
 
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 
     public static class Physics

@@ -7,9 +7,6 @@ namespace UnityEngine
         public Material material { get; set; }
         public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get; set; } = new Material[0];
-        public bool castShadows { get; set; }
-        public bool receiveShadows { get; set; }
-        public bool isVisible { get { return enabled && !ReferenceEquals(gameObject, null) && gameObject.activeInHierarchy; } }
     }
 
     public class MeshRenderer : Renderer
@@ -47,11 +44,7 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
-        public void SetColor(string propertyName, Color c) { }
 
-        public void SetTexture(string propertyName, Texture t) { }
     }
 }

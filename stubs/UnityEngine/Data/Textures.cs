@@ -32,9 +32,7 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps) { }
 
-        public void SetPixel(int x, int y, Color color) { }
 
-        public Color GetPixel(int x, int y) { return Color.clear; }
 
         public bool LoadImage(byte[] data)
         {

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public float spring;
         public float damper;
-        public float targetPosition;
     }
 
     public struct WheelFrictionCurve
@@ -23,8 +22,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float force { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
     }
 
     public class WheelCollider : Collider
@@ -39,7 +36,6 @@ namespace UnityEngine
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
         public Vector3 center { get; set; }
-        public bool isGrounded { get { return false; } }
         public float rpm { get { return 0f; } }
 
         // No ground without a physics engine.

@@ -41,7 +41,6 @@ namespace UnityEngine
             GameObject dst = new GameObject(src.name);
             dst.m_activeSelf = src.m_activeSelf;
             dst.layer = src.layer;
-            dst.tag = src.tag;
             map[src] = dst;
             Transform st = src.m_transform;
             Transform dt = dst.m_transform;

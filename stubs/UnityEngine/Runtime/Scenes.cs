@@ -18,9 +18,6 @@ namespace UnityEngine
         }
 
         internal static string LoadedName = string.Empty;
-        internal static int LoadedIndex = -1;
-        internal static int Count { get { return s_scenes.Count; } }
-        internal static bool IsLoading { get { return s_pending != null; } }
 
         internal static void Register(string name, Action build)
         {
@@ -101,7 +98,6 @@ namespace UnityEngine
             }
             Player.DestroyScene(false);
             LoadedName = name;
-            LoadedIndex = i;
             Build(s_scenes[i].Value);
         }
 
@@ -134,7 +130,6 @@ namespace UnityEngine
             s_additive.Clear();
             s_pending = null;
             LoadedName = string.Empty;
-            LoadedIndex = -1;
         }
     }
 }

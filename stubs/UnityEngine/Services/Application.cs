@@ -7,15 +7,10 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static bool genuine { get { return true; } }
         public static bool genuineCheckAvailable { get { return true; } }
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
-        public static string unityVersion { get { return "4.6.0f1"; } }
 
         public static string persistentDataPath { get { return Folder("persistent"); } }
         public static string temporaryCachePath { get { return Folder("cache"); } }
@@ -27,10 +22,6 @@ namespace UnityEngine
             return path;
         }
 
-        public static string loadedLevelName { get { return Scenes.LoadedName; } }
-        public static int loadedLevel { get { return Scenes.LoadedIndex; } }
-        public static int levelCount { get { return Scenes.Count; } }
-        public static bool isLoadingLevel { get { return Scenes.IsLoading; } }
 
         // Takes effect at the end of the current frame.
         public static void LoadLevel(string name) { Scenes.Request(name); }

@@ -43,7 +43,6 @@ namespace UnityEngine
             }
         }
 
-        public Object mainAsset { get { return null; } }
 
         public bool Contains(string name) { return Find(name) != null; }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-        public static void Break() { }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
 

@@ -10,8 +10,6 @@ namespace UnityEngine
         internal static List<StandIn.GuiItem> s_last = new List<StandIn.GuiItem>();
         internal static readonly List<string> s_taps = new List<string>();
         internal static string s_text;
-        internal static int? s_selection;
-        internal static float? s_slider;
 
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }
@@ -35,22 +33,12 @@ namespace UnityEngine
 
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
         {
-            if (s_slider.HasValue)
-            {
-                value = Mathf.Clamp(s_slider.Value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
-                s_slider = null;
-            }
             Add("slider", position, value.ToString("0.###", CultureInfo.InvariantCulture));
             return value;
         }
 
         public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
         {
-            if (s_selection.HasValue)
-            {
-                selected = s_selection.Value;
-                s_selection = null;
-            }
             Add("grid", position, selected + " " + string.Join("|", texts ?? new string[0]));
             return selected;
         }
@@ -66,7 +54,6 @@ namespace UnityEngine
             return text;
         }
 
-        public static string TextField(Rect position, string text) { return TextArea(position, text); }
 
         public static void DrawTexture(Rect position, Texture image)
         {
@@ -96,8 +83,6 @@ namespace UnityEngine
             s_last = new List<StandIn.GuiItem>();
             s_taps.Clear();
             s_text = null;
-            s_selection = null;
-            s_slider = null;
         }
     }
 }

@@ -11,6 +11,5 @@ namespace UnityEngine
             return true;
         }
 
-        public static void Vibrate() { }
     }
 }

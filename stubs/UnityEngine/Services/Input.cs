@@ -43,13 +43,9 @@ namespace UnityEngine
 
         public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static int touchCount { get { return s_touches.Length; } }
-        public static Touch GetTouch(int index) { return s_touches[index]; }
-        public static bool multiTouchEnabled { get; set; } = true;
 
         // True during the one frame after the host pressed the key.
         public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
 
         // Start of a frame: what the host queued becomes this frame's input.
         internal static void BeginFrame()

@@ -60,7 +60,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        public static void UnloadUnusedAssets() { }
 
         static TextAsset LoadText(string path)
         {

@@ -15,10 +15,7 @@ namespace UnityEngine
 
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
-        public static float dpi { get { return 0f; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeRight;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
 
         public static Resolution currentResolution
         {

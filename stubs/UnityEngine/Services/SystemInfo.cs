@@ -33,10 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceModel { get { return "StandIn Phone"; } }
-        public static string deviceName { get { return "StandIn"; } }
-        public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
-        public static int systemMemorySize { get { return 1024; } }
 
         internal static void Reset() { s_id = null; }
     }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float fixedTime { get { return (float)s_fixedTime; } }
         public static float fixedDeltaTime { get { return s_fixedDeltaTime; } set { s_fixedDeltaTime = value; } }
         public static float realtimeSinceStartup { get { return (float)s_realtime; } }
-        public static float unscaledTime { get { return (float)s_realtime; } }
         public static int frameCount { get { return s_frameCount; } }
 
         public static float timeScale

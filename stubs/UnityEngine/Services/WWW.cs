@@ -80,12 +80,9 @@ namespace UnityEngine
         public string url { get { return m_url; } }
         public bool isDone { get { return m_done; } }
         public float progress { get { return m_done ? 1f : 0.5f; } }
-        public float uploadProgress { get { return m_done ? 1f : 0.5f; } }
         public string error { get { return m_error; } }
         public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
-        public int bytesDownloaded { get { return m_bytes == null ? 0 : m_bytes.Length; } }
         public string text { get { return m_bytes == null ? string.Empty : TextAsset.Decode(m_bytes); } }
-        public Dictionary<string, string> responseHeaders { get { return m_headers; } }
 
         // A placeholder texture of the image's size (PNG header), 8x8 otherwise.
         public Texture2D texture
@@ -111,7 +108,6 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) { return s == null ? null : HttpUtility.UrlEncode(s, Encoding.UTF8); }
-        public static string UnEscapeURL(string s) { return s == null ? null : HttpUtility.UrlDecode(s, Encoding.UTF8); }
 
         // Loads like any URL; a successful load marks (url, version) cached.
         public static WWW LoadFromCacheOrDownload(string url, int version)

@@ -69,7 +69,6 @@ namespace UnityEngine.StandIn
         }
 
         public static string LoadedLevelName { get { return Scenes.LoadedName; } }
-        public static bool IsBuildingScene { get { return Player.Building; } }
 
         // ---- frames ----
 
@@ -301,8 +300,6 @@ namespace UnityEngine.StandIn
 
         public static void TapGuiButton(string text) { GUI.s_taps.Add(text ?? string.Empty); }
         public static void SetGuiText(string text) { GUI.s_text = text; }
-        public static void SetGuiSelection(int index) { GUI.s_selection = index; }
-        public static void SetGuiSlider(float value) { GUI.s_slider = value; }
 
         // ---- physics events ----
 
