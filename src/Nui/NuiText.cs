@@ -236,15 +236,6 @@ public class NuiFlowingText : NuiTextBlock
 	}
 
 	public override Vector2 boxSize { get { return new Vector2(m_Width, blockHeight); } }
-
-	/// <summary>
-	/// Where a laid-out line starts, from the block's left edge, by the alignment.
-	/// </summary>
-	public float LineOffset(string line)
-	{
-		float free = m_Width - LineWidth(line);
-		return m_Alignment == Nui.Alignment.Left ? 0 : m_Alignment == Nui.Alignment.Center ? free * 0.5f : free;
-	}
 }
 
 /// <summary>

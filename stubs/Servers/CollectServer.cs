@@ -170,10 +170,5 @@ namespace Servers
 		{
 			get { lock (s_Lock) { return Files.List(Files.Load(FileName), "events"); } }
 		}
-
-		public static ArrayList UserIds
-		{
-			get { lock (s_Lock) { return Files.List(Files.Load(FileName), "user_ids"); } }
-		}
 	}
 }
