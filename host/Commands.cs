@@ -55,10 +55,7 @@ namespace Host
                     {
                         // A tap at a point of the screen as the print gives it (Nui units from the centre).
                         Vector2 at = new Vector2(Number(words[1]) + Start.ScreenWidth / 2, Number(words[2]) + Start.ScreenHeight / 2);
-                        Engine.SetTouches(new Touch(1, at, Vector2.zero, TouchPhase.Began));
-                        Engine.Frame();
-                        Engine.SetTouches(new Touch(1, at, Vector2.zero, TouchPhase.Ended));
-                        Engine.Frame();
+                        NuiScreen.DragAt(at, 0, 0, 0);
                         Engine.Run(0.1f);
                         return Empty;
                     }

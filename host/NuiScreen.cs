@@ -55,6 +55,16 @@ namespace Host
 			{
 				return false;
 			}
+			DragAt(start, dxPixels, dyPixels, frames);
+			return true;
+		}
+
+		/// <summary>
+		/// A finger put on the screen pixel (origin bottom-left), moved by the pixels over the
+		/// frames, and lifted.
+		/// </summary>
+		public static void DragAt(Vector2 start, float dxPixels, float dyPixels, int frames)
+		{
 			Vector2 step = frames > 0 ? new Vector2(dxPixels, dyPixels) / frames : Vector2.zero;
 			Vector2 at = start;
 			Engine.SetTouches(new Touch(Finger, at, Vector2.zero, TouchPhase.Began));
@@ -67,7 +77,6 @@ namespace Host
 			}
 			Engine.SetTouches(new Touch(Finger, at, Vector2.zero, TouchPhase.Ended));
 			Engine.Frame();
-			return true;
 		}
 
 		/// <summary>
