@@ -58,8 +58,9 @@ namespace Host
         static void BuildParts(string[] ids)
         {
             SceneBuilder b = new SceneBuilder();
-            // Each bit's locator: where a thrower's projectile sits, for one.
-            b.Size<CarAddOnBit>("m_Locators", 1);
+            // Each bit's locator: where a thrower's projectile sits, for one; and the moving pieces
+            // that Car moves for the animated add-ons (up to four, for the swamp boat).
+            b.Size<CarAddOnBit>("m_Locators", 1).Size<CarAddOnBit>("m_Children", 4);
             foreach (string id in ids)
             {
                 CarPartData.carpartType type = CarPartData.FindTypefromIDString(id);

@@ -570,6 +570,9 @@ public class GarageBackend : MonoBehaviour
             case CarPartData.carpartType.T_Engine:
                 index = PlayerProgress.WhichEngineSelected[vehClassAsInt, stunt];
                 break;
+            case CarPartData.carpartType.T_Gearbox:
+                index = PlayerProgress.WhichGearboxSelected[vehClassAsInt, stunt];
+                break;
             case CarPartData.carpartType.T_Tyres:
                 index = PlayerProgress.WhichTyresSelected[vehClassAsInt, stunt];
                 break;
@@ -588,7 +591,6 @@ public class GarageBackend : MonoBehaviour
             case CarPartData.carpartType.T_Roof:
                 index = PlayerProgress.WhichRoofSelected[vehClassAsInt, stunt];
                 break;
-            // Any part type without a case here reports index 0.
             default:
                 index = 0;
                 break;
@@ -626,6 +628,14 @@ public class GarageBackend : MonoBehaviour
                     m_GoalPartSet.engine = index;
 
                     FriendChallengesMenuPage.SetEngineSelected(index);
+                }
+                if (partType == CarPartData.carpartType.T_Gearbox)
+                {
+
+                    m_GoalParts[CarPartData.carpartType.T_Gearbox] = index;
+                    m_GoalPartSet.gearbox = index;
+
+                    FriendChallengesMenuPage.SetGearboxSelected(index);
                 }
                 if (partType == CarPartData.carpartType.T_Tyres)
                 {
@@ -719,6 +729,10 @@ public class GarageBackend : MonoBehaviour
                 if (partType == CarPartData.carpartType.T_Engine)
                 {
                     PlayerProgress.WhichEngineSelected[vehClassAsInt, stunt] = index;
+                }
+                if (partType == CarPartData.carpartType.T_Gearbox)
+                {
+                    PlayerProgress.WhichGearboxSelected[vehClassAsInt, stunt] = index;
                 }
                 if (partType == CarPartData.carpartType.T_Tyres)
                 {

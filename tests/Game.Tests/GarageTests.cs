@@ -104,7 +104,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void J11_PropertyHelpTheCollectionAndTheUpgradeLessonEachOpenTheirPopup()
+	public void J11_PropertyHelpAndTheCollectionEachOpenTheirPopup()
 	{
 		ToGarage();
 		Tap("element 5/icon");
@@ -113,18 +113,38 @@ public class GarageTests
 		Buy(0, "300");
 		Assert.True(Shows("BUBBLE CAR / Acquired"));
 		Assert.True(Shows("2/15"));
-		Tap("back");
+	}
 
-		// After a try at the first stunt's expert stage a sports car's engine upgrade is a lesson.
-		Game.comp.selectedChallenge = 2;
-		Game.comp.selectedCar = 1;
-		BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.ExitToGarage));
-		Engine.Run(2);
+	[Fact]
+	public void AFailedTryAtTheExpertStageInTheSportsCarLeadsToTheUpgradeLesson()
+	{
+		TestGame.ToMainMenu();
+		PlayerProgress.SetCurrentPersonalBest(0, 0, 2500, true);
+		PlayerProgress.SetCurrentPersonalBest(0, 1, 3500, true);
+		NuiScreen.Tap("back");
+		Engine.Run(0.5f);
+		Tap("STUNTS");
+		Tap("Play");
+		Assert.True(Shows("Sports"));
+		TestGame.Do("tap stage 3 button;wait 12;tap PLAY;wait 4;trigger OutOfBounds Car;wait 6;tap Continue;wait 2;tap GARAGE;wait 2");
 		Tap("Upgrade");
 		Tap("buy button");
 		Assert.True(Shows("Part upgraded!"));
 		Tap("OK");
 		Assert.True(Shows("Watch how the vehicle properties change."));
+	}
+
+	[Fact]
+	public void ABoughtGearboxIsFittedAndUseFitsTheOtherAgain()
+	{
+		ToGarage();
+		Buy(2, "300");
+		Assert.Equal("ID_compactclose", GarageBackend.comp.currentPartDataSet.gearboxData.IDstring);
+		Assert.True(Shows("108"));
+		Tap("Use");
+		Assert.Equal("ID_compactmanual", GarageBackend.comp.currentPartDataSet.gearboxData.IDstring);
+		Assert.True(Shows("104"));
+		Assert.Equal(0, PlayerProgress.WhichGearboxSelected[0, 0]);
 	}
 
 	[Fact]
