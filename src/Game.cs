@@ -290,6 +290,16 @@ public class Game : MonoBehaviour, IBroadcastListener
 		// The level changes at the end of this frame; its objects start on the next.
 		int fc = selectedFC;
 		Application.LoadLevel(scene);
+		// On a track the stunt state starts once its ChallengeManager has activated a challenge, as
+		// the stunt starts: Car's stunt-state code reads it.
+		if (state == GameState.Stunt)
+		{
+			yield return null;
+			while (ChallengeManager.comp == null || ChallengeManager.comp.currentChallenge == null)
+			{
+				yield return null;
+			}
+		}
 		m_GameState = state;
 		yield return null;
 		yield return null;

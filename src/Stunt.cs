@@ -377,6 +377,7 @@ public class Stunt :
         {
             BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.Start));
             state = State.Start;
+            SpendPermit();
         }
         else if (m_State == State.Start)
         {
@@ -404,12 +405,6 @@ public class Stunt :
             StuntHUD.ZeroStartLights();
             BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.Play));
             state = State.Playing;
-            // Every play, a restart too, spends a permit where one is needed (the HUD shows it
-            // going as the lights start).
-            if (PlayerProgress.IsPermitNeeded(Game.comp.selectedStunt, Game.comp.selectedChallenge) && PlayerProgress.GetRacePermits() > 0)
-            {
-                RewardHandler.TakePermits(1);
-            }
 
             if (Game.comp.IsPlayingGoal())
             {
@@ -476,9 +471,22 @@ public class Stunt :
         }
 
         BroadcastManager.comp.QueueBroadcast(new StuntBroadcast(StuntBroadcast.Content.Restart));
+        SpendPermit();
         // Setting Play makes the next Update reset the lights again and send the Play broadcast
         // and the analytics start a second time.
         state = State.Play;
+    }
+
+    /// <summary>
+    /// The start and each restart spend a permit where one is needed and the player has one (the
+    /// HUD shows it going as the lights start).
+    /// </summary>
+    void SpendPermit()
+    {
+        if (PlayerProgress.IsPermitNeeded(Game.comp.selectedStunt, Game.comp.selectedChallenge) && PlayerProgress.GetRacePermits() > 0)
+        {
+            RewardHandler.TakePermits(1);
+        }
     }
 
     /// <summary>

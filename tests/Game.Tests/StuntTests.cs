@@ -52,10 +52,12 @@ public class StuntTests
 		NuiScreen.Tap("back");
 		Do("tap STUNTS;tap Play;tap stage 1 button;wait 12");
 		Assert.Equal("Track_LongJump", Engine.LoadedLevelName);
-		Assert.True(Shows("NOVICE TARGET: 20.00 METRES"));
+		// The permit is spent as the stunt starts; the HUD shows it going as the lights start.
+		Assert.True(Shows("NOVICE TARGET: 20.00 METRES") && Shows("x5"));
+		Assert.Equal(1, PlayerProgress.GetTotalRacePermitsUsed());
 		Do("tap PLAY;wait 4");
 		Assert.True(StuntHUD.GetStartLightStage() >= 3);
-		Assert.Equal(1, PlayerProgress.GetTotalRacePermitsUsed());
+		Assert.True(Shows("x4"));
 		Assert.True(Shows("accelerator"));
 
 		Do("place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 80;wait 0.5");
@@ -131,7 +133,10 @@ public class StuntTests
 	[Fact]
 	public void J14_PauseRestartsAsAFailAndLeavesForTheGarageOrTheMenu()
 	{
-		ToStunt(0, 1, 0);
+		ToStunt(0, 0, 0);
+		int exceptions = 0;
+		System.Action<string> count = line => exceptions += line.StartsWith("Exception") ? 1 : 0;
+		Engine.Log += count;
 		Do("tap PLAY;wait 4;tap pause");
 		Assert.True(Stunt.comp.isPaused);
 		Assert.Equal(0f, UnityEngine.Time.timeScale);
@@ -145,10 +150,13 @@ public class StuntTests
 		Assert.True(Shows("RETURN TO THE GARAGE?"));
 		Do("tap back");
 		Assert.True(Shows("RESTART"));
-		Do("tap GARAGE;tap OK;wait 2");
+		// The car's intro drive timer runs on in the garage; the track's stunt state meets its challenge.
+		Do("tap GARAGE;tap OK;wait 25");
 		Assert.Equal(Game.GarageScene, Engine.LoadedLevelName);
 		Do("tap PLAY;wait 2");
 		Assert.Equal("Track_LongJump", Engine.LoadedLevelName);
+		Engine.Log -= count;
+		Assert.Equal(0, exceptions);
 		Do("tap PLAY;wait 4;tap pause;tap MAIN MENU;tap OK;wait 2");
 		Assert.Equal(Game.FrontEndScene, Engine.LoadedLevelName);
 		Assert.Equal(1f, UnityEngine.Time.timeScale);
