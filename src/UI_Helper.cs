@@ -11,7 +11,8 @@ public static class UI_Helper
 {
 	/// <summary>
 	/// Formats the package for a row before its play button's broadcast, e.g.
-	/// challenge_formatter.formatCreateChallengePackage; called with the row index.
+	/// challenge_formatter.formatCreateChallengePackage; called with the index in
+	/// data_structures.CompleteFriendsData of the row's friend (rows count TGSSR_friend_ids).
 	/// </summary>
 	public static FormatFunction _formatFunction;
 
@@ -178,7 +179,7 @@ public static class UI_Helper
 		data_structures.friend_selected = row;
 		if (_formatFunction != null)
 		{
-			_formatFunction(row);
+			_formatFunction(data_structures.CompleteFriendsData.FindIndex(f => f.id == System.Convert.ToUInt64(data_structures.TGSSR_friend_ids[row])));
 		}
 		Queue(UIBroadcast.Content.CreateAChallenge);
 		return true;

@@ -144,7 +144,7 @@ public class database_access : MonoBehaviour {
 		yield return www;
 		if (www.error == null) {
 			if(isSuccessful(www)) {
-				BroadcastManager.comp.QueueBroadcast( new UIBroadcast(UIBroadcast.Content.ChallengeAFriend) );
+				BroadcastManager.comp.QueueBroadcast( new UIBroadcast(UIBroadcast.Content.GetFriends) );
 			} else {
 				Generic_Error.error_text = www.text;
 				BroadcastManager.comp.QueueBroadcast( new UIBroadcast(UIBroadcast.Content.GenericError));

@@ -100,7 +100,7 @@ public class SocialTests
 		ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 1 }, { "CurrentStuntStage", 1 },
 			{ "CurrentThreshold", 60000 }, { "CurrentCoinsreward", 50 }, { "CurrentDollarsreward", 1 } });
 		SignIn();
-		Assert.True(Shows("No current challenges"));
+		Assert.True(Shows("Jo Banks") && Shows("CHALLENGES YOU TO"));
 
 		// A random player (the first without a challenge) and Jo's challenge, from the server.
 		Tap("Challenge a random player");
@@ -174,6 +174,41 @@ public class SocialTests
 			TapGui("Challenge Back");
 			Assert.Equal((int)data_structures.states.NEED_NEW_CHALLENGE, Number(Between(Jo, Me), "state"));
 			Assert.Contains("label waiting for Jo Banks", Engine.GuiLines);
+		}
+		finally
+		{
+			Engine.DebugBuild = false;
+		}
+	}
+
+	/// <summary>
+	/// A new player's first visit creates the player, then lists the friends who play as players.
+	/// </summary>
+	[Fact]
+	public void ANewPlayersFirstVisitListsTheFriendsWhoPlay()
+	{
+		Start();
+		SignIn();
+		Tap("fb friends button");
+		Assert.True(Shows("Alex Racer") && Shows("Set a challenge") && !Shows("Start playing"));
+	}
+
+	/// <summary>
+	/// The older screens' rows are the friends who play; Challenge on one challenges that friend,
+	/// not the one at the row's place in the name-sorted friend list (Alex, who does not play).
+	/// </summary>
+	[Fact]
+	public void OldChallengeScreensChallengeTheFriendOnTheRow()
+	{
+		Engine.DebugBuild = true;
+		try
+		{
+			string folder = Start();
+			File.WriteAllText(Path.Combine(folder, "challenge-server.json"), "{ \"players\": { \"" + Jo + "\": { \"friend_ids\": [ \"" + Me + "\" ] } } }");
+			TapGui("Start");
+			TapGui("Challenge Facebook Friend");
+			TapGui("Challenge");
+			Assert.Equal(new[] { Jo + "" }, ChallengeServer.Challenges.Cast<Hashtable>().Select(c => (string)c["friend_id"]));
 		}
 		finally
 		{
