@@ -1,10 +1,12 @@
 // Stands in for the leaderboard and ad SDKs: GameCircle (Amazon), the GameCenter data classes,
-// AdMob, LoopMe and FlurryAndroid. No ads to show and no leaderboard service: calls are recorded
-// in StandIn.Recorded, and no ad event is ever raised.
+// AdMob, LoopMe and FlurryAndroid. No leaderboard service and no AdMob ad: calls are recorded in
+// StandIn.Recorded. Flurry has an ad for each space that was fetched: the plugin says so on a later
+// frame, and a displayed ad shows among the host's native dialogs until its Close is pressed.
 using System;
+using System.Collections.Generic;
 using StandIn;
 
-#pragma warning disable 67 // events never raised: no ad to show
+#pragma warning disable 67 // AdMob's events never raised: no ad to show
 
 public enum GameCirclePopupLocation
 {
@@ -60,10 +62,36 @@ public enum FlurryAdPlacement
 
 public static class FlurryAndroid
 {
+	static readonly HashSet<string> s_Received = new HashSet<string>();
+
+	/// <summary>An ad was received for the space named (the native side's answer to a fetch).</summary>
+	public static event Action<string> adReceivedForSpace;
+
 	public static void onStartSession(string apiKey, bool initializeAds, bool enableTestAds) { Recorded.Add("flurry session start"); }
 	public static void onEndSession() { Recorded.Add("flurry session end"); }
-	public static void fetchAdsForSpace(string adSpace, FlurryAdPlacement adSize) { Recorded.Add("flurry fetch ads {0}", adSpace); }
-	public static bool checkIfAdIsAvailable(string adSpace, FlurryAdPlacement adSize, long timeout) { return false; }
-	public static void displayAd(string adSpace, FlurryAdPlacement adSize, long timeout) { Recorded.Add("flurry display ad {0}: none to show", adSpace); }
+
+	public static void fetchAdsForSpace(string adSpace, FlurryAdPlacement adSize)
+	{
+		Recorded.Add("flurry fetch ads {0}", adSpace);
+		Plugin.Later(() =>
+		{
+			s_Received.Add(adSpace);
+			if (adReceivedForSpace != null) adReceivedForSpace(adSpace);
+		});
+	}
+
+	public static bool checkIfAdIsAvailable(string adSpace, FlurryAdPlacement adSize, long timeout) { return s_Received.Contains(adSpace); }
+
+	public static void displayAd(string adSpace, FlurryAdPlacement adSize, long timeout)
+	{
+		if (!s_Received.Contains(adSpace))
+		{
+			Recorded.Add("flurry display ad {0}: none to show", adSpace);
+			return;
+		}
+		Recorded.Add("flurry display ad {0}", adSpace);
+		NativeDialogs.Show("ad", "Flurry ad", "the advertiser's video for " + adSpace, new string[] { "Close" }, button => { });
+	}
+
 	public static void removeAd(string adSpace) { Recorded.Add("flurry remove ad {0}", adSpace); }
 }

@@ -225,4 +225,26 @@ public class AnalyticsTests
 		Engine.Run(2);
 		Assert.Equal(PlayerProgress.GetMaxRacePermits() + 2, PlayerProgress.GetRacePermits());
 	}
+
+	// The reward ad: offered on the permits' GET MORE once Flurry has one, with fewer than 3 permits and ads on.
+	[Theory]
+	[InlineData(2, 1, true)]
+	[InlineData(3, 1, false)]
+	[InlineData(2, 0, false)]
+	public void J37_TheRewardAdIsOfferedWithFewPermitsAndAdsOn(int permits, int ads, bool offered)
+	{
+		string folder = TestGame.NewDataFolder();
+		Directory.CreateDirectory(Path.Combine(folder, "Resources"));
+		string config = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "config.txt"));
+		File.WriteAllText(Path.Combine(folder, "Resources", "config.txt"), config.Replace("FlurryAds\t1", "FlurryAds\t" + ads));
+		ToMainMenu(folder);
+		PlayerProgress.SetRacePermits(permits);
+		TestGame.Do("tap GET MORE;tap OK;wait 1");
+		Assert.Equal(offered, Shows("FREE PERMITS"));
+		if (offered)
+		{
+			TestGame.Do("tap okbutton;tap OK");
+			Assert.Contains("[ad] Flurry ad: the advertiser's video for reward_2_free_permits [Close]", StandIn.NativeDialogs.Open);
+		}
+	}
 }
