@@ -1,5 +1,6 @@
 // The start's record of what happened on the phone between two screen prints: the game's log,
-// objects switched on and off, scene loads.
+// objects switched on and off, scene loads, the music that starts, and what the plugin stand-ins
+// were asked to send out.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -14,6 +15,8 @@ namespace Host
         static string s_Scene;
         static string s_LastLine;
         static int s_Repeats;
+        static int s_Recorded;
+        static string s_Music;
 
         public static void Attach()
         {
@@ -24,6 +27,11 @@ namespace Host
         /// <summary>The events since the last call.</summary>
         public static List<string> Take()
         {
+            // What the plugins were asked to send out (posts, requests, purchases, ad calls), after the log.
+            for (; s_Recorded < StandIn.Recorded.Lines.Count; s_Recorded++)
+            {
+                Add("plugin: " + StandIn.Recorded.Lines[s_Recorded]);
+            }
             Flush();
             List<string> events = new List<string>(s_Events);
             s_Events.Clear();
@@ -69,6 +77,13 @@ namespace Host
                 Add("[" + Path(go) + " off at " + Time.time.ToString("F2") + " s]");
             }
             s_Active = active;
+            // The music player's track while its audio source plays.
+            string music = MusicPlayer.comp != null && MusicPlayer.comp.GetComponent<AudioSource>().isPlaying ? MusicPlayer.comp.currentTrack.ToString() : null;
+            if (music != s_Music && music != null)
+            {
+                Add("[music " + music + " starts at " + Time.time.ToString("F2") + " s]");
+            }
+            s_Music = music;
         }
 
         static string Path(GameObject go)

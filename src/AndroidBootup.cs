@@ -52,6 +52,8 @@ public class AndroidBootup : MonoBehaviour
         Debug.Log("AndroidBootup Awake Called time since last boot = " + AndroidUtils.getTimeSinceLastBoot());
         if (AndroidUtils.getTimeSinceLastBoot() > 0d && AndroidUtils.getTimeSinceLastBoot() < 10d)
             AndroidUtils.saveHasRebootedToPreferences();
+        else
+            AndroidUtils.clearHasRebootedFromPreferences();
 	}
 	
 	private void Start ()

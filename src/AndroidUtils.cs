@@ -19,7 +19,7 @@ public static class AndroidUtils
 	public static readonly bool includecalltoactioncode = true;
 	public static readonly bool useStigRecommends = true;
 
-	public static readonly string bundleName = "com.example.carstunts.free";
+	public static readonly string bundleName = "com.dravevia.tgssr";
 	public static readonly string bundleVersionNum = "1.0.0";
 	public static readonly int bundleVersionCode = 1;
 	public static readonly int obbversion = 1;
@@ -61,6 +61,15 @@ public static class AndroidUtils
 	public static void saveHasRebootedToPreferences()
 	{
 		PlayerPrefs.SetInt(RebootedKey, 1);
+	}
+
+	/// <summary>
+	/// A start that is not a quick restart clears the flag, so that it lasts only for the boot
+	/// that set it.
+	/// </summary>
+	public static void clearHasRebootedFromPreferences()
+	{
+		PlayerPrefs.SetInt(RebootedKey, 0);
 	}
 
 	public static int getRebootState()

@@ -8,7 +8,7 @@ using StandIn;
 
 public static class GooglePlayDownloader
 {
-	const string PackageName = "com.example.carstunts";
+	const string PackageName = "com.dravevia.tgssr";
 
 	static int s_ObbVersion;
 #pragma warning disable 414 // the key and the verdict are kept, never read

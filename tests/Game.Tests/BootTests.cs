@@ -4,7 +4,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J1: the phone's boot, from scene 0 through the splash to "Main".
+/// J1: the phone's boot, from scene 0 through the splash to "Main"; what the start does once there,
+/// and the host's screen print.
 /// </summary>
 public class BootTests
 {
@@ -27,5 +28,38 @@ public class BootTests
 		string prefs = File.ReadAllText(Path.Combine(folder, "playerprefs.txt"));
 		Assert.Contains("AndroidUtils.LoadingState\t0", prefs);
 		Assert.Contains("AndroidUtils.SystemTime", prefs);
+	}
+
+	// A start within seconds of the last boot skips the movie; the flag lasts only for that boot.
+	[Fact]
+	public void AQuickRestartSkipsTheMovieOnce()
+	{
+		string folder = TestGame.ToMainMenu();
+		TestGame.ToMainMenu(folder);
+		Assert.Empty(Engine.MoviesPlayed);
+		UnityEngine.PlayerPrefs.SetString("AndroidUtils.SystemTime", "0");
+		TestGame.ToMainMenu(folder);
+		Assert.NotEmpty(Engine.MoviesPlayed);
+	}
+
+	[Fact]
+	public void PushNotificationsSetTheirCredentialsWithTheAnalyticsUserIdAsAlias()
+	{
+		List<string> log = new List<string>();
+		Engine.Log += log.Add;
+		TestGame.ToMainMenu();
+		Engine.Log -= log.Add;
+		Assert.Contains("PushNotifications: Setting UA Credentials, appKey=YOUR_FREE_APP_KEY, alias=" + Analytics.instance.userId, log);
+	}
+
+	// The screen print tells the music that started and what the plugins were asked to send out.
+	[Fact]
+	public void TheScreenPrintShowsTheMusicAndThePluginCalls()
+	{
+		Host.ScreenRecord.Attach();
+		TestGame.ToMainMenu();
+		List<string> print = Host.Commands.Screen();
+		Assert.Contains(print, l => l.StartsWith("  [music Theme starts at "));
+		Assert.Contains("  plugin: flurry fetch ads results_banner", print);
 	}
 }
