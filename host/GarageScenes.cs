@@ -42,7 +42,7 @@ namespace Host
             b.Add("GarageCollectionPopup", typeof(GarageCollectionPopup), typeof(CollectionImageMap));
             b.Use<Garage, NewTopGarageMenuPage>("m_TopMenuPage")
                 .Size<GarageCollectionPopup>("m_ChassisRenderers", 3)
-                .Size<StuntImageLUT>("m_Material", 10);
+                .Size<StuntImageLUT>("m_Material", 13);
             b.Fill();
             // The part list scrolls by moving one camera, which all its scrolling renderers share.
             PartChooser chooser = b.Find<PartChooser>();

@@ -98,7 +98,7 @@ namespace Host
 					{
 						continue;
 					}
-					Vector2 screen = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre);
+					Vector2 screen = Spot(c);
 					List<NuiBaseControl> hits = NuiInput.ControlsAt(screen);
 					if (TakesTouchThere(c, hits))
 					{
@@ -164,8 +164,22 @@ namespace Host
 
 		static bool OnScreen(NuiBaseControl c)
 		{
-			Vector2 s = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre);
+			Vector2 s = Spot(c);
 			return Math.Abs(s.x) <= 1 && Math.Abs(s.y) <= 1;
+		}
+
+		/// <summary>
+		/// Where a finger goes on the control, in screen units (-1..1): its centre, or for one
+		/// that lies partly off the screen (a scrolling bar), the nearest point of it on the screen.
+		/// </summary>
+		static Vector2 Spot(NuiBaseControl c)
+		{
+			Vector2 centre = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre);
+			Vector2 low = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre - c.boxSize * 0.45f);
+			Vector2 high = NuiControlRenderer.WorldToScreen(c.controlRenderer, c.boxCentre + c.boxSize * 0.45f);
+			Vector2 from = new Vector2(Math.Max(low.x, -0.99f), Math.Max(low.y, -0.99f));
+			Vector2 to = new Vector2(Math.Min(high.x, 0.99f), Math.Min(high.y, 0.99f));
+			return from.x > to.x || from.y > to.y ? centre : new Vector2(Mathf.Clamp(centre.x, from.x, to.x), Mathf.Clamp(centre.y, from.y, to.y));
 		}
 
 		static bool IsLocked(NuiBaseControl c)

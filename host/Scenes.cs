@@ -150,7 +150,7 @@ namespace Host
                 .Use<FriendChallengesMenuPage, MoreMenuPage>("m_Previous")
                 .Use<StigStoreMenuPage, NewTopMenuPage>("m_Previous")
                 .Use<DebugMenuPage, NewTopMenuPage>("m_Previous")
-                .Size<StuntImageLUT>("m_Material", 10)
+                .Size<StuntImageLUT>("m_Material", 13)
                 .Size<NewStuntsMenuPage>("m_StuntImageRenderers", 4)
                 .Size<FriendChallengesMenuPage>("m_FBImageRenderers", 5)
                 .Size<FriendChallengesMenuPage>("m_StuntImageRenderers", 5)

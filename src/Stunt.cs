@@ -21,7 +21,7 @@ public class Stunt :
     }
 
     /// <summary>
-    /// Stunts known by index: LIVE is the live show's stunt, the last row of TG_Stunts.
+    /// Stunts known by index: LIVE is the live show's stunt, the canyon jump.
     /// </summary>
     public enum Id
     {

@@ -22,7 +22,8 @@ public class DataTests
 		Assert.Equal("0", Game.comp.textFiles.dataVersion);
 		Assert.True(Dravevia.ConfigHandler.KeyExists("timeBetweenRateThisAppPopUps"));
 		Assert.Equal("Play", Dravevia.TextHandler.GetString("playMess"));
-		Assert.Equal(10, StuntDataManager.GetTotalNumberOfStunts());
+		// The stunts that the medal totals count are all in the table.
+		Assert.Equal(StuntDataManager.GetTotalNumberOfAvailableStunts(), StuntDataManager.GetTotalNumberOfStunts());
 		Assert.Equal("Track_LongJump", StuntDataManager.GetScene(0));
 		Assert.Equal("ID_pickup", CarPartData.FindIDforCarPart(CarPartData.carpartType.T_Chassis, CarPartData.vehicleClasses.C_Utility, 0));
 		Assert.True(StuntCarPartDataManager.IsChassisTypeAllowed(StuntDataManager.GetScene(0), 0, 0));

@@ -59,6 +59,8 @@ public class MenuTests
 		Assert.True(Shows("Distance stunts"));
 		Tap("next");
 		Assert.True(Shows("The stunt screen"));
+		Tap("next");
+		Assert.True(Shows("Steering") && Shows("Tilt") && Shows("Touch") && Shows("Choose how you steer in Settings, Controls."));
 
 		Tap("play");
 		Assert.Equal(0, Game.comp.selectedGoal);
@@ -74,6 +76,10 @@ public class MenuTests
 		Assert.True(Shows("CAR FOOTBALL"));
 		Assert.False(StuntDataManager.IsStuntOpen(2, 0));
 		Assert.False(Host.NuiScreen.Tap("CAR FOOTBALL"));
+		// Stunt 3's pro bronze opens the last of the chain.
+		Assert.False(StuntDataManager.IsStuntOpen(12, 0));
+		PlayerProgress.SetCurrentPersonalBest(3, 3, 4000, true);
+		Assert.True(new uint[] { 2, 8, 10, 11, 12 }.All(stunt => StuntDataManager.IsStuntOpen(stunt, 0)));
 
 		Tap("Play");
 		Assert.Equal(0u, Game.comp.selectedStunt);
@@ -157,6 +163,11 @@ public class MenuTests
 		Assert.Empty(Goals.GetActiveGoals());
 		PlayerProgress.SetCurrentPersonalBest(4, 0, 600, true);
 		Assert.Equal(new[] { 2 }, Goals.GetActiveGoals());
+		for (int goal = 2; goal < 6; goal++)
+		{
+			PlayerProgress.SetHasBeatenGoal(goal);
+		}
+		Assert.Equal(new[] { 19 }, Goals.GetActiveGoals());
 	}
 
 	[Fact]

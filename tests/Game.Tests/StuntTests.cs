@@ -86,6 +86,7 @@ public class StuntTests
 	[InlineData(7u, 0u, 2u, "tap special;place Projectile 3 1 75;collide Projectile Ground", "35.00 METRES", 3500)]
 	[InlineData(7u, 0u, 2u, "trigger FoulTrigger Car", "FAILED", 0)]
 	[InlineData(8u, 0u, 2u, "tap special;place Projectile 0.5 1 60;collide Projectile Target", "0.50 METRES", 50)]
+	[InlineData(10u, 0u, 0u, "collide Cone1 Car;trigger EndTrigger Car", "Gold medal!", 500)]
 	[InlineData(9u, 0u, 0u, "place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 105;trigger EndTrigger Car", "55.00 METRES", 5500)]
 	public void J13a_i_EachKindIsMeasuredOrFailed(uint stunt, uint stage, uint car, string actions, string shown, int atLeast)
 	{
