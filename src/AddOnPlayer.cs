@@ -369,12 +369,18 @@ public class AddOnPlayer : CustomMonoBehaviour, IBroadcastListener
             
             if(message == true)
             {
-                m_State = States.Paused;
+                if(m_State != States.Idle)
+                {
+                    m_State = States.Paused;
+                }
             }
             else
             {
-                // Unpausing always goes to Waiting, whatever state was active before the pause.
-                m_State = States.Waiting;
+                // Unpausing goes to Waiting, unless still Idle before the first Play.
+                if(m_State != States.Idle)
+                {
+                    m_State = States.Waiting;
+                }
             }
         }
         
