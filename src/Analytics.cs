@@ -346,8 +346,8 @@ public class Analytics : GABehaviour
         // live ones. Each then picks between the Amazon key and the Google Play key.
         if (UnityEngine.Debug.isDebugBuild)
         {
-            logUrl = "http://dev.collect.renbezo.net";
-            engageUrl = "http://dev.engage.renbezo.net";
+            logUrl = "https://dev.collect.renbezo.net";
+            engageUrl = "https://dev.engage.renbezo.net";
 
             if (AndroidUtils.isAmazonBuild)
             {
@@ -360,8 +360,8 @@ public class Analytics : GABehaviour
         }
         else
         {
-            logUrl = "http://tgssr.collect.renbezo.net";
-            engageUrl = "http://tgssr.engage.renbezo.net";
+            logUrl = "https://tgssr.collect.renbezo.net";
+            engageUrl = "https://tgssr.engage.renbezo.net";
 
             if (AndroidUtils.isAmazonBuild)
             {
