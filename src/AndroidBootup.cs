@@ -210,7 +210,10 @@ public class AndroidBootup : MonoBehaviour
             info.m_OnDownloadedCB( info );
         }
 		
-        loadingState = (int)states.assetBundleReady;
+        if( info.m_WWW.error == null)
+        {
+            loadingState = (int)states.assetBundleReady;
+        }
 	}
 
     string getSetupString()
