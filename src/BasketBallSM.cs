@@ -101,7 +101,8 @@ public class BasketBallSM : StuntMechanismWithTriggers
 								// handled again on later frames.
 								col.disabled = true;
 								
-								bballobj = col.gameObject;
+								if(col.gameObject.name == "Basketball_A")
+									bballobj = col.gameObject;
 								// The ground check height sits 2 units below the first end
 								// trigger.
 								bballheighttrigger = m_EndTriggers[0].transform.position.y - 2f;
