@@ -52,7 +52,7 @@ public class CarAddOnBit : MonoBehaviour
 		get { return m_Children; }
 	}
 
-	private void Start()
+	private void Awake()
 	{
 		// get a handle to our CarAddOn
 		m_AddOn = transform.parent.GetComponent<CarAddOn>();
