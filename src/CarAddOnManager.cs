@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps detached add-ons by id; the single instance is published in Start, so add-ons that
-/// register earlier find comp null.
+/// Keeps detached add-ons by id; the single instance is published in Awake, so add-ons can
+/// register from their Start.
 /// </summary>
 public class CarAddOnManager : CustomMonoBehaviour
 {
@@ -18,10 +18,11 @@ public class CarAddOnManager : CustomMonoBehaviour
 
 	/// Events
 
-	protected virtual void Start()
+	protected override void Awake()
 	{
 		m_GameObject = gameObject;
 		m_Component = this;
+		base.Awake();
 	}
 
 	protected virtual void OnDestroy()
