@@ -48,7 +48,7 @@ public static class TextHandler
 			if(line.StartsWith("//"))
 				continue;
 			
-			string []entries = line.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			string []entries = line.Split(new char[] { '\t' }, StringSplitOptions.None);
 			
 			int size = entries.Length;
 			
