@@ -239,12 +239,13 @@ public class EndOfStuntPopupBox : PopupBox
 				num += num2;
 			}
 		}
-		// Resets to the default view: text cleared, buttons 0–2 shown, OK and new stunt hidden,
-		// headings and picture hidden. The branches below only override parts of this.
+		// Resets to the default view: text cleared, buttons 0 and 2 shown, button 1 shown unless
+		// flagged hidden, OK and new stunt hidden, headings and picture hidden. The branches below
+		// only override parts of this.
 		this.m_DescriptionText.text = string.Empty;
 		this.m_DescriptionText2.text = string.Empty;
 		((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = false;
-		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
+		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = this.m_SelectStageButtonHidden;
 		((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = false;
 		((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = true;
 		((NuiBaseControl)this.m_Buttons[4]).hiddenRecursive = true;
@@ -289,6 +290,7 @@ public class EndOfStuntPopupBox : PopupBox
 				this.m_DescriptionText2.text = Game.FixEasternWrappingText(this.m_DescriptionText2.text, width);
 			}
 			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
+			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
 			((NuiBaseControl)this.m_Buttons[1]).localPosition = new Vector2(x, -140f);
 			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
 			// Grants one permit if the player has none, so the player can still race after
