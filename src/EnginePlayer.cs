@@ -438,7 +438,10 @@ public class EnginePlayer : CustomMonoBehaviour, IBroadcastListener
 	
 	public static void TriggerExplosion()
 	{
-		triggerExplosion = true;
+		if (enableExplosion == true)
+		{
+			triggerExplosion = true;
+		}
 	}	
 
 	private void UpdateCollisions()
