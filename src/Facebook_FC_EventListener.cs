@@ -75,10 +75,12 @@ public class Facebook_FC_EventListener : MonoBehaviour {
     void GetFriendsSucceeded(List<FacebookFriend> list) {
         Dev.Log("FriendChallengesMenuPage.GetFriendsSucceeded: count={0}", list.Count);
 
-        // Only CompleteFriendsData is cleared; friends_names, friend_ids and friends_list keep
-        // their entries, so a second call with the same friends makes Add throw on a duplicate
-        // key.
+        // The friend records and the payload are cleared so each call rebuilds them from the
+        // current list.
         data_structures.CompleteFriendsData.Clear();
+        data_structures.friends_names.Clear();
+        data_structures.friend_ids.Clear();
+        data_structures.friends_list.Clear();
 
         foreach (var friend in list) {
             Dev.Log("{0}", friend);
@@ -93,8 +95,6 @@ public class Facebook_FC_EventListener : MonoBehaviour {
 			data_structures.CompleteFriendsData.Add(data);
         }
 
-        // Hashtable.Add throws if a key already exists, so this block runs once per session unless
-        // friends_list is emptied first.
         data_structures.friends_list.Add("player_id",data_structures.player_id);
 	    data_structures.friends_list.Add("version_number",10);
 	    data_structures.friends_list.Add("friend_ids",data_structures.friend_ids);
