@@ -931,9 +931,8 @@
 						
 						if(gotosetupchallenge)
 						{
-							// The picture is always taken from friendsData[0], not from the
-							// selected row.
-							whichFBpic = friendsData[0].picture;
+							// The picture is taken from the selected row.
+							whichFBpic = friendsData[panel.dataOffset].picture;
 							
 							ResetPanelPositions();
 							
@@ -1524,8 +1523,7 @@
 		
 		/// <summary>
 		/// In the friend list, datastart is a friendsData index and is mapped to a challenge number
-		/// to read the threshold. That number is then used directly as an fcdata index, which holds
-		/// only while fcdata keeps every challenge in server order.
+		/// to read the threshold from the fcdata entry that carries that challenge number.
 		/// </summary>
 		string GetStuntDescription(int datastart)
 		{
@@ -1533,7 +1531,7 @@
 			int datasrc = datastart;
 			if(FCMPState == RefreshState.ShowingFriends)
 			{
-				datasrc = friendsData[datastart].challengeNumber;
+				datasrc = fcdata.FindIndex(d => d.challengeNumber == friendsData[datastart].challengeNumber);
 			}
 			int threshold = fcdata[datasrc].CurrentThreshold;
 			string displayString = string.Empty;
@@ -1571,7 +1569,7 @@
 			}
 			if (FCMPState == RefreshState.ShowingFriends || FCMPState == RefreshState.FriendsUpdated )
 			{
-				int actualdatastart = friendsData[datastart].challengeNumber;
+				int actualdatastart = fcdata.FindIndex(d => d.challengeNumber == friendsData[datastart].challengeNumber);
 				whichstunt = fcdata[actualdatastart].CurrentStuntNum;
 			}
 			
