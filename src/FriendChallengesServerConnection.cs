@@ -62,6 +62,10 @@ public class FriendChallengesServerConnection : MonoBehaviour
 			
 			Dev.Log("{0}", results);
 			
+			Hashtable decode = (results.hashtableFromJson());
+			List<FCChallengeData> list = CreateList<FCChallengeData>(decode);
+			
+			completionHandler(null, list);
 		});
 	}
 	
