@@ -231,9 +231,9 @@ public class GarageBackend : MonoBehaviour
                 // With an unlocked garage, the challenge page is first seeded from the player's
                 // saved selection for this car and stunt. The GetFC* reads further down then pick
                 // those values up.
-                result = PlayerProgress.WhichChassisSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichChassisSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetChassisSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 // A part the player does not own reports level -1, which is stored as level 0.
                 if (resultlevel == -1) { resultlevel = 0; }
@@ -241,9 +241,9 @@ public class GarageBackend : MonoBehaviour
 
                 //engine
                 carpart = CarPartData.carpartType.T_Engine;
-                result = PlayerProgress.WhichEngineSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichEngineSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetEngineSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetEngineLevel(resultlevel);
@@ -251,9 +251,9 @@ public class GarageBackend : MonoBehaviour
 
                 //brakes
                 carpart = CarPartData.carpartType.T_Brakes;
-                result = PlayerProgress.WhichBrakesSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichBrakesSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetBrakesSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetBrakesLevel(resultlevel);
@@ -262,9 +262,9 @@ public class GarageBackend : MonoBehaviour
 
                 //tyres
                 carpart = CarPartData.carpartType.T_Tyres;
-                result = PlayerProgress.WhichTyresSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichTyresSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetTyresSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetTyresLevel(resultlevel);
@@ -273,9 +273,9 @@ public class GarageBackend : MonoBehaviour
 
                 //rear
                 carpart = CarPartData.carpartType.T_Rear;
-                result = PlayerProgress.WhichRearSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichRearSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetRearSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetRearLevel(resultlevel);
@@ -284,9 +284,9 @@ public class GarageBackend : MonoBehaviour
 
                 //roof
                 carpart = CarPartData.carpartType.T_Roof;
-                result = PlayerProgress.WhichRoofSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichRoofSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetRoofSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetRoofLevel(resultlevel);
@@ -295,9 +295,9 @@ public class GarageBackend : MonoBehaviour
 
                 //front
                 carpart = CarPartData.carpartType.T_Front;
-                result = PlayerProgress.WhichFrontSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichFrontSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetFrontSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetFrontLevel(resultlevel);
@@ -308,9 +308,9 @@ public class GarageBackend : MonoBehaviour
 
                 //sides
                 carpart = CarPartData.carpartType.T_Sides;
-                result = PlayerProgress.WhichSidesSelected[Game.comp.selectedCar, Game.comp.selectedStunt];
+                result = PlayerProgress.WhichSidesSelected[(int)m_VehicleClass, Game.comp.selectedStunt];
                 FriendChallengesMenuPage.SetSidesSelected(result);
-                id = CarPartData.FindIDforCarPart(carpart, (CarPartData.vehicleClasses)Game.comp.selectedCar, result);
+                id = CarPartData.FindIDforCarPart(carpart, m_VehicleClass, result);
                 resultlevel = PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(id);
                 if (resultlevel == -1) { resultlevel = 0; }
                 FriendChallengesMenuPage.SetSidesLevel(resultlevel);
