@@ -900,9 +900,9 @@ public class InStuntScoreboard : MonoBehaviour
 			if (((NuiBaseControl)this.m_BigBoxText).scale.x < 0.55f)
 			{					// too small or too long - leave it to flowing text
 				m_BigBoxFlowText.text = m_BigBoxText.text;
-				// The single-line text is cleared so that only one of the two boxes shows the
+				// The single-line text is hidden so that only one of the two boxes shows the
 				// message.
-				m_BigBoxText.text = string.Empty;
+				((NuiBaseControl)this.m_BigBoxText).hidden = true;
 				Vector2 temp;
 				temp.x = temp.y = 0.6f;
 				if (m_BigBoxFlowText.text.Length > 32)
