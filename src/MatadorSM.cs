@@ -82,7 +82,7 @@ public class MatadorSM : StuntMechanism
 						if(col.enterCollision != null)
 						{
 							// Monitor if collided with car or any of criteria items
-							if(col.enterCollision.rigidbody == Car.comp.rigidbody || IsInObjectList( col.enterCollision.rigidbody.gameObject ))
+							if(col.enterCollision.rigidbody == Car.comp.rigidbody || ( col.enterCollision.rigidbody != null && IsInObjectList( col.enterCollision.rigidbody.gameObject ) ))
 							{
 								col.disabled = true;
 								
