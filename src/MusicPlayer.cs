@@ -84,7 +84,7 @@ public class MusicPlayer : MonoBehaviour
 	private float m_Volume = 1.0f;
 	/// <summary>
 	/// The applied volume is the setting times m_VolumeScale. An unchanged setting is skipped, so a
-	/// new m_VolumeScale only takes effect on the next change.
+	/// new m_VolumeScale only takes effect on the next change or Play.
 	/// </summary>
 	private float volume
 	{
@@ -124,6 +124,7 @@ public class MusicPlayer : MonoBehaviour
 	public void Play()
 	{
 		volume = Settings.comp.musicVolume;		// Not nice, but will catch anything that we've missed
+		m_AudioSource.volume = m_Volume * m_VolumeScale;
 		m_AudioSource.Play();
 	}
 	
