@@ -87,8 +87,8 @@ public class PartPropertiesInfoPopup : PopupBox
 		if(m_IsSpecial)
 		{
 			m_Info.text = TextHandler.GetString("specialinfoMess");
-			// Special entries offset the icon by 6, so an index of 0 selects the activation icon.
-			m_Icon.textureIndex = 6 + m_Index;
+			// Special entries always show the activation icon at index 6.
+			m_Icon.textureIndex = 6;
 		}
 		else
 		{
