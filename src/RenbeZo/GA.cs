@@ -2408,6 +2408,7 @@ namespace RenbeZo
                         Debug.Log ("[RenbeZo] Cannot Upload, UserId not set");
                     }
                     this.connectionAttemptsThisSession++;
+                    this.currentlyProcessing = false;
                 }
             }
             else
@@ -2512,6 +2513,7 @@ namespace RenbeZo
                 // are in the and of dozens, not the thousands and tends to be millisecond fast
                 var cur_file = File.Open (file_info.FullName, FileMode.Truncate);
                 cur_file.Close ();
+                file_info.Refresh ();
 
                 foreach (var bytes in byte_arrays_to_write) 
                 {
