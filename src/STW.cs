@@ -302,6 +302,7 @@ public class STW : CustomMonoBehaviour, IBroadcastListener
 		}
 		else
 		{	m_STWSpin.numSpins = m_STWSpin.numSpins - 1;
+			m_ForceSegment = false;
 		}
 		
 		if (spin)
