@@ -180,7 +180,10 @@ public class STWSpin : MonoBehaviour
 
 			// ANIM //
 			if(m_NumSpins == 0)
+			{
+				StopCoroutine("AnimateMessageColourCR");
 				StartCoroutine("AnimateMessageColourCR");
+			}
 			else
 			{
 				m_Message.colour = Color.white;
