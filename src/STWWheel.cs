@@ -203,11 +203,12 @@ public class STWWheel : MonoBehaviour
 					spin = false;
 
 
-					// The target is absolute: at least two full turns, plus one more when the
-					// wheel starts past 180, then 18 degrees per segment. For example, segment 3
+					// The target counts from the start of the current whole turn: at least two full turns, plus one more when the
+					// wheel starts past 180 within that turn, then 18 degrees per segment. For example, segment 3
 					// from rest gives 720 + 54 = 774. The wheel is never reset, so rotation stays
 					// past 360 after the first spin.
-					rotTarget = 720.0f + ((initialRot > 180.0f) ? 360.0f : 0.0f) + segmentTarget * 18.0f;
+					float turnBase = Mathf.Floor(initialRot / 360.0f) * 360.0f;
+					rotTarget = turnBase + 720.0f + ((initialRot - turnBase > 180.0f) ? 360.0f : 0.0f) + segmentTarget * 18.0f;
 					
 				
 					if(onSpinStarted != null)
