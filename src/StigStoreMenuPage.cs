@@ -501,6 +501,7 @@ public class StigStoreMenuPage : NewMenuPage
                     }
             }
 
+            element.container.hiddenRecursive = false;
             element.container.localPositionY = y;
             y -= element.height;
 
