@@ -1175,8 +1175,8 @@ public static class StuntDataManager
 	public static bool DoesThisStuntNumberExist(int num)
 	{
 		int numberOfStunts = GetTotalNumberOfStunts();
-		// num equal to the stunt count still returns true, though valid indices end one below it.
-		if (num > numberOfStunts)
+		// Valid indices end one below the stunt count.
+		if (num >= numberOfStunts)
 			return false;
 		return true;
 	}
