@@ -91,6 +91,7 @@ public class StuntGroupsBar : CustomMonoBehaviour
         // Enable restores the remembered selection and snaps both cameras to it without the slide.
         // The text and blend cameras must stay at the same x so icons line up with labels.
         m_SelectedStuntGroup    = m_LastSelectedStuntGroup;
+        UpdateGroupBarText();
 
         Vector3 cameraPosition = m_GroupBarTextRenderer.m_RenderingCamera.camera.transform.position;
         cameraPosition.x        = CalcCameraXForGroup(m_SelectedStuntGroup);
@@ -484,6 +485,10 @@ public class StuntGroupsBar : CustomMonoBehaviour
             }
             else
             {
+                m_GroupNotificationPicture[i].enabled   = true;
+                m_LittleButtonText[i].enabled           = true;
+                m_LittleButtonText[i].text              = string.Empty + newItemsFound;
+
                 m_GroupBronzePicture[i].enabled         = false;
                 m_GroupSilverPicture[i].enabled			= false;
                 m_GroupGoldPicture[i].enabled			= false;
