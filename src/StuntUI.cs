@@ -555,8 +555,8 @@ public class StuntUI : CustomMonoBehaviour, IBroadcastListener
 			BroadcastManager.comp.QueueBroadcast(new UIBroadcast(UIBroadcast.Content.SendSameChallengeBack));
 			BroadcastManager.comp.QueueBroadcast(new StuntUIBroadcast(StuntUIBroadcast.Content.FCMenu));
 			
-			// A friend challenge still continues on to the menu check below after one frame.
-			yield return null;
+			// A friend challenge ends here, with only its menu queued.
+			yield break;
 		}
 		
 		if (ShouldKickStraightBackToMainMenu())
