@@ -192,6 +192,8 @@ public class TouchAndDrag : CustomMonoBehaviour, IBroadcastListener
 
       Zero();
 
+      StopAllCoroutines();
+
       StartCoroutine(TouchAndDragCoroutine());
     };
 
