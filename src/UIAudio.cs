@@ -47,7 +47,8 @@ public class UIAudio : MonoBehaviour
   public void Play(Clip clip)
   {
     // The keys are only the three Default clips; Clip.None has no entry.
-    AudioClip ac = m_Clips[clip];
+    AudioClip ac;
+    m_Clips.TryGetValue(clip, out ac);
 
     // A clip left unassigned in the inspector plays nothing.
     if (ac != null)
