@@ -99,7 +99,7 @@ public class ViewerRewardsPopupBox : PopupBox {
         // Makes sure the just-reached reward is added at most once, at the first unawarded index.
         Int32 IndexHelper = 0; //Makes sure the reward that was just reached is only added once.
         
-        for(Int32 i = 0; i < 50; i++)
+        for(Int32 i = 0; i <= 50; i++)
         {
             //This is the Current Index of the Viewer Reward System.
             Int32 nCount = i;
@@ -109,7 +109,7 @@ public class ViewerRewardsPopupBox : PopupBox {
             //We are Displaying a new Rewarded Viewer, so this will get inputted first in the Array Data
             //For the Array to store this data that will be Displayed.
             
-            if( m_showingasreward && IndexHelper == 0 && PlayerProgress.GetHasBeenAwardedViewerReward(nCount) == 0)
+            if( m_showingasreward && IndexHelper == 0 && (nCount == 50 || PlayerProgress.GetHasBeenAwardedViewerReward(nCount) == 0))
             {
                 // With index 0 unawarded there is no earlier milestone to show as the one just
                 // reached.
@@ -178,7 +178,7 @@ public class ViewerRewardsPopupBox : PopupBox {
             }
             
             //If ViewerReward that was rewarded.It won't be saved anymore on the array.
-            if(PlayerProgress.GetHasBeenAwardedViewerReward(nCount) == 0)
+            if(nCount < 50 && PlayerProgress.GetHasBeenAwardedViewerReward(nCount) == 0)
             {
                 
                 Reward s;
