@@ -168,7 +168,7 @@ public class WelcomeBackPopupBox : PopupBox
 						text.text = "x" + amt;
 					
 					xOffset += xDiff;
-					box.hidden = true;
+					box.hidden = false;
 				}
 				else
 				{
