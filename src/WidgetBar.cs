@@ -78,8 +78,9 @@ public class WidgetBar : CustomMonoBehaviour, IBroadcastListener
             PopupBoxBroadcast.Content content = (PopupBoxBroadcast.Content)(broadcast.content);
             if (m_Root == null)
             {
-                // Only a log follows; if m_Root is null the dereference below still throws.
+                // The root does not exist yet, so there is nothing to enable or disable.
                 Dev.LogError("If you see this - tell Sam please - " + content.popupBox.name);
+                return false;
             }
 
             if (content.action == PopupBoxBroadcast.Action.Opened)
