@@ -17,10 +17,11 @@ public class CarBodyManager : CustomMonoBehaviour
 
 	/// Events
 
-	protected virtual void Start()
+	protected override void Awake()
 	{
 		m_GameObject = gameObject;
 		m_Component = this;
+		base.Awake();
 	}
 
 	protected virtual void Update()

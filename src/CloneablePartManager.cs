@@ -16,12 +16,13 @@ public class CloneablePartManager : CustomMonoBehaviour
 	public static CloneablePartManager comp { get { return m_Component; } }
 
 	//-------------------------------------------------------------------
-	protected virtual void Start()
+	protected override void Awake()
 	{
 		// Create a singleton game object to own any cloneable part components
 		// they will reparent the models
 		m_GameObject = gameObject;
 		m_Component = this;
+		base.Awake();
 	}
 	
 	//-------------------------------------------------------------------
