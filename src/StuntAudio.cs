@@ -71,7 +71,7 @@ public class StuntAudio :
     }
 
     /// <summary>
-    /// Clip ids map to inspector clips; None has no entry, so Play(Clip.None) throws.
+    /// Clip ids map to inspector clips; None has no entry, so Play(Clip.None) plays nothing.
     /// </summary>
     private Dictionary<Clip, AudioClip> m_Clips;
     
@@ -146,7 +146,8 @@ public class StuntAudio :
     public void Play(Clip clip)
     {
         // Generic audio
-        AudioClip audioClip = m_Clips[clip];
+        AudioClip audioClip;
+        m_Clips.TryGetValue(clip, out audioClip);
         // An unassigned inspector slot is skipped without error.
         if (audioClip != null)
         {
