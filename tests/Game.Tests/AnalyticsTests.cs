@@ -101,6 +101,25 @@ public class AnalyticsTests
 	}
 
 	/// <summary>
+	/// A start whose user id the collect server could not give gets one once the server answers,
+	/// and the queue goes up then.
+	/// </summary>
+	[Fact]
+	public void AnUploadWithoutAUserIdAsksForOneAgainLater()
+	{
+		TestGame.Boot();
+		string collect = Engine.HostMap[CollectHost];
+		Engine.HostMap[CollectHost] = Unreachable;
+		Engine.Run(170);
+		Assert.True(string.IsNullOrEmpty(RenbeZo.GA.Instance.GetUserId()));
+
+		Engine.HostMap[CollectHost] = collect;
+		Engine.Run(100);
+		Assert.False(string.IsNullOrEmpty(RenbeZo.GA.Instance.GetUserId()));
+		Assert.Equal(new[] { "GAME_START_END 1 0" }, Received());
+	}
+
+	/// <summary>
 	/// The stunt select page's offer (ssl), then the stunt's level-pass offers while the stage has
 	/// no gold: at the start (lst), after a try short of bronze (mif) and after a medal (mis). OK
 	/// takes the pass's price and wins the gold.

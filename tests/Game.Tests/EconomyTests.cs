@@ -114,6 +114,7 @@ public class EconomyTests
 		int coins = PlayerProgress.GetStigCoins();
 		Tap("spin/button", 10);
 		Assert.True(Shows("\"YOU WON\""));
+		AssertTheWheelShowsThePrize();
 		Tap("OK", 2);
 		Assert.True(PlayerProgress.GetStigCoins() >= coins);
 
@@ -130,9 +131,22 @@ public class EconomyTests
 		Assert.True(Shows("\"text 0\" text \"Spin cost\""));
 		Tap("OK", 10);
 		Assert.True(Shows("\"Token x1\""));
+		AssertTheWheelShowsThePrize();
 		Tap("OK", 2);
 		Assert.Equal(coins - 50, PlayerProgress.GetStigCoins());
 		Assert.Contains("PP.Tokens\t" + (tokens + 1), Saved(folder));
+
+		// A third spin turns on from where the wheel stands and stops at its own prize too.
+		Tap("spin/button", 10);
+		AssertTheWheelShowsThePrize();
+	}
+
+	/// <summary>The wheel stopped at the segment whose prize the spin awarded (18 degrees each).</summary>
+	static void AssertTheWheelShowsThePrize()
+	{
+		STWWheel wheel = STW.instance.GetComponent<STWWheel>();
+		Assert.Equal(STWWheel.State.Ready, wheel.state);
+		Assert.Equal(wheel.target, (int)Math.Round(wheel.rotation % 360f / 18f) % 20);
 	}
 
 	[Fact]

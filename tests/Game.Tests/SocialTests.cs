@@ -287,6 +287,22 @@ public class SocialTests
 	}
 
 	/// <summary>
+	/// A nudge from the friends page describes that friend's challenge, also when an earlier
+	/// challenge (one this player resigned) is left out of the challenges page.
+	/// </summary>
+	[Fact]
+	public void ANudgeDescribesTheFriendsChallengeBesideAResignedOne()
+	{
+		Start();
+		ChallengeServer.AddChallenge(Me, Alex, new Hashtable { { "state", (int)FriendChallengesMenuPage.FCDataState.PendingDeleteP1 } });
+		ChallengeServer.AddChallenge(Me, Jo, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 0 }, { "CurrentStuntStage", 1 }, { "CurrentThreshold", 4500 } });
+		SignIn();
+		Tap("fb friends button");
+		Tap("Nudge");
+		Assert.True(Shows("Car Stunts - SamDriver challenges you to Just jump 45.00 metres in Long jump. Play now!"));
+	}
+
+	/// <summary>
 	/// A challenge list the server refused, or no reply at all, shows the page's connection error.
 	/// </summary>
 	[Fact]

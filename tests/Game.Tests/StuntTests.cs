@@ -78,9 +78,11 @@ public class StuntTests
 	[InlineData(2u, 0u, 0u, "collide Ball Car;trigger Goal Ball", "Gold medal!", 0)]
 	[InlineData(2u, 0u, 0u, "collide Ball Car;trigger MissLeft Ball", "FAILED", 0)]
 	[InlineData(3u, 0u, 2u, "collide Bull1 Car;collide Bull2 Car;wait 1;collide Bull3 Bull2", "Gold medal!", 0)]
+	[InlineData(3u, 0u, 2u, "collide Bull1 Ground;collide Bull1 Car;collide Bull2 Car;wait 1;collide Bull3 Bull2", "Gold medal!", 0)]
 	[InlineData(4u, 0u, 0u, "place Car 3 3 49;trigger StartTrigger Car;place Car 3 12.5 70;wait 0.5;place Car 0 1 90;trigger EndTrigger Car", "10.50 METRES", 1050)]
 	[InlineData(5u, 0u, 0u, "collide Bin Car;collide Basketball_A Car;trigger Hoop Basketball_A", "Gold medal!", 500)]
 	[InlineData(5u, 0u, 0u, "collide Basketball_A Car;place Basketball_A 0 0 30 0 -5 0", "FAILED", 0)]
+	[InlineData(5u, 0u, 0u, "collide Basketball_A Car;collide Bin Car;trigger Hoop Basketball_A", "Gold medal!", 500)]
 	[InlineData(6u, 0u, 0u, "trigger EndTrigger Car", "Gold medal!", 0)]
 	[InlineData(6u, 0u, 0u, "collide WireLeft Car", "FAILED", 0)]
 	[InlineData(7u, 0u, 2u, "tap special;place Projectile 3 1 75;collide Projectile Ground", "35.00 METRES", 3500)]
@@ -91,8 +93,13 @@ public class StuntTests
 	public void J13a_i_EachKindIsMeasuredOrFailed(uint stunt, uint stage, uint car, string actions, string shown, int atLeast)
 	{
 		ToStunt(stunt, stage, car);
+		int exceptions = 0;
+		System.Action<string> count = line => exceptions += line.StartsWith("Exception") ? 1 : 0;
+		Engine.Log += count;
 		Do("tap PLAY;wait 4;" + actions + ";wait 12");
+		Engine.Log -= count;
 		Assert.True(Shows(shown), shown);
+		Assert.Equal(0, exceptions);
 		if (shown != "FAILED")
 		{
 			Assert.InRange(PlayerProgress.GetLastPlayResult(), atLeast, atLeast + 500);
