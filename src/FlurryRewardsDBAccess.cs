@@ -91,8 +91,8 @@ public class FlurryRewardsDBAccess : MonoBehaviour
 	private void PostToURL(string URL, string package){
 		WWWForm form = new WWWForm();
 
-		string newIV = rotpyrcnE.GenerateNewIV();
-		package = rotpyrcnE.EncryptString(package);
+		string newIV = Encryptor.GenerateNewIV();
+		package = Encryptor.EncryptString(package);
 
 		form.AddField("package", package);
 		form.AddField("iv", newIV);
@@ -108,7 +108,7 @@ public class FlurryRewardsDBAccess : MonoBehaviour
 	
 	bool isSuccessfulExtract(WWW www){
 		
-		string wwwOut = rotpyrcnE.DecryptWWW (www);
+		string wwwOut = Encryptor.DecryptWWW (www);
 		
 		Hashtable decodedValues = MiniJsonExtensions.hashtableFromJson(wwwOut);
 		
@@ -124,7 +124,7 @@ public class FlurryRewardsDBAccess : MonoBehaviour
 	}
 	bool isSuccessful(WWW www){
 		
-		string wwwOut = rotpyrcnE.DecryptWWW (www);
+		string wwwOut = Encryptor.DecryptWWW (www);
 		
 		Hashtable decodedValues = MiniJsonExtensions.hashtableFromJson(wwwOut);
 		

@@ -4,7 +4,7 @@ using MovementEffects;
 
 public class challenge_formatter {
 	static public void formatRandomChallenge(WWW w) {
-		string text = rotpyrcnE.DecryptWWW(w);
+		string text = Encryptor.DecryptWWW(w);
 	}
 	
 	/// <summary>

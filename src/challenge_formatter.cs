@@ -37,7 +37,7 @@ public class challenge_formatter : UnityEngine.Object {
     }
 
     public static void formatIncomingChallenges(WWW www) {
-        string text = rotpyrcnE.DecryptWWW(www);
+        string text = Encryptor.DecryptWWW(www);
         data_structures.allChallenges = (ArrayList) MiniJsonExtensions.hashtableFromJson(text)["challenges"];
         // Sorting has to happen before the loop below, because the loop stores each challenge's
         // index i on the friend, and that index must point into the sorted list.
@@ -108,7 +108,7 @@ public class challenge_formatter : UnityEngine.Object {
     /// were.
     /// </summary>
     public static void formatIncomingChallengesForNew(WWW www) {
-        string text = rotpyrcnE.DecryptWWW(www);
+        string text = Encryptor.DecryptWWW(www);
         data_structures.allChallenges = (ArrayList) MiniJsonExtensions.hashtableFromJson(text)["challenges"];
         CountNumToPlay();
     }
@@ -142,7 +142,7 @@ public class challenge_formatter : UnityEngine.Object {
     }
 
     public static void formatRandomChallenge(WWW www) {
-        string text = rotpyrcnE.DecryptWWW(www);
+        string text = Encryptor.DecryptWWW(www);
         Hashtable randomChallenge = MiniJsonExtensions.hashtableFromJson(text);
         data_structures.random_challengerid = Convert.ToUInt64(randomChallenge["random_challenger_id"]);
     }

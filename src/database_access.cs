@@ -42,7 +42,7 @@ public class database_access : MonoBehaviour {
 	/// At most one decrypt job runs; a new kick aborts the old one, so only the latest challenge
 	/// reply gets formatted.
 	/// </summary>
-	rotpyrcnEThreadJob decryptJob;
+	EncryptorThreadJob decryptJob;
 	IBroadcast postDecryptBroadcast;
 	/// <summary>
 	/// Static hand-off from the reply coroutines to Update; the job is created on the next frame,
@@ -58,7 +58,7 @@ public class database_access : MonoBehaviour {
 	
 	void Start () {
 		m_Component = this;
-		rotpyrcnE.Init();
+		Encryptor.Init();
 		kickDecryptJob = false;
 		postDecryptBroadcast = null;
 	}
@@ -76,7 +76,7 @@ public class database_access : MonoBehaviour {
 				decryptJob = null;
 			}
 			
-			decryptJob = new rotpyrcnEThreadJob();
+			decryptJob = new EncryptorThreadJob();
 			decryptJob.dataIn = decryptJobText;
 			decryptJob.Start();
 			
@@ -465,8 +465,8 @@ public class database_access : MonoBehaviour {
 		// A new IV is made per request and sent beside the ciphertext; it must be generated before
 		// EncryptString, which uses the current aes128.IV.
 		WWWForm form = new WWWForm();
-		string IV = rotpyrcnE.GenerateNewIV();
-		package = rotpyrcnE.EncryptString(package);
+		string IV = Encryptor.GenerateNewIV();
+		package = Encryptor.EncryptString(package);
 		form.AddField("package",package);
 		form.AddField("iv", IV);
 		var w = new WWW(URL, form);
@@ -474,7 +474,7 @@ public class database_access : MonoBehaviour {
 	}
 	
 	ArrayList getFriendsListFromJson(WWW www) {
-		string text = rotpyrcnE.DecryptWWW(www);
+		string text = Encryptor.DecryptWWW(www);
 		Hashtable request_hash = MiniJsonExtensions.hashtableFromJson(text);
 		return (ArrayList)request_hash["friend_ids"];
 	}
@@ -484,7 +484,7 @@ public class database_access : MonoBehaviour {
 	/// decrypts of the same reply.
 	/// </summary>
 	bool isSuccessful(WWW www) {
-		string text = rotpyrcnE.DecryptWWW(www);
+		string text = Encryptor.DecryptWWW(www);
 		Hashtable info = MiniJsonExtensions.hashtableFromJson(text);
 		if(info == null)
 			return false;

@@ -14,20 +14,20 @@ namespace Servers
 {
 	/// <summary>
 	/// The package form of database_access.PostToURL: form fields package=Base64(AES-CBC(JSON)) and
-	/// iv=Base64(16 bytes); replies are the JSON {"package","iv"} that rotpyrcnE.DecryptWWW reads.
+	/// iv=Base64(16 bytes); replies are the JSON {"package","iv"} that Encryptor.DecryptWWW reads.
 	/// </summary>
 	internal static class Package
 	{
 		static byte[] s_Key;
 
-		// The game's own key (rotpyrcnE derives it from fixed seeds), read once at the start; the server
-		// keeps its own AES so it never touches rotpyrcnE's shared IV fields, which the game's threads use.
+		// The game's own key (Encryptor derives it from fixed seeds), read once at the start; the server
+		// keeps its own AES so it never touches Encryptor's shared IV fields, which the game's threads use.
 		internal static void LoadKey()
 		{
-			FieldInfo key = typeof(rotpyrcnE).GetField("myKey", BindingFlags.NonPublic | BindingFlags.Static);
+			FieldInfo key = typeof(Encryptor).GetField("myKey", BindingFlags.NonPublic | BindingFlags.Static);
 			if (key.GetValue(null) == null)
 			{
-				rotpyrcnE.Init();
+				Encryptor.Init();
 			}
 			s_Key = (byte[])key.GetValue(null);
 		}

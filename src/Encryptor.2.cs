@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 
 
 
-public class rotpyrcnE
+public class Encryptor
 {	
 	public static void Init()
 	{

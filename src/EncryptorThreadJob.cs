@@ -1,14 +1,14 @@
 using System.Security.Cryptography;
 using UnityEngine;
 
-public class rotpyrcnEThreadJob : ThreadedJob
+public class EncryptorThreadJob : ThreadedJob
 {
 	public string dataIn;
 	public string dataOut;
 	protected override void ThreadFunction()
 	{
-	string process1Helper = rotpyrcnE.PrepareForDecryptWWW (dataIn);
-	dataOut  = rotpyrcnE.DecryptString (process1Helper);
+	string process1Helper = Encryptor.PrepareForDecryptWWW (dataIn);
+	dataOut  = Encryptor.DecryptString (process1Helper);
 	}
 	protected override void OnFinished()
 	{

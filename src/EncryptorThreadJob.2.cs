@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 /// Runs the decrypt of one reply off the main thread; dataIn must be the Base64 ciphertext and
 /// dataOut holds the plaintext once the job finishes.
 /// </summary>
-public class rotpyrcnEThreadJob : ThreadedJob
+public class EncryptorThreadJob : ThreadedJob
 {	
 	protected override void ThreadFunction()
 	{
@@ -26,9 +26,9 @@ public class rotpyrcnEThreadJob : ThreadedJob
 		byte[] encryptedData = Convert.FromBase64String(encryptedString);		
 		using(MemoryStream inputStream = new MemoryStream(encryptedData))
 		{
-			// Uses the shared key and IV in rotpyrcnE.aes128, so the IV must already match this
+			// Uses the shared key and IV in Encryptor.aes128, so the IV must already match this
 			// reply before the job starts.
-			using(CryptoStream cs = new CryptoStream(inputStream, rotpyrcnE.aes128.CreateDecryptor(), CryptoStreamMode.Read))
+			using(CryptoStream cs = new CryptoStream(inputStream, Encryptor.aes128.CreateDecryptor(), CryptoStreamMode.Read))
 			{
 				using(StreamReader sr = new StreamReader(cs, System.Text.Encoding.UTF8))
 				{

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using System.Collections;
 using UnityEngine;
 
-public static class rotpyrcnE{
+public static class Encryptor{
 	
 	private static uint seedA;
 	private static uint seedB;
