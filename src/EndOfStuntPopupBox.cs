@@ -209,7 +209,7 @@ public class EndOfStuntPopupBox : PopupBox
 				localScale.x = num4;
 				localScale.y = num4;
 			}
-			((NuiBaseControl)this.m_lossesText).scale = localScale;
+			this.m_lossesText.scale = localScale;
 		}
 	}
 
@@ -221,7 +221,7 @@ public class EndOfStuntPopupBox : PopupBox
 	/// </summary>
 	private void Refresh()
 	{
-		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = this.m_SelectStageButtonHidden;
+		this.m_Buttons[1].hiddenRecursive = this.m_SelectStageButtonHidden;
 		// Default layout is a column starting at y 105 with a step of 106. With button 1 hidden
 		// the step becomes 130, and the hidden button does not advance the column.
 		float x = 0f;
@@ -233,7 +233,7 @@ public class EndOfStuntPopupBox : PopupBox
 		}
 		for (int i = 0; i < EndOfStuntPopupBox.NUM_BUTTONS; i++)
 		{
-			((NuiBaseControl)this.m_Buttons[i]).localPosition = new Vector2(x, num);
+			this.m_Buttons[i].localPosition = new Vector2(x, num);
 			if (i != 1 || !this.m_SelectStageButtonHidden)
 			{
 				num += num2;
@@ -244,44 +244,44 @@ public class EndOfStuntPopupBox : PopupBox
 		// only override parts of this.
 		this.m_DescriptionText.text = string.Empty;
 		this.m_DescriptionText2.text = string.Empty;
-		((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = false;
-		((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = this.m_SelectStageButtonHidden;
-		((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = false;
-		((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = true;
-		((NuiBaseControl)this.m_Buttons[4]).hiddenRecursive = true;
-		((NuiBaseControl)this.m_winsheadingText).hiddenRecursive = true;
-		((NuiBaseControl)this.m_lossesheadingText).hiddenRecursive = true;
-		((NuiBaseControl)this.m_stig).hidden = true;
+		this.m_Buttons[0].hiddenRecursive = false;
+		this.m_Buttons[1].hiddenRecursive = this.m_SelectStageButtonHidden;
+		this.m_Buttons[2].hiddenRecursive = false;
+		this.m_Buttons[3].hiddenRecursive = true;
+		this.m_Buttons[4].hiddenRecursive = true;
+		this.m_winsheadingText.hiddenRecursive = true;
+		this.m_lossesheadingText.hiddenRecursive = true;
+		this.m_stig.hidden = true;
 		// Friend challenge: shows the concede question with wins and losses, and offers only OK.
 		if (Game.comp.IsPlayingFC())
 		{
 			this.m_DescriptionText.text = TextHandler.GetString("concedequestionMess");
-			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.5f, 0.5f);
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 210f);
+			this.m_DescriptionText.scale = new Vector2(0.5f, 0.5f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 210f);
 			this.m_DescriptionText2.text = TextHandler.GetString("oktoconcedeandselectMess");
-			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.5f, 0.5f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 20f);
-			((NuiBaseControl)this.m_winsheadingText).hiddenRecursive = false;
-			((NuiBaseControl)this.m_lossesheadingText).hiddenRecursive = false;
+			this.m_DescriptionText2.scale = new Vector2(0.5f, 0.5f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, 20f);
+			this.m_winsheadingText.hiddenRecursive = false;
+			this.m_lossesheadingText.hiddenRecursive = false;
 			this.m_winsText.text = string.Empty + FriendChallengesMenuPage.GetFCWins();
 			this.m_lossesText.text = string.Empty + FriendChallengesMenuPage.GetFCLosses();
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = true;
+			this.m_Buttons[2].hiddenRecursive = true;
+			this.m_Buttons[3].hiddenRecursive = false;
 			// Returning here skips the lessons and stunt notices during a friend challenge.
 			return;
 		}
 		// Upgrade lesson: only the garage button stays visible, moved down to y -140.
 		if (PlayerProgress.IsItAppropriateToShowUpgradeLesson())
 		{
-			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_stig.hidden = false;
 			this.m_DescriptionText.text = TextHandler.GetString("tobeatupgradeMess");
 			this.m_DescriptionText2.text = TextHandler.GetString("tobeatupgrade2Mess");
-			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.475f, 0.475f);
-			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.475f, 0.475f);
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, -10f);
+			this.m_DescriptionText.scale = new Vector2(0.475f, 0.475f);
+			this.m_DescriptionText2.scale = new Vector2(0.475f, 0.475f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, -10f);
 			if (Game.isJapanese || Game.isChinese)
 			{
 				float width = this.m_DescriptionText.width;
@@ -289,10 +289,10 @@ public class EndOfStuntPopupBox : PopupBox
 				width = this.m_DescriptionText2.width;
 				this.m_DescriptionText2.text = Game.FixEasternWrappingText(this.m_DescriptionText2.text, width);
 			}
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
-			((NuiBaseControl)this.m_Buttons[1]).localPosition = new Vector2(x, -140f);
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = false;
+			this.m_Buttons[1].localPosition = new Vector2(x, -140f);
+			this.m_Buttons[2].hiddenRecursive = true;
 			// Grants one permit if the player has none, so the player can still race after
 			// upgrading.
 			if (PlayerProgress.GetRacePermits() == 0)
@@ -303,11 +303,11 @@ public class EndOfStuntPopupBox : PopupBox
 		}
 		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowFirstPermitsLesson())
 		{
-			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_stig.hidden = false;
 			this.m_DescriptionText.text = TextHandler.GetString("outofpermitsMess");
 			if (Game.UsingAlternateFont())
 			{
-				((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.45f, 0.45f);
+				this.m_DescriptionText.scale = new Vector2(0.45f, 0.45f);
 			}
 			// The permit gap is in milliseconds. Exactly 60 s reads as "1 minute", 120–300 s in
 			// whole minutes read as minutes, and anything else as seconds. For example, 90000 ms
@@ -347,21 +347,21 @@ public class EndOfStuntPopupBox : PopupBox
 			}
 			text += TextHandler.GetString("evennotplayingMess");
 			this.m_DescriptionText2.text = text;
-			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.475f, 0.475f);
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 50f);
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
-			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -155f);
+			this.m_DescriptionText2.scale = new Vector2(0.475f, 0.475f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, 50f);
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = true;
+			this.m_Buttons[2].hiddenRecursive = true;
+			this.m_Buttons[3].hiddenRecursive = false;
+			this.m_Buttons[3].localPosition = new Vector2(x, -155f);
 			// Records lesson 1 as shown.
 			PlayerProgress.SetPermitLessonStatus(1);
 			return;
 		}
 		else if (PlayerProgress.ShouldWeShowSecondPermitsLesson())
 		{
-			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_stig.hidden = false;
 			this.m_DescriptionText.text = TextHandler.GetString("goodnewsMess");
 			string text2 = TextHandler.GetString("givingyouanotherMess");
 			// For Polish the count goes after the "permits" text, and for other languages before
@@ -378,14 +378,14 @@ public class EndOfStuntPopupBox : PopupBox
 				text2 += @int;
 			}
 			this.m_DescriptionText2.text = text2;
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 40f);
-			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.55f, 0.55f);
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
-			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -150f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, 40f);
+			this.m_DescriptionText2.scale = new Vector2(0.55f, 0.55f);
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = true;
+			this.m_Buttons[2].hiddenRecursive = true;
+			this.m_Buttons[3].hiddenRecursive = false;
+			this.m_Buttons[3].localPosition = new Vector2(x, -150f);
 			// Sets the lesson status before granting the permits.
 			PlayerProgress.SetPermitLessonStatus(2);
 			PlayerProgress.SetRacePermits(PlayerProgress.GetRacePermits() + @int);
@@ -393,7 +393,7 @@ public class EndOfStuntPopupBox : PopupBox
 		}
 		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowThirdPermitsLesson())
 		{
-			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_stig.hidden = false;
 			// The two spaces between the sentences are part of the text.
 			string text3 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
 			int num4 = PlayerProgress.GetTimeGapForPermits() / 1000;
@@ -437,22 +437,22 @@ public class EndOfStuntPopupBox : PopupBox
 			// The second text is replaced, not appended to.
 			text3 = TextHandler.GetString("okspecialofferMess");
 			this.m_DescriptionText2.text = text3;
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 104f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, -45f);
-			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.425f, 0.425f);
-			((NuiBaseControl)this.m_DescriptionText2).scale = new Vector2(0.425f, 0.425f);
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
-			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -168f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 104f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, -45f);
+			this.m_DescriptionText.scale = new Vector2(0.425f, 0.425f);
+			this.m_DescriptionText2.scale = new Vector2(0.425f, 0.425f);
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = true;
+			this.m_Buttons[2].hiddenRecursive = true;
+			this.m_Buttons[3].hiddenRecursive = false;
+			this.m_Buttons[3].localPosition = new Vector2(x, -168f);
 			// Records lesson status 3.
 			PlayerProgress.SetPermitLessonStatus(3);
 			return;
 		}
 		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowFifthPermitsLesson())
 		{
-			((NuiBaseControl)this.m_stig).hidden = false;
+			this.m_stig.hidden = false;
 			string text4 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
 			int num5 = PlayerProgress.GetTimeGapForPermits() / 1000;
 			text4 += " ";
@@ -494,14 +494,14 @@ public class EndOfStuntPopupBox : PopupBox
 			}
 			text4 = string.Empty;
 			this.m_DescriptionText2.text = text4;
-			((NuiBaseControl)this.m_DescriptionText).localPosition = new Vector2(0f, 100f);
-			((NuiBaseControl)this.m_DescriptionText2).localPosition = new Vector2(0f, 55f);
-			((NuiBaseControl)this.m_DescriptionText).scale = new Vector2(0.475f, 0.475f);
-			((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-			((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
-			((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -150f);
+			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
+			this.m_DescriptionText2.localPosition = new Vector2(0f, 55f);
+			this.m_DescriptionText.scale = new Vector2(0.475f, 0.475f);
+			this.m_Buttons[0].hiddenRecursive = true;
+			this.m_Buttons[1].hiddenRecursive = true;
+			this.m_Buttons[2].hiddenRecursive = true;
+			this.m_Buttons[3].hiddenRecursive = false;
+			this.m_Buttons[3].localPosition = new Vector2(x, -150f);
 			// This branch records status 6, not 5.
 			PlayerProgress.SetPermitLessonStatus(6);
 			return;
@@ -519,7 +519,7 @@ public class EndOfStuntPopupBox : PopupBox
 			int newlyOpenedStunt = StuntRewards.GetNewlyOpenedStunt();
 			if (newlyOpenedStunt != 0)
 			{
-				((NuiBaseControl)this.m_stig).hidden = false;
+				this.m_stig.hidden = false;
 				if (newlyOpenedStunt != -1)
 				{
 					string text5 = TextHandler.GetString("justopenednewstuntMess") + " ";
@@ -528,38 +528,38 @@ public class EndOfStuntPopupBox : PopupBox
 					// Remembers the stunt so a later Refresh shows the new stunt button.
 					StuntRewards.SetDirectToNewlyOpenedStunt(newlyOpenedStunt);
 					Vector2 localPosition = new Vector2(0f, 70f);
-					((NuiBaseControl)this.m_DescriptionText).localPosition = localPosition;
+					this.m_DescriptionText.localPosition = localPosition;
 				}
 				else
 				{
 					this.m_DescriptionText.text = TextHandler.GetString("justopenedlotsnewstuntMess");
 					Vector2 localPosition2 = new Vector2(0f, 70f);
-					((NuiBaseControl)this.m_DescriptionText).localPosition = localPosition2;
+					this.m_DescriptionText.localPosition = localPosition2;
 				}
 				if (Game.isJapanese || Game.isChinese)
 				{
 					float width4 = this.m_DescriptionText.width;
 					this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width4);
 				}
-				((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = true;
-				((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = true;
-				((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = true;
-				((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = false;
-				((NuiBaseControl)this.m_Buttons[3]).localPosition = new Vector2(x, -140f);
+				this.m_Buttons[0].hiddenRecursive = true;
+				this.m_Buttons[1].hiddenRecursive = true;
+				this.m_Buttons[2].hiddenRecursive = true;
+				this.m_Buttons[3].hiddenRecursive = false;
+				this.m_Buttons[3].localPosition = new Vector2(x, -140f);
 				// Clears the notice so it appears only once.
 				StuntRewards.SetNewlyOpenedStunt(0);
 			}
 			else if (StuntRewards.GetDirectToNewlyOpenedStunt() != 0)
 			{
-				((NuiBaseControl)this.m_Buttons[0]).hiddenRecursive = false;
-				((NuiBaseControl)this.m_Buttons[1]).hiddenRecursive = false;
-				((NuiBaseControl)this.m_Buttons[2]).hiddenRecursive = false;
-				((NuiBaseControl)this.m_Buttons[3]).hiddenRecursive = true;
-				((NuiBaseControl)this.m_Buttons[0]).localPosition = new Vector2(x, 54f);
-				((NuiBaseControl)this.m_Buttons[1]).localPosition = new Vector2(x, -52f);
-				((NuiBaseControl)this.m_Buttons[2]).localPosition = new Vector2(x, -158f);
-				((NuiBaseControl)this.m_Buttons[4]).hiddenRecursive = false;
-				((NuiBaseControl)this.m_Buttons[4]).localPosition = new Vector2(x, 160f);
+				this.m_Buttons[0].hiddenRecursive = false;
+				this.m_Buttons[1].hiddenRecursive = false;
+				this.m_Buttons[2].hiddenRecursive = false;
+				this.m_Buttons[3].hiddenRecursive = true;
+				this.m_Buttons[0].localPosition = new Vector2(x, 54f);
+				this.m_Buttons[1].localPosition = new Vector2(x, -52f);
+				this.m_Buttons[2].localPosition = new Vector2(x, -158f);
+				this.m_Buttons[4].hiddenRecursive = false;
+				this.m_Buttons[4].localPosition = new Vector2(x, 160f);
 			}
 			// With neither notice, the default view from the reset above remains.
 			return;

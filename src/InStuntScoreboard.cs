@@ -873,7 +873,7 @@ public class InStuntScoreboard : MonoBehaviour
 			shrink = true;				// try to get it to fit
 			pass = 0;
 
-			((NuiBaseControl)this.m_BigBoxText).scale = new Vector2(0.8f, 0.8f);
+			this.m_BigBoxText.scale = new Vector2(0.8f, 0.8f);
 			// Each pass scales by 590/width, e.g. a width of 700 at 0.8 gives a scale of about
 			// 0.674; the loop stops once the text fits or after 5 passes, since the measured width
 			// may not fall exactly in proportion.
@@ -881,11 +881,11 @@ public class InStuntScoreboard : MonoBehaviour
 			{
 				fs = m_StencilTextRenderer.fontSheet;
 				width = NuiText.TextWidth(m_BigBoxText.text, fs,
-					((NuiBaseControl)this.m_BigBoxText).scale.x, m_BigBoxText.spacing);
+					this.m_BigBoxText.scale.x, m_BigBoxText.spacing);
 				if (width > 590f)
 				{					// it's too wide, shrink to compensate
 					scale = 590f / width;
-					((NuiBaseControl)this.m_BigBoxText).scale *= scale;
+					this.m_BigBoxText.scale *= scale;
 				}
 				else
 				{
@@ -897,19 +897,19 @@ public class InStuntScoreboard : MonoBehaviour
 			// Below 0.55 the single-line text would be too small to read, so it moves to the
 			// flowing text box, which wraps within 570 units; messages over 32 characters get the
 			// smaller 0.45 scale so they fit in fewer lines.
-			if (((NuiBaseControl)this.m_BigBoxText).scale.x < 0.55f)
+			if (this.m_BigBoxText.scale.x < 0.55f)
 			{					// too small or too long - leave it to flowing text
 				m_BigBoxFlowText.text = m_BigBoxText.text;
 				// The single-line text is hidden so that only one of the two boxes shows the
 				// message.
-				((NuiBaseControl)this.m_BigBoxText).hidden = true;
+				this.m_BigBoxText.hidden = true;
 				Vector2 temp;
 				temp.x = temp.y = 0.6f;
 				if (m_BigBoxFlowText.text.Length > 32)
 				{
 					temp.x = temp.y = 0.45f;
 				}
-				((NuiBaseControl)this.m_BigBoxFlowText).scale = temp;
+				this.m_BigBoxFlowText.scale = temp;
 
 			}
 			else
@@ -932,7 +932,7 @@ public class InStuntScoreboard : MonoBehaviour
 		{
 			index--;		// best (first) bar shown
 		}
-		((NuiBaseControl)this.m_ExtraBar1).localPosition =
+		this.m_ExtraBar1.localPosition =
 			m_ExtraBar1Positions[index];
 	}
 
@@ -949,7 +949,7 @@ public class InStuntScoreboard : MonoBehaviour
 		{
 			index--;		// extra bar 1 shown
 		}
-		((NuiBaseControl)this.m_ExtraBar2).localPosition =
+		this.m_ExtraBar2.localPosition =
 			m_ExtraBar2Positions[index];
 	}
 
@@ -970,7 +970,7 @@ public class InStuntScoreboard : MonoBehaviour
 		{
 			index--;		// extra bar 2 shown
 		}
-		((NuiBaseControl)this.m_ScoreBar).localPosition =
+		this.m_ScoreBar.localPosition =
 			m_ScoreBarPositions[index];
 	}
 
@@ -978,19 +978,19 @@ public class InStuntScoreboard : MonoBehaviour
 	{
 		if (m_Trophies)
 		{
-			((NuiBaseControl)this.m_BigBox).localPosition =
+			this.m_BigBox.localPosition =
 				m_BigBoxPositions[0];
 		}
 		else
 		{
-			((NuiBaseControl)this.m_BigBox).localPosition =
+			this.m_BigBox.localPosition =
 				m_BigBoxPositions[1];
 		}
 	}
 
 	private void Refresh()
 	{
-		((NuiBaseControl)this.m_Root).hiddenRecursive = m_Hidden;
+		this.m_Root.hiddenRecursive = m_Hidden;
 		// While the board is hidden, layout and child visibility are not updated; they are applied
 		// on the first refresh after it is shown again.
 		if (m_Hidden == false)
@@ -1014,23 +1014,23 @@ public class InStuntScoreboard : MonoBehaviour
 			{
 				RepositionBigBox();
 			}
-			((NuiBaseControl)this.m_ScoreBar).hidden = m_ScoreBarOn == false;
-			((NuiBaseControl)this.m_ScoreLabel).hidden = m_ScoreBarOn == false;
-			((NuiBaseControl)this.m_ScoreText).hidden = m_ScoreBarOn == false;
+			this.m_ScoreBar.hidden = m_ScoreBarOn == false;
+			this.m_ScoreLabel.hidden = m_ScoreBarOn == false;
+			this.m_ScoreText.hidden = m_ScoreBarOn == false;
 
-			((NuiBaseControl)this.m_BestBar).hidden = m_BestBarOn == false;
-			((NuiBaseControl)this.m_BestLabel).hidden = m_BestBarOn == false;
-			((NuiBaseControl)this.m_BestText).hidden = m_BestBarOn == false;
+			this.m_BestBar.hidden = m_BestBarOn == false;
+			this.m_BestLabel.hidden = m_BestBarOn == false;
+			this.m_BestText.hidden = m_BestBarOn == false;
 
-			((NuiBaseControl)this.m_ExtraBar1).hidden = m_ExtraBar1On == false;
-			((NuiBaseControl)this.m_ExtraText1L).hidden = m_ExtraBar1On == false;
-			((NuiBaseControl)this.m_ExtraText1R).hidden = m_ExtraBar1On == false;
+			this.m_ExtraBar1.hidden = m_ExtraBar1On == false;
+			this.m_ExtraText1L.hidden = m_ExtraBar1On == false;
+			this.m_ExtraText1R.hidden = m_ExtraBar1On == false;
 
-			((NuiBaseControl)this.m_ExtraBar2).hidden = m_ExtraBar2On == false;
-			((NuiBaseControl)this.m_ExtraText2L).hidden = m_ExtraBar2On == false;
-			((NuiBaseControl)this.m_ExtraText2R).hidden = m_ExtraBar2On == false;
+			this.m_ExtraBar2.hidden = m_ExtraBar2On == false;
+			this.m_ExtraText2L.hidden = m_ExtraBar2On == false;
+			this.m_ExtraText2R.hidden = m_ExtraBar2On == false;
 
-			((NuiBaseControl)this.m_TrophyContainer).hiddenRecursive =
+			this.m_TrophyContainer.hiddenRecursive =
 				m_Trophies == false;
 			if (m_Trophies)
 			{
@@ -1040,8 +1040,8 @@ public class InStuntScoreboard : MonoBehaviour
 				m_GoldTrophyBox.textureIndex = m_Gold ? 1 : 0;
 			}
 
-			((NuiBaseControl)this.m_BigBox).hiddenRecursive = m_BigBoxOn == false;
-			((NuiBaseControl)this.m_FCWinsLossesContainer).hiddenRecursive = m_FCWinsLosses == false;
+			this.m_BigBox.hiddenRecursive = m_BigBoxOn == false;
+			this.m_FCWinsLossesContainer.hiddenRecursive = m_FCWinsLosses == false;
 			if (m_FCWinsLosses)
 			{
 				// The counts are read again on each refresh, not stored in fields, so they are
@@ -1050,7 +1050,7 @@ public class InStuntScoreboard : MonoBehaviour
 				m_FCWinsLossesAmounts[1].text = string.Empty + FriendChallengesMenuPage.GetFCLosses();
 			}
 
-			((NuiBaseControl)this.m_RewardsContainer).hiddenRecursive =
+			this.m_RewardsContainer.hiddenRecursive =
 				m_Rewards == false;
 			if (m_Rewards)
 			{
@@ -1070,7 +1070,7 @@ public class InStuntScoreboard : MonoBehaviour
 				// showing older rewards.
 				for (int i = 0; i < NUM_REWARD_BOXES; i++)
 				{
-					((NuiBaseControl)this.m_RewardBoxes[i]).hiddenRecursive = true;
+					this.m_RewardBoxes[i].hiddenRecursive = true;
 				}
 				for (int i = 0; i < rewards.Length; ++i)
 				{
@@ -1080,9 +1080,9 @@ public class InStuntScoreboard : MonoBehaviour
 					// nuts, dollars, viewers, xp.
 					if (reward > 0 && index < NUM_REWARD_BOXES)
 					{
-						((NuiBaseControl)this.m_RewardBoxes[index]).hiddenRecursive =
+						this.m_RewardBoxes[index].hiddenRecursive =
 							false;
-						((NuiBaseControl)this.m_RewardBoxes[index]).localPosition =
+						this.m_RewardBoxes[index].localPosition =
 							new Vector2(x, y);
 						// The icon texture index matches the reward's position in rewards_files,
 						// not its slot, so a gap in earned rewards still shows the right icon.

@@ -83,7 +83,7 @@ public abstract class NewMenuPage : CustomMonoBehaviour, IBroadcastListener
   {
     gameObject.active = true;
     
-    ((NuiBaseControl)m_Root).hiddenRecursive = false;
+    m_Root.hiddenRecursive = false;
 
     // Listening is attached only while the page is shown, so hidden pages get no broadcasts.
     if (m_BroadcastListenerHelper != null)
@@ -94,7 +94,7 @@ public abstract class NewMenuPage : CustomMonoBehaviour, IBroadcastListener
 
   public virtual void Disable()
   {
-    ((NuiBaseControl)m_Root).hiddenRecursive = true;
+    m_Root.hiddenRecursive = true;
     
     if (m_BroadcastListenerHelper != null)
     {

@@ -417,11 +417,11 @@ public class NewTopGarageMenuPage : NewMenuPage
 			// garage behind it.
 			if (content.action == PopupBoxBroadcast.Action.Opened)
 			{
-				((NuiBaseControl)this.m_Root).disabledRecursive = true;
+				this.m_Root.disabledRecursive = true;
 			}
 			else if (content.action == PopupBoxBroadcast.Action.Closed)
 			{
-				((NuiBaseControl)this.m_Root).disabledRecursive = false;
+				this.m_Root.disabledRecursive = false;
 			}
 		}
 		else if (broadcast.name == "WidgetBarBroadcast")
