@@ -10,7 +10,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J36 a stunt's analytics, J25 engage offers, J19 the house ad after a stunt, J37 ad rewards; and
+/// A stunt's analytics, engage offers, the house ad after a stunt, ad rewards; and
 /// the rules under them: the upload queue, the engage replies, the house ads' language and conditions.
 /// </summary>
 public class AnalyticsTests
@@ -65,7 +65,7 @@ public class AnalyticsTests
 	}
 
 	[Fact]
-	public void J36_APlayedStuntsEventsAreQueuedThenUploaded()
+	public void APlayedStuntsEventsAreQueuedThenUploaded()
 	{
 		string folder = ToMainMenu();
 		// A start left for the main menu from the pause menu (an abort); a start, a restart from the
@@ -125,7 +125,7 @@ public class AnalyticsTests
 	/// takes the pass's price and wins the gold.
 	/// </summary>
 	[Fact]
-	public void J25_OffersAtTheStuntSelectAndInTheStuntAreShownAndGranted()
+	public void OffersAtTheStuntSelectAndInTheStuntAreShownAndGranted()
 	{
 		string folder = ToMainMenu();
 		foreach (string scenario in new[] { "lst", "mif", "mis" })
@@ -189,7 +189,7 @@ public class AnalyticsTests
 	}
 
 	[Fact]
-	public void J19_ContinuingAfterAStuntShowsTheNextHouseAdForWhichTheConditionHolds()
+	public void ContinuingAfterAStuntShowsTheNextHouseAdForWhichTheConditionHolds()
 	{
 		ToMainMenu();
 		// Slot 1 is for players without the doubler: this one has it.
@@ -228,7 +228,7 @@ public class AnalyticsTests
 	}
 
 	[Fact]
-	public void J37_AdRewardsWaitingOnTheServerAreGrantedOnce()
+	public void AdRewardsWaitingOnTheServerAreGrantedOnce()
 	{
 		string folder = TestGame.NewDataFolder();
 		Host.Start.Setup(folder);
@@ -250,7 +250,7 @@ public class AnalyticsTests
 	[InlineData(2, 1, true)]
 	[InlineData(3, 1, false)]
 	[InlineData(2, 0, false)]
-	public void J37_TheRewardAdIsOfferedWithFewPermitsAndAdsOn(int permits, int ads, bool offered)
+	public void TheRewardAdIsOfferedWithFewPermitsAndAdsOn(int permits, int ads, bool offered)
 	{
 		string folder = TestGame.NewDataFolder();
 		Directory.CreateDirectory(Path.Combine(folder, "Resources"));

@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J1: the phone's boot, from scene 0 through the splash to "Main"; what the start does once there,
+/// The phone's boot, from scene 0 through the splash to "Main"; what the start does once there,
 /// and the host's screen print.
 /// </summary>
 public class BootTests

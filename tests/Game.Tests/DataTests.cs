@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J2 the data load, J3 the daily start, J38 the saved progress, and the rules under them.
+/// The data load, the daily start, the saved progress, and the rules under them.
 /// </summary>
 public class DataTests
 {

@@ -6,8 +6,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// The economy's jobs from the start through taps: J23 top up, J24 the store page, J22 spin the
-/// wheel, J26 permit regeneration (with the widget bar showing each change); and the rules under
+/// The economy's jobs from the start through taps: top up, the store page, spin the
+/// wheel, permit regeneration (with the widget bar showing each change); and the rules under
 /// them.
 /// </summary>
 public class EconomyTests
@@ -47,7 +47,7 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void J23_TopUpBuysPermitsWithNutsAndCurrencyWithRealMoneyOnlyWhenPaid()
+	public void TopUpBuysPermitsWithNutsAndCurrencyWithRealMoneyOnlyWhenPaid()
 	{
 		string folder = ToTopPage();
 		Tap("more0");
@@ -72,7 +72,7 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void J24_StorePageGrantsWhatNutsOrDollarsBuyAndInAppItemsOnlyWhenPaid()
+	public void StorePageGrantsWhatNutsOrDollarsBuyAndInAppItemsOnlyWhenPaid()
 	{
 		string folder = ToTopPage();
 		PlayerProgress.SetStigDollars(200);
@@ -102,7 +102,7 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void J22_TheDailyFreeSpinAndAPaidSpinAwardPrizesAndTokens()
+	public void TheDailyFreeSpinAndAPaidSpinAwardPrizesAndTokens()
 	{
 		string folder = TestGame.ToMainMenu();
 		PlayerProgress.SetHasBeatenGoal(19);
@@ -150,7 +150,7 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void J26_PermitsRegenerateAcrossARestartAndNeverPassTheMaximum()
+	public void PermitsRegenerateAcrossARestartAndNeverPassTheMaximum()
 	{
 		string folder = TestGame.ToMainMenu();
 		PlayerProgress.SetRacePermits(1);

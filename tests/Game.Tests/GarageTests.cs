@@ -7,7 +7,7 @@ using Xunit;
 using Type = CarPartData.carpartType;
 
 /// <summary>
-/// J9 build a car from parts, J10 buy or upgrade a part, J11 the garage's info popups, J12 leave
+/// Build a car from parts, buy or upgrade a part, the garage's info popups, leave
 /// the garage; and the rules under them: parts opened by XP level or viewers, the stat deltas
 /// shown, a goal's fixed parts.
 /// </summary>
@@ -55,7 +55,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void J9_TheClassChassisAndAPartAtEachLocationAreBuiltOntoTheCar()
+	public void TheClassChassisAndAPartAtEachLocationAreBuiltOntoTheCar()
 	{
 		ToGarage();
 		Assert.Equal("ID_hatchback", Car.comp.carBody.id);
@@ -78,7 +78,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void J10_AnUpgradeIsPaidAndSavedAShortfallOpensTheTopUpAndALockedLocationSaysWhy()
+	public void AnUpgradeIsPaidAndSavedAShortfallOpensTheTopUpAndALockedLocationSaysWhy()
 	{
 		string folder = ToGarage();
 		Tap("Upgrade");
@@ -104,7 +104,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void J11_PropertyHelpAndTheCollectionEachOpenTheirPopup()
+	public void PropertyHelpAndTheCollectionEachOpenTheirPopup()
 	{
 		ToGarage();
 		Tap("element 5/icon");
@@ -148,7 +148,7 @@ public class GarageTests
 	}
 
 	[Fact]
-	public void J12_PlayLoadsTheTrackWithTheCarSavedAndBackReturnsToTheStages()
+	public void PlayLoadsTheTrackWithTheCarSavedAndBackReturnsToTheStages()
 	{
 		string folder = ToGarage();
 		Tap("back");

@@ -6,9 +6,9 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// The main menu's jobs, from the start through the pages and popups on taps: J4 daily bonus, J5
-/// quick play, J6 pick a stunt, J7 buy a stunt, J8 stage and car class, J20 goals, J21 collection,
-/// J27 tips and lessons; and the rules under them.
+/// The main menu's jobs, from the start through the pages and popups on taps: daily bonus,
+/// quick play, pick a stunt, buy a stunt, stage and car class, goals, collection,
+/// tips and lessons; and the rules under them.
 /// </summary>
 public class MenuTests
 {

@@ -9,9 +9,9 @@ using Xunit;
 using Dialogs = StandIn.NativeDialogs;
 
 /// <summary>
-/// The settings and service jobs of the main menu, from the start through taps: J28 settings,
-/// J29/J30 the more page's shortcuts, J32 debug menu, J33 quit, J34 update nag and rate prompt,
-/// J35 notifications, J39 season decoration and music volume; and the rules under them.
+/// The settings and service jobs of the main menu, from the start through taps: settings,
+/// the more page's shortcuts, debug menu, quit, update nag and rate prompt,
+/// notifications, season decoration and music volume; and the rules under them.
 /// </summary>
 public class SettingsTests
 {
@@ -62,7 +62,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J28_SettingsChosenInTheMenuAreSavedAndBackAfterARestart()
+	public void SettingsChosenInTheMenuAreSavedAndBackAfterARestart()
 	{
 		string folder = Start();
 		Tap("back");
@@ -76,7 +76,7 @@ public class SettingsTests
 		Assert.True(Host.NuiScreen.Drag("slider", -100, 0, 10));
 		float music = Settings.comp.musicVolume;
 		Assert.True(music < Settings.DefaultMusicVolume);
-		// J39: the music player follows the setting as it changes.
+		// The music player follows the setting as it changes.
 		Assert.Equal(music * MusicPlayer.comp.m_VolumeScale, MusicPlayer.comp.GetComponent<AudioSource>().volume);
 		Tap("settings menu root/button");
 		Assert.True(Shows("STUNTS"));
@@ -88,7 +88,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J29_J30_TheMorePageOffersOnlyTheSettingsShortcutOnThisBuild()
+	public void TheMorePageOffersOnlyTheSettingsShortcutOnThisBuild()
 	{
 		Start();
 		Tap("back");
@@ -102,7 +102,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J32_TheDebugMenuOpensEverythingResetsTheSaveButTheTextFilesKeysAndQuits()
+	public void TheDebugMenuOpensEverythingResetsTheSaveButTheTextFilesKeysAndQuits()
 	{
 		Engine.DebugBuild = true;
 		try
@@ -136,7 +136,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J33_EscapeAsksBeforeQuitting()
+	public void EscapeAsksBeforeQuitting()
 	{
 		Start();
 		Tap("back");
@@ -152,7 +152,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J34_TheUpdateNagShowsWhenTheConfigNamesANewerVersionAndOpensTheStorePage()
+	public void TheUpdateNagShowsWhenTheConfigNamesANewerVersionAndOpensTheStorePage()
 	{
 		Start();
 		Assert.False(MainMenu.comp.canShowNagPopupBox);
@@ -181,7 +181,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J34_TheRatePromptComesAfterTheFirstProBronzeThenWaitsForItsTimer()
+	public void TheRatePromptComesAfterTheFirstProBronzeThenWaitsForItsTimer()
 	{
 		Start();
 		Tap("back");
@@ -205,7 +205,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J35_ANewDayCancelsTheRemindersAndSchedulesThreeNew()
+	public void ANewDayCancelsTheRemindersAndSchedulesThreeNew()
 	{
 		List<string> log = new List<string>();
 		Action<string> record = line => { if (line.Contains("LocalNotifications:")) log.Add(line); };
@@ -229,7 +229,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void J39_TheChristmasConfigDecoratesTheTopPageWithFallingSnow()
+	public void TheChristmasConfigDecoratesTheTopPageWithFallingSnow()
 	{
 		Start();
 		Tap("back");

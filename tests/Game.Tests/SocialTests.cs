@@ -11,7 +11,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J31 friend challenges, J31b the older OnGUI challenge screens, J18 posting a result, J21's share
+/// Friend challenges, the older OnGUI challenge screens, posting a result, the share
 /// of the collection; and the rules under them: a challenge's state after beat and fail, a failed
 /// or empty server reply.
 /// </summary>
@@ -94,7 +94,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void J31_FriendChallengesSignInChallengeConcedeBeatAndSetThroughTheStunt()
+	public void FriendChallengesSignInChallengeConcedeBeatAndSetThroughTheStunt()
 	{
 		Start();
 		ChallengeServer.AddChallenge(Jo, Me, new Hashtable { { "state", 4 }, { "CurrentStuntNum", 1 }, { "CurrentStuntStage", 1 },
@@ -220,7 +220,7 @@ public class SocialTests
 	/// The stunt's end took the snapshot: Facebook gets it with the text.
 	/// </summary>
 	[Fact]
-	public void J18_TheEndOfAStuntPostsTheResultAndPaysTheReward()
+	public void TheEndOfAStuntPostsTheResultAndPaysTheReward()
 	{
 		Start();
 		TestGame.Do("tap STUNTS;tap Play;tap stage 1 button;wait 12;tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 75;trigger EndTrigger Car;wait 12");

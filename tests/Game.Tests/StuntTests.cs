@@ -5,8 +5,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// J13 play a stunt of each kind to a measured result, J14 pause, restart and exit, J15 the
-/// scoreboard and the end-of-stunt popup, J16 medals, rewards, XP and viewers saved, J17 a level
+/// Play a stunt of each kind to a measured result, pause, restart and exit, the
+/// scoreboard and the end-of-stunt popup, medals, rewards, XP and viewers saved, a level
 /// pass; and the rules under them: each kind's measure, the medal thresholds by stage, the
 /// permit a play spends.
 /// </summary>
@@ -45,7 +45,7 @@ public class StuntTests
 	}
 
 	[Fact]
-	public void J13_TheFirstLongJumpFromTheMenusIsMeasuredScoredAndSpendsAPermit()
+	public void TheFirstLongJumpFromTheMenusIsMeasuredScoredAndSpendsAPermit()
 	{
 		string folder = TestGame.ToMainMenu();
 		// The first visit of a run shows the tip of the day.
@@ -90,7 +90,7 @@ public class StuntTests
 	[InlineData(8u, 0u, 2u, "tap special;place Projectile 0.5 1 60;collide Projectile Target", "0.50 METRES", 50)]
 	[InlineData(10u, 0u, 0u, "collide Cone1 Car;trigger EndTrigger Car", "Gold medal!", 500)]
 	[InlineData(9u, 0u, 0u, "place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 105;trigger EndTrigger Car", "55.00 METRES", 5500)]
-	public void J13a_i_EachKindIsMeasuredOrFailed(uint stunt, uint stage, uint car, string actions, string shown, int atLeast)
+	public void EachKindIsMeasuredOrFailed(uint stunt, uint stage, uint car, string actions, string shown, int atLeast)
 	{
 		ToStunt(stunt, stage, car);
 		int exceptions = 0;
@@ -139,7 +139,7 @@ public class StuntTests
 	}
 
 	[Fact]
-	public void J14_PauseRestartsAsAFailAndLeavesForTheGarageOrTheMenu()
+	public void PauseRestartsAsAFailAndLeavesForTheGarageOrTheMenu()
 	{
 		ToStunt(0, 0, 0);
 		int exceptions = 0;
@@ -171,7 +171,7 @@ public class StuntTests
 	}
 
 	[Fact]
-	public void J15_TheScoreboardShowsTheMedalsAndTheEndOfStuntPopupLeadsOn()
+	public void TheScoreboardShowsTheMedalsAndTheEndOfStuntPopupLeadsOn()
 	{
 		ToStunt(0, 1, 0);
 		Do("tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 85;trigger EndTrigger Car;wait 12");
@@ -189,7 +189,7 @@ public class StuntTests
 	}
 
 	[Fact]
-	public void J16_AGoldPaysItsRewardsShowsItsPopupsAndIsSaved()
+	public void AGoldPaysItsRewardsShowsItsPopupsAndIsSaved()
 	{
 		string folder = ToStunt(0, 1, 0);
 		Do("tap PLAY;wait 4;place Car 0 0.5 45;trigger StartTrigger Car;place Car 0 3 105;trigger EndTrigger Car;wait 12");
@@ -210,7 +210,7 @@ public class StuntTests
 	}
 
 	[Fact]
-	public void J17_ALevelPassWinsTheGoldAndIsUsedUp()
+	public void ALevelPassWinsTheGoldAndIsUsedUp()
 	{
 		string folder = ToStunt(0, 1, 0, () => PlayerProgress.SetHireTheStigCount(1));
 		Do("tap PLAY;wait 1;tap hire the stig");
