@@ -70,7 +70,7 @@ public class EndOfStuntPopupBox : PopupBox
 		this.m_stig = NuiPicture.Create("stig", this.m_StigRenderer, new Vector2(0f, 230f), "PlayerInfoStig_Normal.png", UIDEPTH.G);
 		this.m_stig.parent = nuiContainer;
 		this.m_Buttons = new NuiButton[EndOfStuntPopupBox.NUM_BUTTONS];
-		string[] array = new string[]
+		string[] labels = new string[]
 		{
 			"chooseChallengeMess",
 			"garageMess",
@@ -78,8 +78,8 @@ public class EndOfStuntPopupBox : PopupBox
 			"okMess",
 			"newstuntMess"
 		};
-		// Button i gets the label array[i], and its press passes i to ButtonPressed. Reordering
-		// the label array changes the text but not which event fires.
+		// Button i gets labels[i], and its press passes i to ButtonPressed. Reordering
+		// the labels changes the text but not which event fires.
 		for (int i = 0; i < EndOfStuntPopupBox.NUM_BUTTONS; i++)
 		{
 			// Copies the loop variable so each handler keeps its own index, not the value i has
@@ -92,9 +92,9 @@ public class EndOfStuntPopupBox : PopupBox
 				UIAudio.comp.Play(UIAudio.Clip.DefaultSelect);
 				this.ButtonPressed(temp_i);
 			};
-			string @string = TextHandler.GetString(array[i]);
-			@string = @string.ToUpper();
-			NuiText nuiText = NuiText.Create("label", this.m_StencilFontRenderer, new Vector2(0f, 30f), @string, 0.55f, Color.white, UIDEPTH.F);
+			string label = TextHandler.GetString(labels[i]);
+			label = label.ToUpper();
+			NuiText nuiText = NuiText.Create("label", this.m_StencilFontRenderer, new Vector2(0f, 30f), label, 0.55f, Color.white, UIDEPTH.F);
 			nuiText.parent = nuiButton;
 			nuiText.spacing = -2f;
 			this.m_Buttons[i] = nuiButton;
@@ -144,72 +144,72 @@ public class EndOfStuntPopupBox : PopupBox
 			this.m_RefreshRequired = false;
 			this.Refresh();
 		}
-		Color black = default(Color);
-		black.a = 1f;
+		Color pulse = default(Color);
+		pulse.a = 1f;
 		// Each channel is a triangle wave. The tick count is masked to 0..31, folded to 0..15,
 		// then mapped to 0.5..0.97. For example, tick 20 folds to 11 and gives 11/32 + 0.5 ≈ 0.84.
 		// The three channels use different rates (60, 50 and 40 per second) and offsets (0, 8 and
 		// 13), so the colour keeps shifting instead of pulsing grey.
 		float f = Time.time * 60f;
-		int num = (int)f;
-		num &= 31;
-		if (num > 15)
+		int tick = (int)f;
+		tick &= 31;
+		if (tick > 15)
 		{
-			num = 31 - num;
+			tick = 31 - tick;
 		}
-		f = (float)num / 32f;
+		f = tick / 32f;
 		f += 0.5f;
-		black.r = f;
+		pulse.r = f;
 		f = Time.time * 50f;
-		num = (int)f + 8;
-		num &= 31;
-		if (num > 15)
+		tick = (int)f + 8;
+		tick &= 31;
+		if (tick > 15)
 		{
-			num = 31 - num;
+			tick = 31 - tick;
 		}
-		f = (float)num / 32f;
+		f = tick / 32f;
 		f += 0.5f;
-		black.g = f;
+		pulse.g = f;
 		f = Time.time * 40f;
-		num = (int)f + 13;
-		num &= 31;
-		if (num > 15)
+		tick = (int)f + 13;
+		tick &= 31;
+		if (tick > 15)
 		{
-			num = 31 - num;
+			tick = 31 - tick;
 		}
-		f = (float)num / 32f;
+		f = tick / 32f;
 		f += 0.5f;
-		black.b = f;
-		this.m_Buttons[4].upColour = black;
+		pulse.b = f;
+		this.m_Buttons[4].upColour = pulse;
 		if (Game.comp.IsPlayingFC())
 		{
 			// 64-frame cycle. In frames 0–19 the current losses count shrinks from scale 1 towards
 			// 0. In frames 20–39 the count plus one grows from 0 towards 1. In frames 40–63 the
 			// count plus one stays at full scale. This previews the losses total a concede would
 			// produce.
-			int num2 = Time.frameCount & 63;
-			bool flag = num2 < 20;
-			Vector2 localScale = new Vector2(1f, 1f);
-			if (!flag)
+			int frame = Time.frameCount & 63;
+			bool shrinking = frame < 20;
+			Vector2 scale = new Vector2(1f, 1f);
+			if (!shrinking)
 			{
 				this.m_lossesText.text = string.Empty + (FriendChallengesMenuPage.GetFCLosses() + 1);
-				if (num2 < 40)
+				if (frame < 40)
 				{
-					float num3 = (float)(num2 - 20);
-					num3 /= 20f;
-					localScale.x = num3;
-					localScale.y = num3;
+					float grow = frame - 20;
+					grow /= 20f;
+					scale.x = grow;
+					scale.y = grow;
 				}
 			}
 			else
 			{
 				this.m_lossesText.text = string.Empty + FriendChallengesMenuPage.GetFCLosses();
-				float num4 = (float)num2 / 20f;
-				num4 = 1f - num4;
-				localScale.x = num4;
-				localScale.y = num4;
+				float shrink = frame / 20f;
+				shrink = 1f - shrink;
+				scale.x = shrink;
+				scale.y = shrink;
 			}
-			this.m_lossesText.scale = localScale;
+			this.m_lossesText.scale = scale;
 		}
 	}
 
@@ -225,18 +225,18 @@ public class EndOfStuntPopupBox : PopupBox
 		// Default layout is a column starting at y 105 with a step of 106. With button 1 hidden
 		// the step becomes 130, and the hidden button does not advance the column.
 		float x = 0f;
-		float num = 105f;
-		float num2 = -106f;
+		float y = 105f;
+		float step = -106f;
 		if (this.m_SelectStageButtonHidden)
 		{
-			num2 = -130f;
+			step = -130f;
 		}
 		for (int i = 0; i < EndOfStuntPopupBox.NUM_BUTTONS; i++)
 		{
-			this.m_Buttons[i].localPosition = new Vector2(x, num);
+			this.m_Buttons[i].localPosition = new Vector2(x, y);
 			if (i != 1 || !this.m_SelectStageButtonHidden)
 			{
-				num += num2;
+				y += step;
 			}
 		}
 		// Resets to the default view: text cleared, buttons 0 and 2 shown, button 1 shown unless
@@ -312,29 +312,29 @@ public class EndOfStuntPopupBox : PopupBox
 			// The permit gap is in milliseconds. Exactly 60 s reads as "1 minute", 120–300 s in
 			// whole minutes read as minutes, and anything else as seconds. For example, 90000 ms
 			// gives "90 seconds".
-			string text = TextHandler.GetString("newpermiteveryMess");
-			int num3 = PlayerProgress.GetTimeGapForPermits() / 1000;
-			text += " ";
-			if (num3 == 60)
+			string message = TextHandler.GetString("newpermiteveryMess");
+			int gapSeconds = PlayerProgress.GetTimeGapForPermits() / 1000;
+			message += " ";
+			if (gapSeconds == 60)
 			{
-				text = text + "1 " + TextHandler.GetString("miscminuteMess");
+				message = message + "1 " + TextHandler.GetString("miscminuteMess");
 			}
-			else if (num3 == 120 || num3 == 180 || num3 == 240 || num3 == 300)
+			else if (gapSeconds == 120 || gapSeconds == 180 || gapSeconds == 240 || gapSeconds == 300)
 			{
-				text = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text,
-					num3 / 60,
+					message,
+					gapSeconds / 60,
 					" ",
 					TextHandler.GetString("miscminutesMess")
 				});
 			}
 			else
 			{
-				text = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text,
-					num3,
+					message,
+					gapSeconds,
 					" ",
 					TextHandler.GetString("miscsecondsMess")
 				});
@@ -342,11 +342,11 @@ public class EndOfStuntPopupBox : PopupBox
 			// Japanese and Chinese omit the clause with the maximum permit count.
 			if (!Game.isJapanese && !Game.isChinese)
 			{
-				text = text + " " + TextHandler.GetString("getmorepermitslesson1bMess");
-				text = text + PlayerProgress.GetMaxRacePermits() + ") ";
+				message = message + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				message = message + PlayerProgress.GetMaxRacePermits() + ") ";
 			}
-			text += TextHandler.GetString("evennotplayingMess");
-			this.m_DescriptionText2.text = text;
+			message += TextHandler.GetString("evennotplayingMess");
+			this.m_DescriptionText2.text = message;
 			this.m_DescriptionText2.scale = new Vector2(0.475f, 0.475f);
 			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
 			this.m_DescriptionText2.localPosition = new Vector2(0f, 50f);
@@ -363,21 +363,21 @@ public class EndOfStuntPopupBox : PopupBox
 		{
 			this.m_stig.hidden = false;
 			this.m_DescriptionText.text = TextHandler.GetString("goodnewsMess");
-			string text2 = TextHandler.GetString("givingyouanotherMess");
+			string message = TextHandler.GetString("givingyouanotherMess");
 			// For Polish the count goes after the "permits" text, and for other languages before
 			// it. The same count is added to the player's permits below.
-			int @int = ConfigHandler.GetInt("FreePermitsWhenRunOut");
-			text2 += " ";
+			int freePermits = ConfigHandler.GetInt("FreePermitsWhenRunOut");
+			message += " ";
 			if (Game.systemLanguage != "POLISH")
 			{
-				text2 = text2 + @int + " ";
+				message = message + freePermits + " ";
 			}
-			text2 += TextHandler.GetString("xpermitsMess");
+			message += TextHandler.GetString("xpermitsMess");
 			if (Game.systemLanguage == "POLISH")
 			{
-				text2 += @int;
+				message += freePermits;
 			}
-			this.m_DescriptionText2.text = text2;
+			this.m_DescriptionText2.text = message;
 			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
 			this.m_DescriptionText2.localPosition = new Vector2(0f, 40f);
 			this.m_DescriptionText2.scale = new Vector2(0.55f, 0.55f);
@@ -388,55 +388,55 @@ public class EndOfStuntPopupBox : PopupBox
 			this.m_Buttons[3].localPosition = new Vector2(x, -150f);
 			// Sets the lesson status before granting the permits.
 			PlayerProgress.SetPermitLessonStatus(2);
-			PlayerProgress.SetRacePermits(PlayerProgress.GetRacePermits() + @int);
+			PlayerProgress.SetRacePermits(PlayerProgress.GetRacePermits() + freePermits);
 			return;
 		}
 		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowThirdPermitsLesson())
 		{
 			this.m_stig.hidden = false;
 			// The two spaces between the sentences are part of the text.
-			string text3 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
-			int num4 = PlayerProgress.GetTimeGapForPermits() / 1000;
-			text3 += " ";
-			if (num4 == 60)
+			string message = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
+			int gapSeconds = PlayerProgress.GetTimeGapForPermits() / 1000;
+			message += " ";
+			if (gapSeconds == 60)
 			{
-				text3 = text3 + "1 " + TextHandler.GetString("miscminuteMess");
+				message = message + "1 " + TextHandler.GetString("miscminuteMess");
 			}
-			else if (num4 == 120 || num4 == 180 || num4 == 240 || num4 == 300)
+			else if (gapSeconds == 120 || gapSeconds == 180 || gapSeconds == 240 || gapSeconds == 300)
 			{
-				text3 = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text3,
-					num4 / 60,
+					message,
+					gapSeconds / 60,
 					" ",
 					TextHandler.GetString("miscminutesMess")
 				});
 			}
 			else
 			{
-				text3 = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text3,
-					num4,
+					message,
+					gapSeconds,
 					" ",
 					TextHandler.GetString("miscsecondsMess")
 				});
 			}
 			if (!Game.isJapanese && !Game.isChinese)
 			{
-				text3 = text3 + " " + TextHandler.GetString("getmorepermitslesson1bMess");
-				text3 = text3 + PlayerProgress.GetMaxRacePermits() + ") ";
+				message = message + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				message = message + PlayerProgress.GetMaxRacePermits() + ") ";
 			}
-			text3 += TextHandler.GetString("youcanbuymoreMess");
-			this.m_DescriptionText.text = text3;
+			message += TextHandler.GetString("youcanbuymoreMess");
+			this.m_DescriptionText.text = message;
 			if (Game.isJapanese || Game.isChinese)
 			{
-				float width2 = this.m_DescriptionText.width;
-				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width2);
+				float width = this.m_DescriptionText.width;
+				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width);
 			}
 			// The second text is replaced, not appended to.
-			text3 = TextHandler.GetString("okspecialofferMess");
-			this.m_DescriptionText2.text = text3;
+			message = TextHandler.GetString("okspecialofferMess");
+			this.m_DescriptionText2.text = message;
 			this.m_DescriptionText.localPosition = new Vector2(0f, 104f);
 			this.m_DescriptionText2.localPosition = new Vector2(0f, -45f);
 			this.m_DescriptionText.scale = new Vector2(0.425f, 0.425f);
@@ -453,47 +453,47 @@ public class EndOfStuntPopupBox : PopupBox
 		else if (PlayerProgress.GetRacePermits() == 0 && PlayerProgress.ShouldWeShowFifthPermitsLesson())
 		{
 			this.m_stig.hidden = false;
-			string text4 = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
-			int num5 = PlayerProgress.GetTimeGapForPermits() / 1000;
-			text4 += " ";
-			if (num5 == 60)
+			string message = TextHandler.GetString("outofpermitsagainMess") + "  " + TextHandler.GetString("aswellasMess");
+			int gapSeconds = PlayerProgress.GetTimeGapForPermits() / 1000;
+			message += " ";
+			if (gapSeconds == 60)
 			{
-				text4 = text4 + "1 " + TextHandler.GetString("miscminuteMess");
+				message = message + "1 " + TextHandler.GetString("miscminuteMess");
 			}
-			else if (num5 == 120 || num5 == 180 || num5 == 240 || num5 == 300)
+			else if (gapSeconds == 120 || gapSeconds == 180 || gapSeconds == 240 || gapSeconds == 300)
 			{
-				text4 = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text4,
-					num5 / 60,
+					message,
+					gapSeconds / 60,
 					" ",
 					TextHandler.GetString("miscminutesMess")
 				});
 			}
 			else
 			{
-				text4 = string.Concat(new object[]
+				message = string.Concat(new object[]
 				{
-					text4,
-					num5,
+					message,
+					gapSeconds,
 					" ",
 					TextHandler.GetString("miscsecondsMess")
 				});
 			}
 			if (!Game.isJapanese && !Game.isChinese)
 			{
-				text4 = text4 + " " + TextHandler.GetString("getmorepermitslesson1bMess");
-				text4 = text4 + PlayerProgress.GetMaxRacePermits() + ") ";
+				message = message + " " + TextHandler.GetString("getmorepermitslesson1bMess");
+				message = message + PlayerProgress.GetMaxRacePermits() + ") ";
 			}
-			text4 += TextHandler.GetString("youcanbuymoreMess");
-			this.m_DescriptionText.text = text4;
+			message += TextHandler.GetString("youcanbuymoreMess");
+			this.m_DescriptionText.text = message;
 			if (Game.isJapanese || Game.isChinese)
 			{
-				float width3 = this.m_DescriptionText.width;
-				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width3);
+				float width = this.m_DescriptionText.width;
+				this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width);
 			}
-			text4 = string.Empty;
-			this.m_DescriptionText2.text = text4;
+			message = string.Empty;
+			this.m_DescriptionText2.text = message;
 			this.m_DescriptionText.localPosition = new Vector2(0f, 100f);
 			this.m_DescriptionText2.localPosition = new Vector2(0f, 55f);
 			this.m_DescriptionText.scale = new Vector2(0.475f, 0.475f);
@@ -522,24 +522,22 @@ public class EndOfStuntPopupBox : PopupBox
 				this.m_stig.hidden = false;
 				if (newlyOpenedStunt != -1)
 				{
-					string text5 = TextHandler.GetString("justopenednewstuntMess") + " ";
-					text5 += StuntDataManager.GetStuntName(newlyOpenedStunt);
-					this.m_DescriptionText.text = text5;
+					string message = TextHandler.GetString("justopenednewstuntMess") + " ";
+					message += StuntDataManager.GetStuntName(newlyOpenedStunt);
+					this.m_DescriptionText.text = message;
 					// Remembers the stunt so a later Refresh shows the new stunt button.
 					StuntRewards.SetDirectToNewlyOpenedStunt(newlyOpenedStunt);
-					Vector2 localPosition = new Vector2(0f, 70f);
-					this.m_DescriptionText.localPosition = localPosition;
+					this.m_DescriptionText.localPosition = new Vector2(0f, 70f);
 				}
 				else
 				{
 					this.m_DescriptionText.text = TextHandler.GetString("justopenedlotsnewstuntMess");
-					Vector2 localPosition2 = new Vector2(0f, 70f);
-					this.m_DescriptionText.localPosition = localPosition2;
+					this.m_DescriptionText.localPosition = new Vector2(0f, 70f);
 				}
 				if (Game.isJapanese || Game.isChinese)
 				{
-					float width4 = this.m_DescriptionText.width;
-					this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width4);
+					float width = this.m_DescriptionText.width;
+					this.m_DescriptionText.text = Game.FixEasternWrappingText(this.m_DescriptionText.text, width);
 				}
 				this.m_Buttons[0].hiddenRecursive = true;
 				this.m_Buttons[1].hiddenRecursive = true;
