@@ -65,51 +65,51 @@ public class GarageCollectionPopup : PopupBox
 		m_Title.parent = nuiContainer;
 		CarPartData.vehicleClasses vehicleClass = GarageHelper.GetVehicleClass((int)Game.comp.selectedCar);
 		CarPartData.carpartType type = CarPartData.carpartType.T_Chassis;
-		int num = CarPartData.FindNumCarPartsOfType(type, vehicleClass);
+		int chassisCount = CarPartData.FindNumCarPartsOfType(type, vehicleClass);
 		// Five stars per chassis, the same as the number of star images in m_Level; total parts 4
 		// gives 4/20.
-		m_TotalStars = num * 5;
-		string[] array = new string[num];
-		m_InfoList = new List<Info>(num);
-		for (int i = 0; i < num; i++)
+		m_TotalStars = chassisCount * 5;
+		string[] images = new string[chassisCount];
+		m_InfoList = new List<Info>(chassisCount);
+		for (int i = 0; i < chassisCount; i++)
 		{
 			Info info = new Info();
-			string text = CarPartData.FindNameStringforCarPart(type, vehicleClass, i, 0);
-			string text2 = CarPartData.FindIDforCarPart(type, vehicleClass, i);
-			info.id = text2;
-			info.name = text;
+			string name = CarPartData.FindNameStringforCarPart(type, vehicleClass, i, 0);
+			string id = CarPartData.FindIDforCarPart(type, vehicleClass, i);
+			info.id = id;
+			info.name = name;
 			info.index = i;
-			string image = m_CollectionImageMap.GetImage(text2);
+			string image = m_CollectionImageMap.GetImage(id);
 			// Picture frames are stored in part order, so m_Picture.textureIndex = info.index
 			// shows the matching chassis.
-			array[i] = image;
+			images[i] = image;
 			m_InfoList.Add(info);
 		}
 		UpdateInfoList();
 		// selectedCar indexes m_ChassisRenderers and the three message keys below, so its value
 		// has to fit both arrays.
 		NuiControlRenderer chassisRenderer = m_ChassisRenderers[(int)Game.comp.selectedCar];
-		m_Picture = NuiMultiPicture.Create("picture", chassisRenderer, new Vector2(0f, 50f), array, UIDEPTH.F);
+		m_Picture = NuiMultiPicture.Create("picture", chassisRenderer, new Vector2(0f, 50f), images, UIDEPTH.F);
 		m_Picture.parent = nuiContainer;
-		array = new string[5] { "Collection_Stars1_Normal.png", "Collection_Stars2_Normal.png", "Collection_Stars3_Normal.png", "Collection_Stars4_Normal.png", "Collection_Stars5_Normal.png" };
-		m_Level = NuiMultiPicture.Create("stars", m_BlendRenderer, new Vector2(0f, -60f), array, UIDEPTH.E);
+		images = new string[5] { "Collection_Stars1_Normal.png", "Collection_Stars2_Normal.png", "Collection_Stars3_Normal.png", "Collection_Stars4_Normal.png", "Collection_Stars5_Normal.png" };
+		m_Level = NuiMultiPicture.Create("stars", m_BlendRenderer, new Vector2(0f, -60f), images, UIDEPTH.E);
 		m_Level.parent = m_Picture;
 		m_InfoText = new NuiText[2];
-		string[] array2 = new string[3] { "compactcollectionMess", "sportscollectionMess", "utilitycollectionMess" };
-		string text3 = array2[(int)Game.comp.selectedCar];
-		string text4 = $"{TextHandler.GetString(text3)}";
-		m_InfoText[0] = NuiText.Create("info top", m_GothicFontRenderer, new Vector2(0f, -90f), text4, 0.5f, Color.white, UIDEPTH.F);
+		string[] messageKeys = new string[3] { "compactcollectionMess", "sportscollectionMess", "utilitycollectionMess" };
+		string messageKey = messageKeys[(int)Game.comp.selectedCar];
+		string message = $"{TextHandler.GetString(messageKey)}";
+		m_InfoText[0] = NuiText.Create("info top", m_GothicFontRenderer, new Vector2(0f, -90f), message, 0.5f, Color.white, UIDEPTH.F);
 		m_InfoText[0].parent = m_Picture;
 		m_InfoText[0].spacing = -2f;
 		m_InfoText[1] = NuiText.Create("info bottom", m_GothicFontRenderer, new Vector2(0f, -40f), string.Empty, 0.5f, Color.white, UIDEPTH.F);
 		m_InfoText[1].parent = m_InfoText[0];
 		m_InfoText[1].spacing = -2f;
-		NuiPicture nuiPicture = NuiPicture.Create("left star", m_BlendRenderer, new Vector2(-55f, 0f), "UpgradeStar_Normal.png", UIDEPTH.F);
-		nuiPicture.parent = m_InfoText[1];
-		nuiPicture.verticalAnchor = Nui.VerticalAnchor.Bottom;
-		NuiPicture nuiPicture2 = NuiPicture.Create("right star", m_BlendRenderer, new Vector2(55f, 0f), "UpgradeStar_Normal.png", UIDEPTH.F);
-		nuiPicture2.parent = m_InfoText[1];
-		nuiPicture2.verticalAnchor = Nui.VerticalAnchor.Bottom;
+		NuiPicture leftStar = NuiPicture.Create("left star", m_BlendRenderer, new Vector2(-55f, 0f), "UpgradeStar_Normal.png", UIDEPTH.F);
+		leftStar.parent = m_InfoText[1];
+		leftStar.verticalAnchor = Nui.VerticalAnchor.Bottom;
+		NuiPicture rightStar = NuiPicture.Create("right star", m_BlendRenderer, new Vector2(55f, 0f), "UpgradeStar_Normal.png", UIDEPTH.F);
+		rightStar.parent = m_InfoText[1];
+		rightStar.verticalAnchor = Nui.VerticalAnchor.Bottom;
 		m_Message = NuiFlowingText.Create("message", m_GothicFontRenderer, new Vector2(0f, -140f), 500f, string.Empty, 0.45f, Color.white, UIDEPTH.F);
 		m_Message.characterSpacing = -3f;
 		m_Message.lineSpacingScale = 0.8f;
@@ -119,7 +119,7 @@ public class GarageCollectionPopup : PopupBox
 	private void Refresh()
 	{
 		UpdateInfoList();
-		// Finds the entry whose index matches the one passed to Open; an index outside 0..num-1
+		// Finds the entry whose index matches the one passed to Open; an index outside the chassis range
 		// yields null here.
 		Info info = m_InfoList.Where((Info i) => i.index == m_CurrentChassisIndex).FirstOrDefault();
 		// Level 0 shows the acquired line and level 4 the fully upgraded line; levels between show
@@ -143,7 +143,7 @@ public class GarageCollectionPopup : PopupBox
 		// within 0..4.
 		m_Level.textureIndex = info.level;
 		m_Picture.textureIndex = info.index;
-		int num = 0;
+		int stars = 0;
 		foreach (Info inf in m_InfoList)
 		{
 			if (inf.owned)
@@ -151,10 +151,10 @@ public class GarageCollectionPopup : PopupBox
 				// Each owned chassis contributes level + 1 stars, so levels 0..4 give 1..5 stars,
 				// matching the five-per-part total. Example: three owned at levels 0, 2 and 4 give
 				// 1 + 3 + 5 = 9.
-				num += inf.level + 1;
+				stars += inf.level + 1;
 			}
 		}
-		m_InfoText[1].text = $"{num}/{m_TotalStars}";
+		m_InfoText[1].text = $"{stars}/{m_TotalStars}";
 	}
 
 	protected override void Start()

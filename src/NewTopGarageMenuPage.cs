@@ -56,90 +56,90 @@ public class NewTopGarageMenuPage : NewMenuPage
 			// Marks progress to be saved for the stunt now being started.
 			PlayerProgress.SetNeedToSave(32);
 			PlayerProgress.SetStuntToSave((int)Game.comp.selectedStunt);
-			string file = string.Empty;
+			string partId = string.Empty;
 			int discreteScore = 0;
-			int num = 0;
+			int selected = 0;
 			CarPartData.carpartType carpartType = CarPartData.carpartType.T_Chassis;
 			// In free play the fitted parts come from the saved selection for this car and stunt,
 			// at the level the player owns. In a goal the parts and levels are fixed by the goal,
 			// whatever the player owns.
 			if (!Game.comp.IsPlayingGoal())
 			{
-				num = PlayerProgress.WhichChassisSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				selected = PlayerProgress.WhichChassisSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Chassis;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartChassis(discreteScore, file);
-				num = PlayerProgress.WhichEngineSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartChassis(discreteScore, partId);
+				selected = PlayerProgress.WhichEngineSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Engine;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartEngine(discreteScore, file);
-				num = PlayerProgress.WhichTyresSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartEngine(discreteScore, partId);
+				selected = PlayerProgress.WhichTyresSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Tyres;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartWheels(discreteScore, file);
-				num = PlayerProgress.WhichBrakesSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartWheels(discreteScore, partId);
+				selected = PlayerProgress.WhichBrakesSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Brakes;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartBrakes(discreteScore, file);
-				num = PlayerProgress.WhichRoofSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartBrakes(discreteScore, partId);
+				selected = PlayerProgress.WhichRoofSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Roof;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartRoof(discreteScore, file);
-				num = PlayerProgress.WhichRearSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartRoof(discreteScore, partId);
+				selected = PlayerProgress.WhichRearSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Rear;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartRear(discreteScore, file);
-				num = PlayerProgress.WhichFrontSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartRear(discreteScore, partId);
+				selected = PlayerProgress.WhichFrontSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Front;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartFront(discreteScore, file);
-				num = PlayerProgress.WhichSidesSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartFront(discreteScore, partId);
+				selected = PlayerProgress.WhichSidesSelected[(int)Game.comp.selectedCar, (int)Game.comp.selectedStunt];
 				carpartType = CarPartData.carpartType.T_Sides;
-				file = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, num);
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(file));
-				Analytics.instance.CarPartSides(discreteScore, file);
+				partId = CarPartData.FindIDforCarPart(carpartType, (CarPartData.vehicleClasses)Game.comp.selectedCar, selected);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), PlayerProgress.AtWhatLevelDoesPlayerOwnCarPart(partId));
+				Analytics.instance.CarPartSides(discreteScore, partId);
 			}
 			else
 			{
-				file = Goals.GetChassisIDstring(Game.comp.selectedGoal);
+				partId = Goals.GetChassisIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Chassis;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetChassisLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartChassis(discreteScore, file);
-				file = Goals.GetEngineIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetChassisLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartChassis(discreteScore, partId);
+				partId = Goals.GetEngineIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Engine;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetEngineLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartEngine(discreteScore, file);
-				file = Goals.GetTyresIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetEngineLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartEngine(discreteScore, partId);
+				partId = Goals.GetTyresIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Tyres;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetTyresLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartWheels(discreteScore, file);
-				file = Goals.GetBrakesIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetTyresLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartWheels(discreteScore, partId);
+				partId = Goals.GetBrakesIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Brakes;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetBrakesLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartBrakes(discreteScore, file);
-				file = Goals.GetRoofIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetBrakesLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartBrakes(discreteScore, partId);
+				partId = Goals.GetRoofIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Roof;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetRoofLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartRoof(discreteScore, file);
-				file = Goals.GetRearIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetRoofLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartRoof(discreteScore, partId);
+				partId = Goals.GetRearIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Rear;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetRearLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartRear(discreteScore, file);
-				file = Goals.GetFrontIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetRearLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartRear(discreteScore, partId);
+				partId = Goals.GetFrontIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Front;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetFrontLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartFront(discreteScore, file);
-				file = Goals.GetSidesIDstring(Game.comp.selectedGoal);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetFrontLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartFront(discreteScore, partId);
+				partId = Goals.GetSidesIDstring(Game.comp.selectedGoal);
 				carpartType = CarPartData.carpartType.T_Sides;
-				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(file), Goals.GetSidesLevel(Game.comp.selectedGoal));
-				Analytics.instance.CarPartSides(discreteScore, file);
+				discreteScore = CarPartData.CalculatePartID((int)Game.comp.selectedCar, carpartType, CarPartData.FindIndexfromIDString(partId), Goals.GetSidesLevel(Game.comp.selectedGoal));
+				Analytics.instance.CarPartSides(discreteScore, partId);
 			}
 		};
 		// Goals and FC runs never show the recommended-part hint.
@@ -172,10 +172,10 @@ public class NewTopGarageMenuPage : NewMenuPage
 		// stands for all of them.
 		if (this.m_StuntPanel.showStigHint)
 		{
-			string text = StuntCarPartRecommended.FindRecommendedForStuntStageAndCar((int)Game.comp.selectedStunt, (int)Game.comp.selectedChallenge, (int)Game.comp.selectedCar);
+			string recommendedId = StuntCarPartRecommended.FindRecommendedForStuntStageAndCar((int)Game.comp.selectedStunt, (int)Game.comp.selectedChallenge, (int)Game.comp.selectedCar);
 			// The recommendation lookup returns the text "NULL" when the stunt, challenge and car
 			// have no recommended part. All three hints are then turned off together.
-			if (text == "NULL")
+			if (recommendedId == "NULL")
 			{
 				this.m_PartChooser.showStigHint = false;
 				this.m_LocationBar.showStigHint = false;
@@ -183,12 +183,12 @@ public class NewTopGarageMenuPage : NewMenuPage
 			}
 			else
 			{
-				string str = CarPartData.FindNameStringfromIDString(text);
-				this.m_StuntPanel.stigHintText = Dravevia.TextHandler.GetString("stigrecommendsMess") + " " + str;
-				CarPartData.carpartType carpartType2 = CarPartData.FindTypefromIDString(text);
-				this.m_LocationBar.stigHintPartType = carpartType2;
-				this.m_PartChooser.stigHintPartType = carpartType2;
-				this.m_PartChooser.stigHintPartIndex = CarPartData.FindIndexfromIDString(text);
+				string partName = CarPartData.FindNameStringfromIDString(recommendedId);
+				this.m_StuntPanel.stigHintText = Dravevia.TextHandler.GetString("stigrecommendsMess") + " " + partName;
+				CarPartData.carpartType recommendedType = CarPartData.FindTypefromIDString(recommendedId);
+				this.m_LocationBar.stigHintPartType = recommendedType;
+				this.m_PartChooser.stigHintPartType = recommendedType;
+				this.m_PartChooser.stigHintPartIndex = CarPartData.FindIndexfromIDString(recommendedId);
 			}
 		}
 		this.m_PartChooser.onUsePart += delegate(CarPartData.carpartType type, int index, int level)
