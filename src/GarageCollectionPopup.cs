@@ -119,8 +119,8 @@ public class GarageCollectionPopup : PopupBox
 	private void Refresh()
 	{
 		UpdateInfoList();
-		// Finds the entry whose index matches the one passed to Open; an index outside the chassis range
-		// yields null here.
+		// Finds the entry whose index matches the one passed to Open; an index outside the chassis
+		// range yields null here.
 		Info info = m_InfoList.Where((Info i) => i.index == m_CurrentChassisIndex).FirstOrDefault();
 		// Level 0 shows the acquired line and level 4 the fully upgraded line; levels between show
 		// only the name.
