@@ -1211,7 +1211,7 @@ public class Analytics : GABehaviour
         // the reported value.
         string mechanism = spinPrize.ToString();
 
-        GA.Instance.EvtCustom(this.sessionId, "spw", null, null, id, mission, type, mechanism);
+        GA.Instance.EvtCustom(this.sessionId, "spw", null, mission, null, id, type, mechanism);
     }
 
     //------------------------------------------------------------------------------

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using Servers;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -139,6 +141,11 @@ public class EconomyTests
 		// A third spin turns on from where the wheel stands and stops at its own prize too.
 		Tap("spin/button", 10);
 		AssertTheWheelShowsThePrize();
+
+		// Each spin is reported with its cost in the mission position and the quantity won in the id position.
+		Engine.Run(40);
+		Assert.Contains("spw 50 - 1 Nuts Token", CollectServer.Events.Cast<Hashtable>()
+			.Select(e => string.Join(" ", ((ArrayList)e["values"]).Cast<object>().Skip(1).Take(7).Where(v => v as string != string.Empty).Select(v => v ?? "-"))));
 	}
 
 	/// <summary>The wheel stopped at the segment whose prize the spin awarded (18 degrees each).</summary>
