@@ -169,7 +169,7 @@ public class Analytics : GABehaviour
     {
         get
         {
-            return Game.comp.IsPlayingGoal() ? Game.comp.selectedGoal : (int)Game.comp.selectedChallenge;
+            return Game.comp.IsPlayingGoal() ? Game.comp.selectedGoal : (int)Game.comp.selectedStunt;
         }
     }    
 
@@ -848,7 +848,7 @@ public class Analytics : GABehaviour
         string displayText = null;
 
         // When a goal is being played, the mission is selectedGoal and the stage is 0. Otherwise
-        // both mission and stage come from selectedChallenge.
+        // the mission is selectedStunt and the stage selectedChallenge.
         int? mission = _missionId;
         int? level = _missionStage;
         int? id = partId;

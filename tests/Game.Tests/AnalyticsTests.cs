@@ -84,6 +84,16 @@ public class AnalyticsTests
 	}
 
 	[Fact]
+	public void APlayFromTheGarageReportsEachFittedPartWithTheStuntAndStage()
+	{
+		ToMainMenu();
+		PlayerProgress.SetCurrentPersonalBest(0, 0, 2500, true);
+		PlayerProgress.SetCurrentPersonalBest(0, 1, 3500, true);
+		TestGame.Do("tap STUNTS;tap Play;tap stage 2 button;wait 1;tap PLAY;wait 40");
+		Assert.Equal(8, Received().Count(e => e.StartsWith("CUSTOM Customise Snapshot 0 1 ")));
+	}
+
+	[Fact]
 	public void AFailedUploadKeepsTheQueueAndSendsItLater()
 	{
 		string folder = ToMainMenu();
