@@ -58,10 +58,12 @@ public class FlurryRewardsDBAccess : MonoBehaviour
 		
 		string package = "{ \"udid\" : \"" + udid + "\", \"fguid\" : \"" + fguid + "\", \"reward_quantity\" : " + quantity +" }";
 		string URL = awardURL;
-		_requestHandler = new requestHandler (WaitForRequest_PostAwardReward);	
+		_requestHandler = www => WaitForRequest_PostAwardReward (www, quantity);
 		PostToURL (URL, package);
 	}
-	IEnumerator WaitForRequest_PostAwardReward(WWW www)
+	// The permits are granted once the server confirms the award; a reward it did not award stays
+	// there and comes back with the next retrieve.
+	IEnumerator WaitForRequest_PostAwardReward(WWW www, int quantity)
 	{
 		yield return www;
 		
@@ -70,6 +72,7 @@ public class FlurryRewardsDBAccess : MonoBehaviour
 
 			if (isSuccessful (www)) {
 
+				PlayerProgress.SetRacePermits (PlayerProgress.GetRacePermits () + quantity);
 				BroadcastManager.comp.QueueBroadcast(new FlurryBroadcast(FlurryBroadcast.FlurryRewardsContent.processRewards));
 				Debug.Log ("WWW reward awarded " + www.text); 
 			}

@@ -20,10 +20,6 @@ public class FlurryRewardsData : MonoBehaviour
 			FlurryRewardsDBAccess.comp.PostAwardReward (udid, headReward ["fguid"].ToString (), Convert.ToInt32 (headReward ["reward_quantity"]));
 
 			rewardsToBeProcessed.RemoveAt (0);
-
-			int reward_quantity =  Convert.ToInt32(headReward["reward_quantity"]);
-
-			PlayerProgress.SetRacePermits (PlayerProgress.GetRacePermits () + reward_quantity);
 		}
 
 	}

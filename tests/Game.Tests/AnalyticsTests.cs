@@ -253,6 +253,12 @@ public class AnalyticsTests
 		ToMainMenu(folder);
 		Engine.Run(2);
 		Assert.Equal(PlayerProgress.GetMaxRacePermits() + 2, PlayerProgress.GetRacePermits());
+
+		// A reward whose award the server refuses grants nothing.
+		FlurryRewardsData.rewardsToBeProcessed.Add(new Hashtable { { "fguid", "fguid-2" }, { "reward_quantity", 2 } });
+		FlurryRewardsData.processRewards();
+		Engine.Run(2);
+		Assert.Equal(PlayerProgress.GetMaxRacePermits() + 2, PlayerProgress.GetRacePermits());
 	}
 
 	// The reward ad: offered on the permits' GET MORE once Flurry has one, with fewer than 3 permits and ads on.
