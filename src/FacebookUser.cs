@@ -47,11 +47,8 @@ public class FacebookUser
  	[P31DeserializeableField( "picture" )]
 		public string picture;
 
-	/// <summary>
-	/// Declared as a bool in the JSON but stored in a string field.
-	/// </summary>
 	[P31DeserializeableField( "verified", typeof(bool) )]
-		public string verified;
+		public bool verified;
 
 	public override string ToString()
 	{
