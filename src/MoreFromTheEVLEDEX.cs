@@ -34,13 +34,14 @@ public class MoreFromTheEVLEDEX : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only records analytics. NoGameEndOnApplicationPause is called first because the player may
-	/// leave the app.
+	/// Records analytics and shows the native panel. NoGameEndOnApplicationPause is called first
+	/// because the player may leave the app.
 	/// </summary>
 	public void Show()
 	{
 		Game.comp.analytics.NoGameEndOnApplicationPause();
 		Game.comp.analytics.AccessMoreFromTheEVLEDEX(string.Empty);
+		ShowMoreFromEVLEDEX(0);
 	}
 	
 	private static void ShowMoreFromEVLEDEX ( int loc )
